@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public class DynamicSoundEvent3D : SoundEvent3D {}
