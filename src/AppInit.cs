@@ -1,4 +1,3 @@
-using DevPanel;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;

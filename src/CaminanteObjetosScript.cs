@@ -322,7 +322,7 @@ public class CaminanteObjetosScript : MonoBehaviour
 
 			yield return new WaitForSeconds(0.6f);
 			Globals.caminanteSprite.GetComponent<FadeInScript>().maxAlpha = 1f;
-			Globals.interfazNotificaciones.ShowTextNotification("text:/OPCIONES_ESPECTRO", 78);
+			Globals.interfazNotificaciones.ShowTextNotification("text:/OPCIONES_ESPECTRO", 78, 12);
 		}
 
 		Globals.punteroScript.SetPuntero("Puntero");
@@ -412,7 +412,7 @@ public class CaminanteObjetosScript : MonoBehaviour
 			yield return new WaitForSeconds(0.8f);
 			capaEterea.SetActive(false);
 			Globals.SetIdle();
-			Globals.interfazNotificaciones.ShowTextNotification("text:/OPCIONES_INVISIBLE", 100);
+			Globals.interfazNotificaciones.ShowTextNotification("text:/OPCIONES_INVISIBLE", 100, 12);
 		}
 
 		Globals.punteroScript.SetPuntero("Puntero");

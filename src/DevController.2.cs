@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 using System.Diagnostics;
 using System.IO;
-using UnityIntegration;
 
 public partial class DevController : MonoBehaviour {
 	
@@ -310,7 +309,7 @@ public partial class DevController : MonoBehaviour {
 		// profile.
 		if (Settings.serializableSettings.currentProfile == null)
 		{
-			Settings.CreateProfile("DEFAULT", "en");
+			Settings.CreateProfile("DEFAULT", "en", 0);
 			Settings.autosave = true;
 		}
 

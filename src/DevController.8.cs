@@ -294,7 +294,7 @@ public partial class DevController : MonoBehaviour
                             // The Studio metadata folder is taken as the sibling of the project
                             // file, and each event's XML is named after its GUID. A missing file
                             // makes Load throw and stops the whole run.
-                            xml.Load(Settings.Instance.SourceProjectPath.Substring(0, Settings.Instance.SourceProjectPath.LastIndexOf("/")) + "/Metadata/Event/" + eventID.ToString() + ".xml");
+                            xml.Load(FMODUnity.Settings.Instance.SourceProjectPath.Substring(0, FMODUnity.Settings.Instance.SourceProjectPath.LastIndexOf("/")) + "/Metadata/Event/" + eventID.ToString() + ".xml");
                             XmlNode xmlNode = xml.SelectSingleNode("//objects/object/property[@name='maxVoices']/value");
                             if (xmlNode != null)
                             {

@@ -43,6 +43,10 @@ public partial class DevController : MonoBehaviour
 
     public static bool _autoInventory;
 
+    public static bool mouseOverDevPanel;
+
+    public static int GCD(int a, int b) { return b == 0 ? a : GCD(b, a % b); }
+
     private string scale = "";
     private string dayLength;
     private string defaultDayLength;
@@ -84,7 +88,7 @@ public partial class DevController : MonoBehaviour
     private List<string> horizontalPanels;
     private List<string> auxVerticalPanels;
     private List<string> auxHorizontalPanels;
-    private string currentHorizontalPanel;
+    private string currentHorizontalPanel = "";
     private bool maximized = false;
     private bool topFixed = false;
 
@@ -218,30 +222,30 @@ public partial class DevController : MonoBehaviour
     };
 
     private readonly string[] tools = new string[] {
-        "DevTools",
-        "Config",
-        "/ Advtime",
-        "Timeline",
-        "Progress",
-        "Sceneries",
-        "Inventory",
-        "Essences",
-        "/ Essences Tree",
-        "/ Formulas",
-        "Interaction",
-        "Camera/Screen",
-        "Graphics",
-        "/  Layer",
-        "/  Objects",
-        "Sound",
-        "Sound event",
-        "Sound call",
-        "Sound stats",
-        "Sound log",
-        "Stats",
-        "Shortcuts",
-        "Console",
-        "Recorder",
+        "toolbar",
+        "game_config",
+        "advtime",
+        "timeline",
+        "progress",
+        "sceneries",
+        "inventory",
+        "essences_inv",
+        "essences",
+        "formulas",
+        "interaction",
+        "camera",
+        "scenery_graphics",
+        "scenery_layers",
+        "scenery_objects",
+        "sound",
+        "sound_current_event",
+        "sound_current_call",
+        "sound_stats",
+        "sound_log",
+        "stats",
+        "keys",
+        "console",
+        "recorder",
     };
 
     //Debug sound log
@@ -263,7 +267,7 @@ public partial class DevController : MonoBehaviour
     private Tree<FMODEvents.FMODEvent> pendingTree;
     private Tree<FMODEvents.FMODEvent> fmodTree;
     private Tree<FMODEvents.FMODEvent.EventCall> callsTree;
-    private string currentScenery;
+    private string currentScenery = "";
     private string currentSceneryText;
     private FMODEvents.FMODEvent currentEvent;
     private string currentEventText;
@@ -284,13 +288,13 @@ public partial class DevController : MonoBehaviour
 
     #region Animator preview
 
-    private string animatorPreviewScale;
+    private string animatorPreviewScale = "1";
 
     #endregion Animator preview
 
     #region Stats
 
-    private List<string> stat_scripts;
+    private List<string> stat_scripts = new List<string>();
 
     private int stat_codeLines;
     private int stat_gameObjects;
@@ -460,6 +464,11 @@ public partial class DevController : MonoBehaviour
         this.auxVerticalPanels = new List<string>();
         this.auxHorizontalPanels = new List<string>();
 
+        // The console's command words, as in the switch of Execute.
+        this.commandsList.AddRange(new[] { "help", "abortdiag", "cameraloc", "cameramov", "cinematic", "clear", "fade", "fastfw",
+            "history", "inventory", "invessences", "lists", "list", "locate", "lock", "logo", "getobj", "getchr", "getess", "goto",
+            "mouseto", "pause", "progrep", "record", "sculpt", "setobj", "setchr", "setess", "text", "time", "wait", "walk",
+            "wanderer", "weather", "zoom" });
         this.commandsList.Sort();
     }
 
@@ -784,8 +793,7 @@ public partial class DevController : MonoBehaviour
         foreach (String key in this.panels.Keys)
         {
             // Panels that are neither open vertically nor the current horizontal tab lose their
-            // mouse-over flag every frame. currentHorizontalPanel must already be set here or
-            // Equals throws on null.
+            // mouse-over flag every frame. currentHorizontalPanel starts as "" for this.
             if (!this.verticalPanels.Contains(key) && !this.currentHorizontalPanel.Equals(key))
             {
                 this.panels[key].mouseover = false;

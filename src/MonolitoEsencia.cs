@@ -77,7 +77,7 @@ public class MonolitoEsencia : MonoBehaviour
             // PUNTERO
             Globals.punteroScript.SetPuntero("Puntero");
             // USAR ESENCIA
-            Settings.RemoveEssence(InterfazMonolitoScript.monolitoScript.GetEsencias()[index]);
+            Settings.RemoveEssence(InterfazMonolitoScript.monolitoScript.GetEsencias()[index], 1);
             // ANIMACIÓN
             animator.Stop();
             animator.SetFrame(0);

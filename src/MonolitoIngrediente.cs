@@ -74,7 +74,7 @@ public class MonolitoIngrediente : MonoBehaviour
             // PUNTERO
             Globals.punteroScript.SetPuntero("Puntero");
             // DEVOLVER ESENCIA
-            Settings.AddEssence(InterfazMonolitoScript.monolitoScript.GetEsencias()[index]);
+            Settings.AddEssence(InterfazMonolitoScript.monolitoScript.GetEsencias()[index], 1);
             // ANIMACIÓN
             animator.Stop();
             animator.SetFrame(0);

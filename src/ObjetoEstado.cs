@@ -27,15 +27,15 @@ public class ObjetoEstado
     /// Creates a new <c>ObjetoEstado</c> object.
     /// </summary>
     /// <param name="status">Status of the object</param>
-    /// <param name="ignoreMementoMori">Whether this object should ignore resetting its status when the player performs Memento Mori or not.</param>
-    public ObjetoEstado(string status, bool ignoreMementoMori)
+    /// <param name="newIgnoreMementoMori">Whether this object should ignore resetting its status when the player performs Memento Mori or not.</param>
+    public ObjetoEstado(string status, bool newIgnoreMementoMori = false)
 	{
 		Status = status;
 		StatusChanged = false;
         initialStatus = status;
         currentDescription = 0;
         listened = false;
-        this.ignoreMementoMori = ignoreMementoMori;
+        ignoreMementoMori = newIgnoreMementoMori;
 	}
 
 	/// <summary>
@@ -74,14 +74,14 @@ public class ObjetoEstado
     /// Sets the <c>Status</c> of this object.
     /// </summary>
     /// <param name="status">New status to set.</param>
-    /// <param name="changed">Whether or not this new status is to be considered as a change from the initial status.</param>
-    /// <param name="autosave">Whether or not the game must autosave after this new status is set.</param>
-	public void SetStatus(string status, bool changed, bool autosave)
+    /// <param name="newStatus">Whether or not this new status is to be considered as a change from the initial status (default true).</param>
+    /// <param name="autosave">Whether or not the game must autosave after this new status is set (default true).</param>
+	public void SetStatus(string status, bool newStatus = true, bool autosave = true)
 	{
 		Status = status;
 		// Stored exactly as passed and never compared with initialStatus, so setting the initial
-		// status with changed true still reports a change.
-		StatusChanged = changed;
+		// status with newStatus true still reports a change.
+		StatusChanged = newStatus;
         if (autosave)
         {
             // Only raises the global flag; nothing here clears it.

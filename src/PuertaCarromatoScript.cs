@@ -65,7 +65,7 @@ public class PuertaCarromatoScript : MonoBehaviour, IObjetoDinamico
         if (guardaespaldas.posicion.Equals(GuardaespaldasCarromatoScript.Posicion.ENTRADA))
         {
             guardaespaldas.objetoAdvertencia = puertaExterior;
-            guardaespaldas.Advertir();
+            guardaespaldas.Advertir(null);
         }
         else
         {
@@ -105,7 +105,7 @@ public class PuertaCarromatoScript : MonoBehaviour, IObjetoDinamico
                         float yAux = tenaz.transform.position.y - Globals.caminante.transform.position.y;
                         Globals.moveCamScript.Move(new Vector2(xAux, yAux), 1f);
                         yield return new WaitWhile(Globals.moveCamScript.IsActive);
-                        tenaz.Talk("text:/DTENCARR4");
+                        tenaz.Talk("text:/DTENCARR4", false);
                         // The coroutine continues only after the dialogue panel closes.
                         yield return new WaitWhile(() => { return Globals.interfazDialogos.activeSelf; });
                         Globals.moveCamScript.Move(new Vector2(0f, .25f), 1f);

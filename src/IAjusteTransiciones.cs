@@ -1,0 +1,7 @@
+/// <summary>
+/// An object whose scenery transitions depend on its state.
+/// </summary>
+public interface IAjusteTransiciones {
+	string ObtenerTransiciones();
+	void ReajustarTransiciones();
+}

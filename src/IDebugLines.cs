@@ -1,0 +1,5 @@
+/// <summary>
+/// Marks a component that draws debug lines.
+/// </summary>
+public interface IDebugLines {
+}

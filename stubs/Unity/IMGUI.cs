@@ -1,0 +1,367 @@
+// Stand-in for Unity's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUILayoutUtility, GUIStyle, GUISkin,
+// RectOffset, Event, GUIUtility, TextEditor; see README). Nothing is drawn. GUILayout places each control after
+// the previous one in its group, with a size estimated from its text and style, so GetLastRect answers.
+// The input is Event.current, set by the host: a MouseUp over a button or toggle clicks it, a MouseDown or
+// MouseDrag over a slider moves it, and a KeyDown types into the focused (named) text field.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
+
+	public class Event
+	{
+		private static Event _current;
+		/// Never null: a Repaint event stands in until the host sets one.
+		public static Event current { get { return _current ?? (_current = new Event()); } set { _current = value; } }
+
+		public EventType type = EventType.Repaint;
+		public KeyCode keyCode;
+		public char character;
+		public Vector2 mousePosition;
+		public int button;
+
+		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
+		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
+		public void Use() { type = EventType.Used; }
+	}
+
+	public class RectOffset
+	{
+		public int left, right, top, bottom;
+		public RectOffset() { }
+		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+		public int horizontal { get { return left + right; } }
+		public int vertical { get { return top + bottom; } }
+	}
+
+	public class GUIStyleState
+	{
+		public Texture2D background;
+		public Color textColor = Color.black;
+	}
+
+	public class GUIStyle
+	{
+		public GUIStyleState normal = new GUIStyleState();
+		public RectOffset padding = new RectOffset(), margin = new RectOffset();
+		public Font font;
+		public int fontSize;
+		public FontStyle fontStyle;
+		public TextAnchor alignment;
+		public bool richText, wordWrap;
+
+		public GUIStyle() { }
+		public GUIStyle(GUIStyle other)
+		{
+			normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
+			padding = new RectOffset(other.padding.left, other.padding.right, other.padding.top, other.padding.bottom);
+			margin = new RectOffset(other.margin.left, other.margin.right, other.margin.top, other.margin.bottom);
+			font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
+			richText = other.richText; wordWrap = other.wordWrap;
+		}
+
+		private static GUIStyle _none;
+		public static GUIStyle none { get { return _none ?? (_none = new GUIStyle()); } }
+
+		/// Estimated size: about half the font size per character of the longest line, 1.25 per line, plus padding.
+		internal Vector2 Size(string text)
+		{
+			string[] lines = (text ?? "").Split('\n');
+			int longest = 0;
+			foreach (string l in lines) longest = Math.Max(longest, richText ? System.Text.RegularExpressions.Regex.Replace(l, "<[^>]*>", "").Length : l.Length);
+			float fs = fontSize > 0 ? fontSize : 13;
+			return new Vector2(longest * fs * 0.55f + padding.horizontal, lines.Length * fs * 1.25f + padding.vertical);
+		}
+	}
+
+	public class GUISkin
+	{
+		public GUIStyle box = new GUIStyle { padding = new RectOffset(4, 4, 4, 4), alignment = TextAnchor.UpperCenter };
+		public GUIStyle button = new GUIStyle { padding = new RectOffset(6, 6, 3, 3), alignment = TextAnchor.MiddleCenter };
+		public GUIStyle label = new GUIStyle { padding = new RectOffset(2, 2, 1, 2), wordWrap = true };
+		public GUIStyle textField = new GUIStyle { padding = new RectOffset(3, 3, 3, 3) };
+		public GUIStyle textArea = new GUIStyle { padding = new RectOffset(3, 3, 3, 3), wordWrap = true };
+		public GUIStyle toggle = new GUIStyle { padding = new RectOffset(15, 0, 3, 0) };
+		public GUIStyle horizontalSlider = new GUIStyle(), horizontalSliderThumb = new GUIStyle();
+		public GUIStyle horizontalScrollbar = new GUIStyle(), verticalScrollbar = new GUIStyle();
+	}
+
+	public class TextEditor
+	{
+		public string text = "";
+		public int cursorIndex, selectIndex;
+		public void MoveTextEnd() { cursorIndex = selectIndex = text.Length; }
+	}
+
+	public static class GUIUtility
+	{
+		private static readonly Dictionary<KeyValuePair<Type, int>, object> states = new Dictionary<KeyValuePair<Type, int>, object>();
+		/// Id of the control taking the keys (0: none); GUI.FocusControl sets it.
+		public static int keyboardControl { get; set; }
+
+		/// One object of the type per control id, made on first request.
+		public static object GetStateObject(Type t, int controlID)
+		{
+			KeyValuePair<Type, int> key = new KeyValuePair<Type, int>(t, controlID);
+			object o;
+			if (!states.TryGetValue(key, out o)) states[key] = o = Activator.CreateInstance(t);
+			return o;
+		}
+	}
+
+	public sealed class GUILayoutOption
+	{
+		internal enum Kind { Width, Height, MinWidth, MaxWidth, MinHeight, MaxHeight, ExpandWidth, ExpandHeight }
+		internal readonly Kind kind;
+		internal readonly float value;
+		internal GUILayoutOption(Kind kind, float value) { this.kind = kind; this.value = value; }
+	}
+
+	public static class GUI
+	{
+		private static GUISkin _skin;
+		private static string nextName, focusedName;
+		internal static string lastName;
+
+		public static GUISkin skin { get { return _skin ?? (_skin = new GUISkin()); } set { _skin = value; } }
+		public static Color backgroundColor = Color.white;
+		public static bool enabled = true;
+		public static bool changed;
+
+		public static bool Button(Rect position, string text) { return Clicked(position); }
+
+		public static void SetNextControlName(string name) { nextName = name; }
+		internal static string TakeName() { string n = nextName; nextName = null; return n; }
+
+		public static void FocusControl(string name)
+		{
+			focusedName = name;
+			GUIUtility.keyboardControl = string.IsNullOrEmpty(name) ? 0 : ControlId(name);
+		}
+
+		public static string GetNameOfFocusedControl()
+		{
+			return focusedName != null && GUIUtility.keyboardControl != 0 && GUIUtility.keyboardControl == ControlId(focusedName) ? focusedName : "";
+		}
+
+		internal static int ControlId(string name) { return (name.GetHashCode() & 0x7fffffff) | 1; }
+
+		/// Unity's buttons fire on the mouse release over them; the press over them is used too.
+		internal static bool Clicked(Rect r)
+		{
+			Event e = Event.current;
+			if (!enabled || e.button != 0 || !r.Contains(e.mousePosition)) return false;
+			if (e.type == EventType.MouseDown) e.Use();
+			if (e.type != EventType.MouseUp) return false;
+			e.Use();
+			changed = true;
+			return true;
+		}
+
+		/// A text field takes the keys while it is the named focused control (a press on it focuses it).
+		internal static string Edit(string text, Rect r, string name, bool multiline)
+		{
+			Event e = Event.current;
+			text = text ?? "";
+			if (name == null || !enabled) return text;
+			if (e.type == EventType.MouseDown && e.button == 0 && r.Contains(e.mousePosition)) { FocusControl(name); e.Use(); }
+			if (GetNameOfFocusedControl() != name) return text;
+			TextEditor ed = (TextEditor)GUIUtility.GetStateObject(typeof(TextEditor), GUIUtility.keyboardControl);
+			// Text set from outside (or a new editor) puts the caret at its end.
+			if (ed.text != text) { ed.text = text; ed.MoveTextEnd(); }
+			int at = Mathf.Clamp(ed.cursorIndex, 0, text.Length);
+			if (e.type == EventType.KeyDown)
+			{
+				if ((e.keyCode == KeyCode.Backspace || e.character == '\b') && at > 0) { text = text.Remove(at - 1, 1); at--; e.Use(); }
+				else if (e.character >= ' ' || (multiline && e.character == '\n')) { text = text.Insert(at, e.character.ToString()); at++; e.Use(); }
+				if (text != ed.text) changed = true;
+			}
+			ed.text = text;
+			ed.cursorIndex = ed.selectIndex = at;
+			return text;
+		}
+	}
+
+	public static class GUILayoutUtility
+	{
+		private class Group
+		{
+			public bool horizontal, area;
+			public float x0, y0, cx, cy, maxW, maxH;
+			public RectOffset pad;
+			public GUILayoutOption[] options;
+		}
+
+		private static readonly List<Group> stack = new List<Group>();
+		private static int frame = -1;
+		private static Rect last;
+
+		public static Rect GetLastRect() { return last; }
+
+		/// The group controls go into; a new frame starts again from a root group at the top left.
+		private static Group Top
+		{
+			get
+			{
+				if (frame != Time.frameCount || stack.Count == 0)
+				{
+					frame = Time.frameCount;
+					stack.Clear();
+					stack.Add(new Group { pad = new RectOffset() });
+				}
+				return stack[stack.Count - 1];
+			}
+		}
+
+		/// Puts a control of the given size (options override it) after the previous one and returns its rect.
+		internal static Rect Place(Vector2 size, GUILayoutOption[] options)
+		{
+			float w = size.x, h = size.y;
+			foreach (GUILayoutOption o in options ?? new GUILayoutOption[0])
+			{
+				switch (o.kind)
+				{
+					case GUILayoutOption.Kind.Width: w = o.value; break;
+					case GUILayoutOption.Kind.Height: h = o.value; break;
+					case GUILayoutOption.Kind.MinWidth: w = Math.Max(w, o.value); break;
+					case GUILayoutOption.Kind.MaxWidth: w = Math.Min(w, o.value); break;
+					case GUILayoutOption.Kind.MinHeight: h = Math.Max(h, o.value); break;
+					case GUILayoutOption.Kind.MaxHeight: h = Math.Min(h, o.value); break;
+				}
+			}
+			Group g = Top;
+			Rect r = new Rect(g.cx, g.cy, w, h);
+			if (g.horizontal) { g.cx += w; g.maxH = Math.Max(g.maxH, h); }
+			else { g.cy += h; g.maxW = Math.Max(g.maxW, w); }
+			GUI.lastName = GUI.TakeName();
+			return last = r;
+		}
+
+		internal static void Space(float pixels)
+		{
+			Group g = Top;
+			if (g.horizontal) g.cx += pixels; else g.cy += pixels;
+		}
+
+		internal static void Begin(bool horizontal, GUIStyle style, GUILayoutOption[] options)
+		{
+			Group p = Top;
+			RectOffset pad = style != null ? style.padding : new RectOffset();
+			stack.Add(new Group { horizontal = horizontal, x0 = p.cx, y0 = p.cy, cx = p.cx + pad.left, cy = p.cy + pad.top, pad = pad, options = options });
+		}
+
+		internal static void BeginArea(Rect r, GUIStyle style)
+		{
+			_ = Top;
+			RectOffset pad = style != null ? style.padding : new RectOffset();
+			stack.Add(new Group { area = true, x0 = r.x, y0 = r.y, cx = r.x + pad.left, cy = r.y + pad.top, pad = pad });
+			last = r;
+		}
+
+		/// Closes the innermost group (area or not, as asked) and places it in its parent.
+		internal static void End(bool area)
+		{
+			Group g = Top;
+			if (stack.Count < 2 || g.area != area) throw new ArgumentException("EndLayoutGroup: BeginLayoutGroup must be called first.");
+			stack.RemoveAt(stack.Count - 1);
+			if (area) return;
+			float w = (g.horizontal ? g.cx - g.x0 - g.pad.left : g.maxW) + g.pad.horizontal;
+			float h = (g.horizontal ? g.maxH : g.cy - g.y0 - g.pad.top) + g.pad.vertical;
+			Place(new Vector2(w, h), g.options);
+		}
+	}
+
+	public static class GUILayout
+	{
+		public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.Kind.Width, width); }
+		public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Kind.Height, height); }
+		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MinWidth, minWidth); }
+		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, maxWidth); }
+		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandWidth, expand ? 1 : 0); }
+		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandHeight, expand ? 1 : 0); }
+
+		public static void Label(string text, params GUILayoutOption[] options) { Label(text, GUI.skin.label, options); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options); }
+
+		public static void Box(string text, params GUILayoutOption[] options) { Box(text, GUI.skin.box, options); }
+		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options); }
+
+		public static bool Button(string text, params GUILayoutOption[] options) { return Button(text, GUI.skin.button, options); }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+			return GUI.Clicked(GUILayoutUtility.Place(style.Size(text), options));
+		}
+
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return Toggle(value, text, GUI.skin.toggle, options); }
+		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+			return GUI.Clicked(GUILayoutUtility.Place(style.Size(text), options)) ? !value : value;
+		}
+
+		public static string TextField(string text, params GUILayoutOption[] options) { return TextField(text, GUI.skin.textField, options); }
+		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+			Rect r = GUILayoutUtility.Place(style.Size(text), options);
+			return GUI.Edit(text, r, GUI.lastName, false);
+		}
+
+		public static string TextArea(string text, params GUILayoutOption[] options) { return TextArea(text, GUI.skin.textArea, options); }
+		public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+			Rect r = GUILayoutUtility.Place(style.Size(text), options);
+			return GUI.Edit(text, r, GUI.lastName, true);
+		}
+
+		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
+		{
+			return HorizontalSlider(value, leftValue, rightValue, GUI.skin.horizontalSlider, GUI.skin.horizontalSliderThumb, options);
+		}
+
+		/// A press or drag over the slider sets the value under the pointer.
+		public static float HorizontalSlider(float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options)
+		{
+			Rect r = GUILayoutUtility.Place(new Vector2(100, 12), options);
+			Event e = Event.current;
+			if (GUI.enabled && e.button == 0 && (e.type == EventType.MouseDown || e.type == EventType.MouseDrag) && r.Contains(e.mousePosition) && r.width > 0)
+			{
+				value = leftValue + Mathf.Clamp01((e.mousePosition.x - r.x) / r.width) * (rightValue - leftValue);
+				e.Use();
+				GUI.changed = true;
+			}
+			return value;
+		}
+
+		public static void Space(float pixels) { GUILayoutUtility.Space(pixels); }
+		public static void FlexibleSpace() { }
+
+		public static void BeginHorizontal(params GUILayoutOption[] options) { GUILayoutUtility.Begin(true, null, options); }
+		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Begin(true, style, options); }
+		public static void EndHorizontal() { GUILayoutUtility.End(false); }
+		public static void BeginVertical(params GUILayoutOption[] options) { GUILayoutUtility.Begin(false, null, options); }
+		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Begin(false, style, options); }
+		public static void EndVertical() { GUILayoutUtility.End(false); }
+
+		public static void BeginArea(Rect screenRect) { GUILayoutUtility.BeginArea(screenRect, null); }
+		public static void BeginArea(Rect screenRect, GUIStyle style) { GUILayoutUtility.BeginArea(screenRect, style); }
+		public static void EndArea() { GUILayoutUtility.End(true); }
+
+		/// The scroll position is handed back as given: nothing is scrolled.
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
+		{
+			GUILayoutUtility.Begin(false, null, options);
+			return scrollPosition;
+		}
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options)
+		{
+			return BeginScrollView(scrollPosition, options);
+		}
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, GUIStyle background, params GUILayoutOption[] options)
+		{
+			GUILayoutUtility.Begin(false, background, options);
+			return scrollPosition;
+		}
+		public static void EndScrollView() { GUILayoutUtility.End(false); }
+	}
+}
