@@ -54,7 +54,7 @@ namespace UnityEngine
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (m_Destroyed || !m_GameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
 				return null;
 			}
 			return Engine.StartCoroutine(this, routine);
@@ -68,9 +68,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			IEnumerator routine = (IEnumerator)m.Invoke(this, null);
-			if (m_Destroyed || !m_GameObject.activeInHierarchy) return StartCoroutine(routine);
-			return Engine.StartCoroutine(this, routine);
+			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
 
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }

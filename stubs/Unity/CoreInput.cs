@@ -88,7 +88,7 @@ namespace UnityEngine
 		};
 
 		// Unity's key names: "a", "1", "[1]" (keypad), "space", "left shift", "f1", "joystick 1 button 0"...
-		public static KeyCode KeyFromName(string name)
+		internal static KeyCode KeyFromName(string name)
 		{
 			string n = name.Trim().ToLowerInvariant();
 			if (s_Names.TryGetValue(n, out KeyCode k)) return k;

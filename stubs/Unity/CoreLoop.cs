@@ -117,7 +117,7 @@ namespace UnityEngine
 		// --- messages --------------------------------------------------------------------------------------
 
 		// A method of that name without parameters, public or private, declared on the type or a base class.
-		public static MethodInfo FindMethod(Type type, string name)
+		internal static MethodInfo FindMethod(Type type, string name)
 		{
 			Dictionary<string, MethodInfo> byName;
 			lock (s_Methods)
