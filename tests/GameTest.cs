@@ -3,7 +3,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Base of the tests: a clean engine and a fresh working folder (the game writes gamedata/ there).
+/// Base of the tests: a clean engine, the game's statics as a new process has them, and a fresh working
+/// folder (the game writes gamedata/ there).
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -13,6 +14,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Engine.Reset();
+		HostSession.ResetGameStatics();
 		previousDirectory = Directory.GetCurrentDirectory();
 		workDirectory = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(workDirectory);

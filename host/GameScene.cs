@@ -1,0 +1,736 @@
+// The game's one scene, as the host builds it: the start objects with the game's real components and the
+// inspector values the code reads, blank where the scene had art (no sprites, sounds or fonts). Each root is
+// built inactive, so nothing is woken while its components are added and wired; Activate then switches the
+// roots on in the order the game needs, as a scene load would (see Activate).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class GameScene
+{
+	/// The first scenery: the one GameInit.escenarioInicial names and a new game starts in.
+	public const string FirstScenery = "Antano/Llanura/Exterior";
+
+	// Roots, in activation order.
+	public GameObject camera, canvas, caminante, interfaces, escenarios, objetos, menu, main;
+	// The components other code reaches most.
+	public GameInit gameInit;
+	public MenuScript menuScript;
+	public ConfiguracionEscenario firstScenery;
+	public NavegacionScript firstNavigation;
+	public Camera mainCamera;
+	private readonly List<GameObject> roots = new List<GameObject>();
+
+	// --- building helpers -------------------------------------------------------------------------------
+
+	/// A GameObject under parent (a root when null); roots start inactive until Activate.
+	public GameObject Obj(string name, Transform parent = null, bool active = true)
+	{
+		GameObject go = new GameObject(name);
+		if (parent == null) { go.SetActive(false); roots.Add(go); }
+		else { go.transform.SetParent(parent, false); go.SetActive(active); }
+		return go;
+	}
+
+	public GameObject Obj(string name, GameObject parent, bool active = true) { return Obj(name, parent.transform, active); }
+
+	/// AddComponent, then the values a scene file gives every public field it does not set: "" for strings, empty
+	/// arrays and lists, new UnityEvents and new [Serializable] class instances (as Unity deserializes a scene).
+	public static T Add<T>(GameObject go) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		if (c.GetType().Assembly == typeof(GameInit).Assembly) SerializedDefaults(c, 0);
+		return c;
+	}
+
+	/// A component the scene has disabled (Awake still runs on activation; Start/Update wait for enabling).
+	public static T Off<T>(T b) where T : Behaviour { b.enabled = false; return b; }
+
+	private static void SerializedDefaults(object o, int depth)
+	{
+		for (Type t = o.GetType(); t != null && t.Assembly == typeof(GameInit).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic || f.IsInitOnly || f.IsNotSerialized || f.GetValue(o) != null) continue;
+				Type ft = f.FieldType;
+				object v = null;
+				if (ft == typeof(string)) v = "";
+				else if (ft.IsArray && ft.GetArrayRank() == 1) v = Array.CreateInstance(ft.GetElementType(), 0);
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+				else if (typeof(UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract) v = Activator.CreateInstance(ft);
+				else if (depth < 7 && ft.IsClass && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+				{
+					v = Activator.CreateInstance(ft);
+					SerializedDefaults(v, depth + 1);
+				}
+				if (v != null) f.SetValue(o, v);
+			}
+	}
+
+	/// A sprite with fade-in/out components, both off (the game enables them to fade).
+	public GameObject Fading(string name, GameObject parent, bool active = true, bool tk2d = true)
+	{
+		GameObject go = Obj(name, parent, active);
+		if (tk2d) { Add<tk2dSprite>(go); Add<MeshRenderer>(go); }
+		else Add<SpriteRenderer>(go);
+		Off(Add<FadeInScript>(go));
+		Off(Add<FadeOutScript>(go));
+		return go;
+	}
+
+	/// A TextMesh with its renderer and text fades, off.
+	public TextMesh TextMeshObj(string name, GameObject parent)
+	{
+		GameObject go = Obj(name, parent);
+		Add<MeshRenderer>(go);
+		Off(Add<FadeInTextScript>(go));
+		Off(Add<FadeOutTextScript>(go));
+		return Add<TextMesh>(go);
+	}
+
+	/// A uGUI Text of the given UI size at a local position (world units).
+	public Text TextObj(string name, GameObject parent, string text = "", bool active = true)
+	{
+		GameObject go = Obj(name, parent, active);
+		Text t = Add<Text>(go);
+		t.text = text;
+		((RectTransform)go.transform).sizeDelta = new Vector2(120f, 16f);
+		return t;
+	}
+
+	public static void At(GameObject go, float x, float y) { go.transform.localPosition = new Vector3(x, y, 0f); }
+
+	/// A menu button: a Text label (a MenuText of textId unless null), a background Image child, the MenuEvents
+	/// kind T, a ButtonNavigation with that index, and the listener the scene wires to its onClick.
+	public T Button<T>(string name, GameObject parent, string textId, int index, float y, UnityAction onClick, bool profileText = false, bool navigation = true) where T : MenuEvents
+	{
+		Text label = TextObj(name, parent, textId ?? name);
+		GameObject go = label.gameObject;
+		At(go, 0.3f, y);
+		if (textId != null)
+		{
+			MenuText mt = profileText ? Add<ProfileMenuText>(go) : Add<MenuText>(go);
+			mt.textId = textId;
+		}
+		Add<Image>(Obj("Fondo", go)).color = new Color(1f, 1f, 1f, 0.125f);
+		T events = Add<T>(go);
+		if (onClick != null) events.onClick.AddPersistentListener(onClick);
+		if (navigation) Add<ButtonNavigation>(go).index = index;
+		return events;
+	}
+
+	/// Up/down (and left/right) neighbours in a cycle, in the given order.
+	public static void Chain(params Component[] buttons)
+	{
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			ButtonNavigation b = buttons[i].GetComponent<ButtonNavigation>();
+			b.upButton = b.leftButton = buttons[(i + buttons.Length - 1) % buttons.Length].GetComponent<ButtonNavigation>();
+			b.downButton = b.rightButton = buttons[(i + 1) % buttons.Length].GetComponent<ButtonNavigation>();
+		}
+	}
+
+	/// A blank walk mask: a sprite of transparent (not white, so walkable) pixels, 100 pixels per unit.
+	public static SpriteRenderer Mask(GameObject go, int width, int height)
+	{
+		SpriteRenderer r = Add<SpriteRenderer>(go);
+		Texture2D tex = new Texture2D(width, height);
+		r.sprite = Sprite.Create(tex, new Rect(0f, 0f, width, height), new Vector2(0.5f, 0.5f), 100f);
+		return r;
+	}
+
+	// --- the scene --------------------------------------------------------------------------------------
+
+	public static GameScene Build()
+	{
+		GameScene s = new GameScene();
+		s.BuildAll();
+		return s;
+	}
+
+	private void BuildAll()
+	{
+		// Camera: the tk2d camera the game zooms and pans (960x540 native: 200 screen pixels per world unit
+		// on the 1920x1080 screen), and the camera that renders the save-game shots.
+		camera = Obj("Camera");
+		camera.tag = "MainCamera";
+		mainCamera = Add<Camera>(camera);
+		tk2dCamera tkCam = Add<tk2dCamera>(camera);
+		tkCam.nativeResolutionWidth = 960;
+		tkCam.nativeResolutionHeight = 540;
+		camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+		GameObject interfacesCamara = Obj("InterfacesCamara", camera);
+		ZoomScript zoom = Add<ZoomScript>(camera);
+		zoom.interfacesCamara = interfacesCamara;
+		MoveCameraScript move = Add<MoveCameraScript>(camera);
+		Off(Add<CameraShake>(camera));
+		GameObject cameraBack = Obj("CameraBack", camera, false);
+		GameObject gameshot = Obj("GameshotCam", camera);
+		Camera gameshotCam = Add<Camera>(gameshot);
+		gameshotCam.targetTexture = new RenderTexture(480, 270, 24);
+
+		// Screen-space anchors (RectTransform positions in screen pixels) for the objects placed on screen.
+		canvas = Obj("Canvas");
+		Add<RectTransform>(canvas);
+		RectTransform Anchor(string name, float x, float y)
+		{
+			RectTransform rt = Add<RectTransform>(Obj(name, canvas));
+			rt.position = new Vector3(x, y, 0f);
+			return rt;
+		}
+
+		// Backgrounds and filters (GameInit hides them until the menu has shown).
+		GameObject fondos = Obj("Fondos");
+		Add<NubesScript>(Obj("Nubes", fondos));
+		GameObject filtros = Obj("Filtros");
+		move.fondos = fondos;
+		move.filtros = filtros;
+
+		// The walker.
+		caminante = Obj("Caminante");
+		CaminanteScript cs = Add<CaminanteScript>(caminante);
+		CaminantePasosScript pasos = Add<CaminantePasosScript>(caminante);
+		pasos.pasoIzq = Obj("PasoIzq", caminante); Add<tk2dSpriteAnimator>(pasos.pasoIzq);
+		pasos.pasoDer = Obj("PasoDer", caminante); Add<tk2dSpriteAnimator>(pasos.pasoDer);
+		pasos.pasoIzqAtras = Obj("PasoIzqAtras", caminante); Add<tk2dSpriteAnimator>(pasos.pasoIzqAtras);
+		pasos.pasoDerAtras = Obj("PasoDerAtras", caminante); Add<tk2dSpriteAnimator>(pasos.pasoDerAtras);
+		InterfacesCaminanteScript ic = Off(Add<InterfacesCaminanteScript>(caminante));
+		CaminanteObjetosScript co = Add<CaminanteObjetosScript>(caminante);
+		foreach (string n in new[] { "bombaHumo", "capaEterea", "escaramurjo", "haloAstral", "fondoAstral", "lamparaNocturna", "transistor", "tunelCuantico" })
+			typeof(CaminanteObjetosScript).GetField(n).SetValue(co, Obj(n, caminante, false));
+		GameObject sprite = Obj("Sprite", caminante);
+		tk2dClippedSprite walkerSprite = Add<tk2dClippedSprite>(sprite);
+		Add<MeshRenderer>(sprite);
+		Off(Add<FadeInScript>(sprite));
+		Off(Add<FadeOutScript>(sprite));
+		tk2dSpriteAnimator walkerAnim = Add<tk2dSpriteAnimator>(sprite);
+		GameObject reflejo = Obj("Reflejo", sprite);
+		Add<tk2dSprite>(reflejo);
+		Add<MeshRenderer>(reflejo);
+		Off(Add<FadeOutScript>(reflejo));
+		Off(Add<FadeInScript>(reflejo));
+		Add<CaminanteReflejoScript>(reflejo).sprite = walkerSprite;
+		// The night shadow's CaminanteFiltroNoche copies frames cut from art (Resources/CaminanteUnitySprites):
+		// without art only its renderer is kept.
+		GameObject filtroNoche = Obj("FiltroNoche", caminante);
+		Add<SpriteRenderer>(filtroNoche);
+		PersonajeNavegacionScript walkerNav = Off(Add<PersonajeNavegacionScript>(caminante));
+		walkerNav.sprite = walkerSprite;
+		walkerNav.animator = walkerAnim;
+		walkerNav.up = "Walk/Up"; walkerNav.down = "Walk/Down"; walkerNav.left = "Walk/Right_FLIPPED"; walkerNav.right = "Walk/Right";
+		walkerNav.idle = "Idle/Down";
+		walkerNav.speed = 0.5f;
+		walkerNav.pasosObj = caminante;
+		walkerNav.scenery = FirstScenery;
+		PersonajeMovimientoScript inicio = Off(Add<PersonajeMovimientoScript>(caminante));
+		inicio.personaje = caminante.transform;
+		inicio.sprite = walkerSprite;
+		inicio.animator = walkerAnim;
+		inicio.animations = new[] { "StandUp" };
+		inicio.scenery = FirstScenery;
+		cs.cam = mainCamera;
+		cs.cameraBack = cameraBack;
+		cs.gameshotCam = gameshotCam;
+		cs.caminanteObjetos = co;
+		cs.sonadorNino = Spirit("SonadorNino");
+		cs.sonadorNinoInicio = Spirit("SonadorNinoInicio");
+		cs.objetoInventario = Fading("ObjetoInventario", caminante, false);
+		Off(Add<MovingScript>(cs.objetoInventario));
+		cs.caminanteMovimientoInicio = inicio;
+		cs.caminanteReflejo = reflejo;
+		cs.caminanteFiltroNoche = filtroNoche;
+
+		// Pointer.
+		GameObject puntero = Obj("Puntero");
+		Add<tk2dSprite>(puntero);
+		Add<MeshRenderer>(puntero);
+		Add<tk2dSpriteAnimator>(puntero);
+		PunteroScript ps = Add<PunteroScript>(puntero);
+		ps.fondoPuntero = Obj("FondoPuntero", puntero); Add<SpriteRenderer>(ps.fondoPuntero);
+		ps.fondoPunteroExt = Obj("FondoPunteroExt", puntero, false); Add<SpriteRenderer>(ps.fondoPunteroExt);
+		ps.fondoAccion = Obj("FondoAccion", puntero, false); Add<SpriteRenderer>(ps.fondoAccion);
+
+		// Interfaces (all hidden until the game shows them).
+		interfaces = Obj("Interfaces");
+		GameObject barra = Obj("BarraOpciones", interfaces, false);
+		BarraSuperiorScript bs = Add<BarraSuperiorScript>(barra);
+		bs.waitForOpen = 0.5f; bs.waitForClose = 1.5f;
+		bs.canvasObject = Obj("Canvas", barra);
+		Off(Add<MovingScript>(bs.canvasObject)).duration = 0.4f;
+		bs.interfazReloj = Fading("InterfazReloj", bs.canvasObject);
+		bs.reloj = Add<tk2dClippedSprite>(Obj("Reloj", bs.canvasObject));
+		Off(Add<FadeInScript>(bs.reloj.gameObject)); Off(Add<FadeOutScript>(bs.reloj.gameObject));
+		bs.barraReloj = Add<tk2dClippedSprite>(Obj("BarraReloj", bs.canvasObject));
+		bs.barraRelojPosition = Anchor("BarraRelojPosition", 960f, 1060f);
+		string[] botones = Enum.GetNames(typeof(BarraSuperiorScript.BUTTONS));
+		bs.buttons = new GameObject[botones.Length];
+		bs.backs = new GameObject[botones.Length];
+		for (int i = 0; i < botones.Length; i++)
+		{
+			bs.buttons[i] = Fading(botones[i], bs.canvasObject);
+			bs.backs[i] = Obj("Back", bs.buttons[i], false);
+			Add<SpriteRenderer>(bs.backs[i]);
+		}
+		GameObject inventarioObjetos = Obj("InventarioObjetos", bs.canvasObject);
+		Add<tk2dSprite>(inventarioObjetos);
+		Add<tk2dSpriteAnimator>(inventarioObjetos);
+		InventarioObjetosScript inv = Add<InventarioObjetosScript>(inventarioObjetos);
+		inv.slots = new GameObject[Globals.inventoryMax];
+		inv.backs = new GameObject[Globals.inventoryMax];
+		for (int i = 0; i < Globals.inventoryMax; i++)
+		{
+			inv.slots[i] = Obj("Slot" + i, inventarioObjetos);
+			inv.backs[i] = Obj("Back" + i, inventarioObjetos);
+			Add<SpriteRenderer>(inv.backs[i]);
+		}
+		ic.inventarioObjetos = inventarioObjetos;
+
+		GameObject meditacion = Obj("InterfazMeditacion", interfaces);
+		ic.meditacionHalo = Obj("Halo", meditacion, false); Add<tk2dSpriteAnimator>(ic.meditacionHalo);
+		ic.meditacionCaminante = Obj("Caminante", meditacion); Add<BoxCollider2D>(ic.meditacionCaminante);
+		ic.meditacionFondo = Fading("Fondo", meditacion, false);
+		ic.meditacionFiltro = Fading("Filtro", meditacion, false);
+		ic.inventarioEsencias = Obj("InventarioEsencias", interfaces, false);
+		ic.interfazFormulas = Obj("InterfazFormulas", interfaces, false);
+
+		GameObject descripciones = Obj("InterfazDescripciones", interfaces, false);
+		Add<MeshRenderer>(descripciones);
+		TextMesh textoDescripcion = TextMeshObj("Texto", descripciones);
+		GameObject identificacion = Obj("InterfazIdentificacion", interfaces, false);
+		Add<MeshRenderer>(identificacion);
+		TextMesh textoIdentificacion = TextMeshObj("Texto", identificacion);
+
+		GameObject dialogos = Obj("InterfazDialogos", interfaces, false);
+		Add<SpriteRenderer>(dialogos);
+		Off(Add<FadeInScript>(dialogos)); Off(Add<FadeOutScript>(dialogos));
+		Add<PosicionamientoInventarioScript>(dialogos);
+		InterfazDialogosScript ids = Add<InterfazDialogosScript>(dialogos);
+		ids.fondo = Fading("Fondo", dialogos, true, false);
+		ids.texto = TextMeshObj("Texto", dialogos);
+		ids.speed = 40f;
+
+		GameObject notificaciones = Obj("InterfazNotificaciones", interfaces, false);
+		NotificacionTextoScript nt = Add<NotificacionTextoScript>(Obj("Notificacion", notificaciones, false));
+		nt.fondo = Fading("Fondo", nt.gameObject, true, false);
+		nt.texto = TextMeshObj("Texto", nt.gameObject);
+		Add<InterfazNotificacionesScript>(notificaciones).textNotification = nt;
+
+		GameObject cuadroTexto = Obj("InterfazCuadroTexto", interfaces, false);
+		Add<PosicionamientoInventarioScript>(cuadroTexto).canvasPosition = Anchor("CuadroTextoPosition", 960f, 1000f);
+		CuadroTextoScript cts = Add<CuadroTextoScript>(Obj("TextoSuperior", cuadroTexto, false));
+		cts.fondo = Fading("Fondo", cts.gameObject, true, false);
+		cts.texto = TextMeshObj("Texto", cts.gameObject);
+		Add<InterfazCuadroTextoScript>(cuadroTexto).textoSuperior = cts;
+
+		GameObject notificacionLogro = Obj("InterfazNotificacionLogro", interfaces, false);
+		NotificacionLogroScript nl = Add<NotificacionLogroScript>(Obj("Notificacion", notificacionLogro, false));
+		nl.fondo = Fading("Fondo", nl.gameObject, true, false);
+		nl.icono = Fading("Icono", nl.gameObject).GetComponent<tk2dSprite>();
+		nl.texto = TextMeshObj("Texto", nl.gameObject);
+		Add<InterfazNotificacionLogroScript>(notificacionLogro).notification = nl;
+
+		GameObject textosLogros = Obj("InterfazTextosLogros", interfaces, false);
+		InterfazTextosLogrosScript itl = Add<InterfazTextosLogrosScript>(textosLogros);
+		itl.fondo = Add<SpriteRenderer>(Obj("Fondo", textosLogros));
+		itl.paginas = new GameObject[InterfazTextosLogrosScript.tabs.Length];
+		itl.pestanas = new tk2dSprite[InterfazTextosLogrosScript.tabs.Length];
+		for (int i = 0; i < itl.paginas.Length; i++)
+		{
+			itl.paginas[i] = Obj(InterfazTextosLogrosScript.tabs[i], textosLogros, false);
+			itl.pestanas[i] = Add<tk2dSprite>(Obj("Pestana" + InterfazTextosLogrosScript.tabs[i], textosLogros));
+			Add<MeshRenderer>(itl.pestanas[i].gameObject);
+		}
+		itl.tituloMapa = TextMeshObj("TituloMapa", itl.paginas[0]);
+		itl.texto = TextMeshObj("Texto", textosLogros);
+		itl.pagina = TextMeshObj("Pagina", textosLogros);
+
+		GameObject iconoGuardado = Obj("IconoGuardado", interfaces, false);
+		Add<tk2dSprite>(iconoGuardado);
+		Add<tk2dSpriteAnimator>(iconoGuardado);
+
+		// The action menu: one ObjetoAccionScript per action, shown by ObjetoEscenarioScript.
+		GameObject menuAcciones = Obj("MenuAcciones", interfaces);
+		Add<tk2dSlicedSprite>(menuAcciones);
+		GameObject accionesObj = Obj("Acciones", menuAcciones);
+		foreach (string a in new[] { "observar", "usar", "coger", "escuchar", "combinar" })
+		{
+			GameObject go = Obj(a, accionesObj, false);
+			Add<tk2dSprite>(go);
+			Add<tk2dSpriteAnimator>(go);
+			Add<BoxCollider2D>(go).size = new Vector2(0.14f, 0.14f);
+			ObjetoAccionScript oa = Add<ObjetoAccionScript>(go);
+			oa.action = a;
+			oa.animationIn = "Accion_" + a + "_In"; oa.animationOut = "Accion_" + a + "_Out"; oa.animationClick = "Accion_" + a + "_Click";
+			oa.back = Obj("Back", go, false);
+			Add<tk2dSprite>(oa.back);
+			oa.icon = Obj("Icono", go);
+			Add<tk2dSprite>(oa.icon);
+		}
+
+		GameObject filtroNegro = Fading("FiltroNegro", interfaces, false);
+
+		// Sceneries: the first one, with a blank walkable mask 6.4 x 3.6 units around the origin.
+		escenarios = Obj("Escenarios");
+		Add<EscenariosScript>(escenarios);
+		GameObject llanura = Obj("Llanura", escenarios);
+		firstScenery = Add<ConfiguracionEscenario>(llanura);
+		firstScenery.escenario = FirstScenery;
+		firstScenery.sonidosAmbiente = FirstScenery;
+		firstScenery.musica = "Antano/Llanura/Musica";
+		firstScenery.textId = "ESCENARIO_LLANURA";
+		firstScenery.basesVisibles = new[] { Obj("Base", llanura) };
+		Add<tk2dSprite>(firstScenery.basesVisibles[0]);
+		firstScenery.navegacionActiva = Obj("Navegacion", llanura, false);
+		firstNavigation = Add<NavegacionScript>(firstScenery.navegacionActiva);
+		firstNavigation.identificador = "Llanura";
+		firstNavigation.escenario = FirstScenery;
+		firstNavigation.caminos = Mask(Obj("Caminos", firstScenery.navegacionActiva), 640, 360);
+		firstNavigation.objetos = Mask(Obj("Objetos", firstScenery.navegacionActiva), 640, 360);
+		firstScenery.caminoActivo = Obj("Camino", llanura, false);
+		firstScenery.baseObjetosActiva = Obj("Objetos", llanura, false);
+		GameObject posicionInicial = Obj("PosicionInicial", llanura);
+		At(posicionInicial, 0f, -0.5f);
+		cs.posicionInicial = posicionInicial.transform;
+		GameObject cabana = Obj("Cabana", llanura);
+		At(cabana, 1f, 0.3f);
+		inicio.points = new[] { cabana.transform };
+		inicio.navegacion = firstNavigation;
+		walkerNav.navegacion = firstNavigation;
+
+		objetos = Obj("Objetos");
+		Add<ObjetosScript>(objetos);
+
+		GameObject pointPrefab = Obj("PointPrefab", interfaces, false);
+		Add<SpriteRenderer>(pointPrefab);
+
+		BuildMenu(Anchor("MenuPosition", 960f, 540f));
+
+		// The object carrying the start scripts.
+		main = Obj("GameInit");
+		AppInit appInit = Add<AppInit>(main);
+		appInit.notebookDemoInfo = Obj("NotebookDemoInfo", main, false);
+		DevController dev = Add<DevController>(main);
+		dev.debugHUDObj = TextObj("DebugHUD", main, "", false).gameObject;
+		Off(Add<ScreenRecorder>(main));
+		Add<FullscreenController>(main);
+		gameInit = Add<GameInit>(main);
+		TimeScript ts = Add<TimeScript>(main);
+		ts.debugHUD = dev.debugHUDObj;
+		ts.fondoFinal = Fading("FondoFinal", main, false);
+		ts.nieblaFinal = Fading("NieblaFinal", main, false);
+		ts.nieblaFinal2 = Fading("NieblaFinal2", main, false);
+		Add<EnvironmentSoundManager>(main);
+		Add<AchievementsManager>(main);
+
+		GameInit gi = gameInit;
+		gi.escenarioInicial = FirstScenery;
+		gi.caminante = caminante;
+		gi.caminanteSprite = sprite;
+		gi.caminantePreview = Obj("CaminantePreview", interfaces, false);
+		gi.puntero = puntero;
+		gi.barraOpciones = barra;
+		gi.interfazMeditacion = meditacion;
+		gi.inventarioEsencias = ic.inventarioEsencias;
+		gi.inventarioObjetos = inventarioObjetos;
+		gi.interfazDescripciones = descripciones;
+		gi.textoDescripcionInv = textoDescripcion.gameObject;
+		gi.interfazIdentificacion = identificacion;
+		gi.textoIdentificacion = textoIdentificacion.gameObject;
+		gi.interfazTextos = Obj("InterfazTextos", interfaces, false);
+		gi.interfazDialogos = dialogos;
+		gi.interfazNotificaciones = notificaciones;
+		gi.interfazCuadroTexto = cuadroTexto;
+		gi.interfazArcon = Obj("InterfazArcon", interfaces, false);
+		gi.interfazTransportes = Obj("InterfazTransportes", interfaces, false);
+		gi.interfazTuneles = Obj("InterfazTuneles", interfaces, false);
+		gi.interfazEspejos = Obj("InterfazEspejos", interfaces, false);
+		gi.interfazMonolito = Obj("InterfazMonolito", interfaces, false);
+		gi.interfazTextosLogros = textosLogros;
+		gi.interfazNotificacionLogro = notificacionLogro;
+		gi.iconoGuardado = iconoGuardado;
+		gi.menuAcciones = menuAcciones;
+		gi.filtroNegro = filtroNegro;
+		gi.fondos = fondos;
+		gi.filtros = filtros;
+		gi.escenarios = escenarios;
+		gi.objetos = objetos;
+		gi.menu = menu;
+		gi.pointPrefab = pointPrefab;
+	}
+
+	// A spirit the walker meets (the dreamer child): a character with its fades and 3D sound settings.
+	private GameObject Spirit(string name)
+	{
+		GameObject go = Fading(name, caminante, false);
+		SoundEvent3D se = Add<SoundEvent3D>(go);
+		se.scenery = FirstScenery;
+		se.soundOffsetY = 0.2f;
+		PersonajeScript p = Add<PersonajeScript>(go);
+		p.characterName = "SonadorNino";
+		p.textId = "text:/DSONNANT1A";
+		At(go, 0.3f, 0.1f);
+		return go;
+	}
+
+	// --- the main menu ----------------------------------------------------------------------------------
+
+	// The MenuScript and its menus (MenuScript.menus indices): 0 profile creation, 1 the game menu, 2 options,
+	// 3 controls, 4 the new-game intro lines, 5 death, 6 the continue intro, 7 profiles and saved games,
+	// 9 loading a chosen save (shows the continue intro, as 6), 11 the game menu after a profile is created
+	// (as 1). Nothing in the code names 8 or 10: they are blank.
+	private void BuildMenu(RectTransform anchor)
+	{
+		menu = Obj("Menu");
+		Add<PosicionamientoInventarioScript>(menu).canvasPosition = anchor;
+		MenuScript ms = menuScript = Add<MenuScript>(menu);
+		ms.speed = 0.1f;
+		ms.fadeTime = 0.3f;
+		ms.logoSolmeTo = Fading("LogoSolmeTo", menu, false);
+		ms.mensajeAdvertencia = Obj("MensajeAdvertencia", menu, false);
+		ms.fondo = Fading("Fondo", menu);
+		ms.fondoEstrellas = Obj("FondoEstrellas", menu);
+		Add<tk2dSprite>(ms.fondoEstrellas);
+		Add<EstrellasScript>(ms.fondoEstrellas);
+		ms.fondoEstrellasAux = Obj("FondoEstrellasAux", menu);
+		Add<tk2dSprite>(ms.fondoEstrellasAux);
+		Add<EstrellasScript>(ms.fondoEstrellasAux);
+		GameObject anim = Obj("Animacion", menu);
+		ms.sprite = Add<tk2dSprite>(anim);
+		ms.animator = Add<tk2dSpriteAnimator>(anim);
+
+		GameObject[] m = new GameObject[12];
+		string[] names = { "Perfil", "Juego", "Opciones", "Controles", "IntroNueva", "Muerte", "IntroContinuar", "Partidas", "Menu8", "Menu9", "Menu10", "Menu11" };
+		for (int i = 0; i < m.Length; i++) if (i != 9 && i != 11) m[i] = Obj(names[i], menu, false);
+		m[9] = m[6];
+		m[11] = m[1];
+		int[] depth = { 2, 0, 1, 1, 1, 0, 1, 1, 1, 2, 1, 0 };
+		ms.menus = new MenuGroup[12];
+		for (int i = 0; i < 12; i++)
+			ms.menus[i] = new MenuGroup { menu = m[i].transform, index = depth[i], animationIn = "MenuPpal_" + names[i] + "_In", animationOut = "MenuPpal_" + names[i] + "_Out" };
+
+		// 0: profile creation.
+		ProfilePanel pp = Add<ProfilePanel>(m[0]);
+		Text titulo = TextObj("Titulo", m[0]);
+		At(titulo.gameObject, 0.3f, 0.9f);
+		Add<ProfileMenuText>(titulo.gameObject).textId = "PERFIL_TITULO";
+		GameObject inputGo = Button<MenuEvents>("Nombre", m[0], null, 0, 0.6f, null, false, false).gameObject;
+		InputNavigation input = Add<InputNavigation>(inputGo);
+		input.text = TextObj("Texto", inputGo);
+		input.placeholder = TextObj("Placeholder", inputGo);
+		Add<ProfileMenuText>(input.placeholder.gameObject).textId = "PERFIL_NOMBRE";
+		input.caret = Add<Image>(Obj("Caret", inputGo));
+		input.error = Obj("Error", inputGo, false);
+		Add<ProfileMenuText>(TextObj("Texto", input.error).gameObject).textId = "PERFIL_EXISTE";
+		inputGo.GetComponent<Text>().text = "";
+		pp.input = input;
+		MenuEvents en = Button<MenuEvents>("English", m[0], null, 1, 0.45f, () => pp.SetLanguage("en"));
+		MenuEvents es = Button<MenuEvents>("Espanol", m[0], null, 2, 0.3f, () => pp.SetLanguage("es"));
+		pp.langButtons = new[] { en.GetComponent<Text>(), es.GetComponent<Text>() };
+		CreateProfileButton ok = Button<CreateProfileButton>("Crear", m[0], "PERFIL_CREAR", 3, 0.15f, pp.CreateProfile, true);
+		CancelProfileButton cancel = Button<CancelProfileButton>("Cancelar", m[0], "PERFIL_CANCELAR", 4, 0f, input.Cancel, true);
+		input.okButton = ok.GetComponent<ButtonNavigation>();
+		Chain(input, en, es, ok, cancel);
+		ms.menus[0].defaultButton = input;
+
+		// 1 (and 11): the game menu.
+		Text perfil = TextObj("Perfil", m[1]);
+		At(perfil.gameObject, 0.3f, 0.9f);
+		Add<ProfileTitleText>(perfil.gameObject);
+		SaveGameButton save = Button<SaveGameButton>("Guardar", m[1], "MENU_GUARDAR", 0, 0.6f, null);
+		save.onClick.AddPersistentListener(save.SaveGame);
+		ContinueButton cont = Button<ContinueButton>("Continuar", m[1], "MENU_CONTINUAR", 1, 0.45f, ms.ContinuarPartida);
+		MenuEvents nueva = Button<MenuEvents>("NuevaPartida", m[1], "MENU_NUEVA_PARTIDA", 2, 0.3f, ms.NuevaPartida);
+		GamesButton partidas = Button<GamesButton>("Partidas", m[1], "MENU_PARTIDAS", 3, 0.15f, () => ms.ChangeMenu(7));
+		MenuEvents opciones = Button<MenuEvents>("Opciones", m[1], "MENU_OPCIONES", 4, 0f, () => ms.ChangeMenu(2));
+		MenuEvents controles = Button<MenuEvents>("Controles", m[1], "MENU_CONTROLES", 5, -0.15f, () => ms.ChangeMenu(3));
+		MenuEvents salir = Button<MenuEvents>("Salir", m[1], "MENU_SALIR", 6, -0.3f, ms.Salir);
+		Chain(save, cont, nueva, partidas, opciones, controles, salir);
+		foreach (int i in new[] { 1, 11 })
+		{
+			ms.menus[i].defaultButton = cont.GetComponent<ButtonNavigation>();
+			ms.menus[i].auxButton = nueva.GetComponent<ButtonNavigation>();
+		}
+
+		BuildOptions(ms, m[2]);
+		BuildControls(ms, m[3]);
+
+		// 4, 5, 6 (and 9): lines shown one at a time; a click or Return goes on.
+		ms.fraseInicial = Intro<MenuText>(m[4], "T_INTRO1", ms.ComenzarPartida);
+		ms.fraseMuerte = Intro<MenuText>(m[5], "T_INTRO2", ms.FraseMuerteNext);
+		ms.fraseContinuar = Intro<ContinueIntroText>(m[6], "T_INTRO4", ms.CargarPartida);
+
+		BuildGames(ms, m[7]);
+	}
+
+	private T Intro<T>(GameObject menuGo, string textId, UnityAction onClick) where T : MenuText
+	{
+		Text text = TextObj("Frase", menuGo);
+		((RectTransform)text.transform).sizeDelta = new Vector2(600f, 200f);
+		At(text.gameObject, 1.5f, 0.5f);
+		T mt = Add<T>(text.gameObject);
+		mt.textId = textId;
+		Add<IntroText>(text.gameObject);
+		Add<Button>(text.gameObject).onClick.AddPersistentListener(onClick);
+		return mt;
+	}
+
+	// 2: options (language, volumes, darkness).
+	private void BuildOptions(MenuScript ms, GameObject m)
+	{
+		OptionsPanel op = Add<OptionsPanel>(m);
+		MenuEvents en = Button<MenuEvents>("English", m, null, 0, 0.75f, () => op.SetLanguage("en"));
+		MenuEvents es = Button<MenuEvents>("Espanol", m, null, 1, 0.6f, () => op.SetLanguage("es"));
+		op.langButtons = new[] { en.GetComponent<Text>(), es.GetComponent<Text>() };
+		MenuSlider MakeSlider(string name, int index, float y, UnityAction onChange, out Text value)
+		{
+			MenuEvents ev = Button<MenuEvents>(name, m, "OPCIONES_" + name.ToUpperInvariant(), index, y, null, false, false);
+			MenuSlider s = Add<MenuSlider>(ev.gameObject);
+			s.maxValue = 100f;
+			s.wholeNumbers = true;
+			s.onValueChanged.AddPersistentListener(v => onChange());
+			Add<SliderNavigation>(ev.gameObject).index = index;
+			value = TextObj("Valor", ev.gameObject);
+			Add<Image>(Obj("SliderHandle", ev.gameObject));
+			return s;
+		}
+		ms.sliderFX = MakeSlider("VolumenFX", 2, 0.45f, ms.SetVolFX, out ms.textFX);
+		ms.sliderMusic = MakeSlider("VolumenMusica", 3, 0.3f, ms.SetVolMusic, out ms.textMusic);
+		ms.sliderDarkness = MakeSlider("Oscuridad", 4, 0.15f, ms.SetDarkness, out ms.textDarkness);
+		ms.imageDarkness = Add<RawImage>(Obj("Darkness", m));
+		MenuEvents resetVol = Button<MenuEvents>("RestaurarVolumen", m, "OPCIONES_RESTAURAR_VOLUMEN", 5, 0f, ms.ResetVolumes);
+		MenuEvents resetDark = Button<MenuEvents>("RestaurarOscuridad", m, "OPCIONES_RESTAURAR_OSCURIDAD", 6, -0.15f, ms.ResetDarkness);
+		MenuEvents back = Button<MenuEvents>("Volver", m, "MENU_VOLVER", 7, -0.3f, ms.SaveGameStore);
+		back.onClick.AddPersistentListener(() => ms.ChangeMenu(1));
+		back.GetComponent<ButtonNavigation>().backButton = true;
+		Chain(en, es, ms.sliderFX, ms.sliderMusic, ms.sliderDarkness, resetVol, resetDark, back);
+		ms.menus[2].defaultButton = back.GetComponent<ButtonNavigation>();
+	}
+
+	// 3: controls (the controller diagrams, the controller list and the test mode).
+	private void BuildControls(MenuScript ms, GameObject m)
+	{
+		ControlsPanel cp = Add<ControlsPanel>(m);
+		cp.fadeTime = 0.3f;
+		cp.title = TextObj("Titulo", m);
+		cp.infoText = TextObj("Info", m);
+		cp.testModeInfo = TextObj("TestInfo", m);
+		cp.textIds = new[] { "CONTROL_TECLADO", "CONTROL_MANDO" };
+		cp.defaultTextIds = new[] { "CONTROL_TECLADO_INFO", "CONTROL_MANDO_INFO" };
+		cp.testModeTextIds = new[] { "CONTROL_TECLADO_TEST", "CONTROL_MANDO_TEST" };
+		cp.controllersGroup = Obj("Controladores", m);
+		cp.controllers = new[] { Obj("Teclado", cp.controllersGroup, false), Obj("Mando", cp.controllersGroup, false) };
+		Component[] diagrams = { Add<KeyboardMouseController>(cp.controllers[0]), Add<SteamController>(cp.controllers[1]) };
+		foreach (Component d in diagrams)
+		{
+			int j = 0;
+			foreach (FieldInfo f in d.GetType().GetFields())
+				if (f.FieldType == typeof(ControlEvents))
+				{
+					Text label = TextObj(f.Name, d.gameObject, f.Name.ToUpperInvariant());
+					At(label.gameObject, -2.8f + j % 4 * 0.7f, 0.9f - j++ / 4 * 0.2f);
+					Add<Image>(Obj("Fondo", label.gameObject));
+					ControlEvents ce = Add<ControlEvents>(label.gameObject);
+					ce.text = label;
+					f.SetValue(d, ce);
+				}
+		}
+		MenuEvents cambiar = Button<MenuEvents>("Cambiar", m, "CONTROL_CAMBIAR", 3, 0.3f, cp.OpenControllersList);
+		MenuEvents test = Button<MenuEvents>("ModoTest", m, null, 4, 0.15f, cp.ToggleTestMode);
+		cp.testModeButton = test.GetComponent<Text>();
+		MenuEvents back = Button<MenuEvents>("Volver", m, "MENU_VOLVER", 5, 0f, () => ms.ChangeMenu(1));
+		back.GetComponent<ButtonNavigation>().backButton = true;
+		Chain(cambiar, test, back);
+		cp.disableButtons = new[] { cambiar.gameObject, test.gameObject, back.gameObject };
+		cp.controllersDialog = Obj("ListaControladores", m, false);
+		MenuEvents teclado = Button<MenuEvents>("Teclado", cp.controllersDialog, "CONTROL_TECLADO", 10, 0.3f, () => cp.SetController(0));
+		MenuEvents mando = Button<MenuEvents>("Mando", cp.controllersDialog, "CONTROL_MANDO", 11, 0.15f, () => cp.SetController(1));
+		Chain(teclado, mando);
+		teclado.GetComponent<ButtonNavigation>().backButton = true;
+		cp.controllersButtons = new[] { teclado.GetComponent<Text>(), mando.GetComponent<Text>() };
+		ms.menus[3].defaultButton = back.GetComponent<ButtonNavigation>();
+	}
+
+	// 7: profiles and their saved games (GamesManager numbers the entries and buttons itself).
+	private void BuildGames(MenuScript ms, GameObject m)
+	{
+		GamesManager gm = Add<GamesManager>(m);
+		gm.frame = Obj("Marco", m);
+		GameObject scroll = Obj("Lista", gm.frame);
+		RectTransform viewport = Add<RectTransform>(scroll);
+		viewport.sizeDelta = new Vector2(400f, 200f);
+		At(scroll, -0.5f, 0.6f);
+		gm.profileContent = Add<RectTransform>(Obj("Perfiles", scroll));
+		At(gm.profileContent.gameObject, -0.8f, 0f);
+		gm.gameContent = Add<RectTransform>(Obj("Partidas", scroll));
+		At(gm.gameContent.gameObject, 0.6f, 0f);
+		Add<HostListLayout>(gm.profileContent.gameObject);
+		Add<HostListLayout>(gm.gameContent.gameObject);
+		GameObject Entry(string name, RectTransform content, UnityAction<GameObject> onClick)
+		{
+			Text t = TextObj(name, content.gameObject, "", false);
+			Add<Image>(Obj("Fondo", t.gameObject)).color = new Color(1f, 1f, 1f, 0.125f);
+			ListOptionEvents le = Add<ListOptionEvents>(t.gameObject);
+			le.scrollView = viewport;
+			le.itemSize = 16;
+			Add<HostListener>(t.gameObject).action = onClick;
+			Add<ButtonNavigation>(t.gameObject);
+			return t.gameObject;
+		}
+		gm.profile = Entry("Perfil", gm.profileContent, gm.SetCurrentProfile);
+		gm.game = Entry("Partida", gm.gameContent, gm.SetCurrentGame);
+		gm.image = Add<RawImage>(Obj("Imagen", gm.frame));
+		gm.gameScenery = TextObj("Escenario", gm.frame);
+		gm.gameDate = TextObj("Fecha", gm.frame);
+		gm.deleteButton = Button<MenuEvents>("Borrar", gm.frame, "MENU_BORRAR", 0, -0.15f, gm.ShowDialog).GetComponent<ButtonNavigation>();
+		gm.backButton = Button<MenuEvents>("Volver", gm.frame, "MENU_VOLVER", 0, -0.3f, () => ms.ChangeMenu(1)).GetComponent<ButtonNavigation>();
+		gm.backButton.backButton = true;
+		gm.loadButton = Button<MenuEvents>("Cargar", gm.frame, "MENU_CARGAR", 0, -0.45f, gm.LoadGame).GetComponent<ButtonNavigation>();
+		// Creating a profile starts here (and its cancel comes back here); the mouse reaches it.
+		Button<MenuEvents>("NuevoPerfil", gm.frame, "MENU_NUEVO_PERFIL", 99, -0.6f, () => ms.ChangeMenu(0));
+		gm.dialog = Obj("Dialogo", m, false);
+		Add<MenuText>(TextObj("Pregunta", gm.dialog).gameObject).textId = "MENU_BORRAR_CONFIRMAR";
+		MenuEvents si = Button<MenuEvents>("Si", gm.dialog, "MENU_SI", 1, 0.15f, gm.DeleteGame);
+		MenuEvents no = Button<MenuEvents>("No", gm.dialog, "MENU_NO", 2, 0f, gm.HideDialog);
+		no.GetComponent<ButtonNavigation>().backButton = true;
+		Chain(si, no);
+	}
+
+	// --- start -------------------------------------------------------------------------------------------
+
+	/// Switches the roots on as the scene load does: the camera and the walker first (CaminanteScript.Awake sets
+	/// Globals.cam, which Globals.Init reads), the other objects, and last the object with the start scripts,
+	/// whose GameInit.Awake sets up texts, settings and sceneries (AchievementsManager, after it on the same
+	/// object, reads the scenery registry). The menu stays off: GameInit.Start shows it.
+	public void Activate()
+	{
+		foreach (GameObject go in roots)
+			if (go != menu && go != main) go.SetActive(true);
+		main.SetActive(true);
+	}
+}
+
+/// The inspector listener of a list entry that passes the entry itself (as GamesManager.SetCurrentProfile(GameObject)
+/// on a profile entry): each clone GamesManager makes of the entry template calls back with itself.
+public class HostListener : MonoBehaviour
+{
+	public UnityAction<GameObject> action;
+
+	void Awake() { GetComponent<IMenuEvents>().GetOnClick().AddListener(() => action(gameObject)); }
+}
+
+/// The layout group of a scene list: stacks the active entries downwards, one entry's hit box (twice its
+/// height, see MenuEvents) apart.
+public class HostListLayout : MonoBehaviour
+{
+	void LateUpdate()
+	{
+		int i = 0;
+		foreach (Transform entry in transform)
+			if (entry.gameObject.activeSelf)
+				entry.localPosition = new Vector3(0f, -i++ * 2f * ((RectTransform)entry).sizeDelta.y / 200f, 0f);
+	}
+}

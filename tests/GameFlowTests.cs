@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+// Jobs 6 to 9 (issue 10): a new game, continuing and loading, saving, and the pause menu and quitting.
+public class GameFlowTests : GameTest
+{
+	private readonly ITestOutputHelper log;
+	public GameFlowTests(ITestOutputHelper log) { this.log = log; }
+
+	private string Gameshot(string id) { return Path.Combine(workDirectory, "gamedata", "gameshots", id + ".png"); }
+
+	[Fact]
+	public void NewGameWakesTheWalkerUp()
+	{
+		HostSession s = MenuPlay.WithProfile("ana");
+		MenuPlay.NewGame(s);
+
+		Assert.Null(s.CurrentMenu());
+		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
+		Assert.True(Globals.gameStarted);
+		Assert.False(InterfacesCaminanteScript.interactionLock);
+		// The wake-up walked the walker from its start to the cabin, after both lines of the dreamer child.
+		Assert.Equal(new Vector2(1f, 0.3f), (Vector2)Globals.caminante.transform.position);
+		Assert.Equal("text:/DSONNANT1B", Settings.characters["SonadorNino"].textId);
+	}
+
+	[Fact]
+	public void SaveFromTheMenuAndTheAutosave()
+	{
+		HostSession s = MenuPlay.WithProfile("ana");
+		MenuPlay.NewGame(s);
+		s.Frame();
+		SerializableSettings.GameState auto = Settings.GetCurrentProfile().autosaved;
+		Assert.NotNull(auto);
+		Assert.False(Settings.autosave);
+		Assert.Equal(GameScene.FirstScenery, auto.scenery);
+		Assert.True(File.Exists(Gameshot("ANA")));
+
+		MenuPlay.Pause(s);
+		SaveGameButton save = MenuPlay.Get<SaveGameButton>(s, 1, "Guardar");
+		Assert.True(save.IsActive());
+		MenuPlay.Click(s, save);
+		string id = Settings.GetCurrentProfile().gameStore.Keys.Single();
+		Assert.True(File.Exists(Gameshot(id)));
+		Assert.Equal(auto.caminantePosition.ToUnityVector3(), Settings.GetCurrentProfile().gameStore[id].caminantePosition.ToUnityVector3());
+		// Saved once: the button is off until the game is resumed, and a second click saves nothing.
+		Assert.False(save.IsActive());
+		MenuPlay.Click(s, save);
+		Assert.Single(Settings.GetCurrentProfile().gameStore);
+	}
+
+	[Fact]
+	public void ContinueLoadsTheNewestSave()
+	{
+		HostSession s = MenuPlay.WithProfile("ana");
+		MenuPlay.NewGame(s);
+		MenuPlay.WalkTo(s, -1f, -0.5f);
+		string id = MenuPlay.Save(s);
+
+		// A new start: Continue, then the line before loading.
+		s = new HostSession(TextWriter.Null);
+		MenuPlay.WaitMenu(s, 1);
+		Assert.Null(Settings.scenery);
+		MenuPlay.Click(s, MenuPlay.Get<ContinueButton>(s, 1, "Continuar"));
+		MenuPlay.WaitMenu(s, 6);
+		MenuPlay.PlayUntilWalking(s);
+
+		Assert.Null(s.CurrentMenu());
+		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
+		Assert.False(Globals.newGame);
+		Assert.True(Globals.gameStarted);
+		Assert.Equal(Settings.GetCurrentProfile().gameStore[id].caminantePosition.ToUnityVector3(), Globals.caminante.transform.position);
+		Assert.NotEqual(Settings.GetCurrentProfile().autosaved.caminantePosition.ToUnityVector3(), Globals.caminante.transform.position);
+		Assert.Equal("text:/DSONNANT1B", Settings.characters["SonadorNino"].textId);
+	}
+
+	[Fact]
+	public void ContinueLoadsTheAutosaveWhenItIsNewest()
+	{
+		HostSession s = MenuPlay.WithProfile("ana");
+		MenuPlay.NewGame(s);
+		MenuPlay.WalkTo(s, -1f, -0.5f);
+		MenuPlay.Save(s);
+		MenuPlay.WalkTo(s, 0.5f, -1f);
+		Settings.autosave = true;
+		s.Frame();
+
+		s = new HostSession(TextWriter.Null);
+		MenuPlay.WaitMenu(s, 1);
+		MenuPlay.Click(s, MenuPlay.Get<ContinueButton>(s, 1, "Continuar"));
+		MenuPlay.WaitMenu(s, 6);
+		MenuPlay.PlayUntilWalking(s);
+
+		Assert.Equal(Settings.GetCurrentProfile().autosaved.caminantePosition.ToUnityVector3(), Globals.caminante.transform.position);
+	}
+
+	[Fact]
+	public void PauseResumeAndQuit()
+	{
+		HostSession s = MenuPlay.WithProfile("ana");
+		MenuPlay.NewGame(s);
+		Vector3 at = Globals.caminante.transform.position;
+
+		MenuPlay.Pause(s);
+		Assert.False(NavegacionScript.navigation);
+		Assert.True(InterfacesCaminanteScript.interactionLock);
+		Assert.Equal("Sitting", Globals.caminanteAnimator.CurrentClip.name);
+
+		// Resume: the game goes on where it was.
+		MenuPlay.Click(s, MenuPlay.Get<ContinueButton>(s, 1, "Continuar"));
+		MenuPlay.Until(s, () => NavegacionScript.navigation && !s.Scene.menuScript.gameObject.activeSelf);
+		Assert.False(InterfacesCaminanteScript.interactionLock);
+		Assert.Equal(at, Globals.caminante.transform.position);
+
+		MenuPlay.Pause(s);
+		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "Salir"));
+		MenuPlay.Until(s, () => s.Quitting, 10f);
+	}
+
+	[Fact]
+	public void EscapeIsIgnoredWhileTheWalkerIsLocked()
+	{
+		HostSession s = MenuPlay.WithProfile("ana");
+		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "NuevaPartida"));
+		MenuPlay.WaitMenu(s, 4);
+		s.Key(KeyCode.Return);
+		// The wake-up's walk to the cabin: navigation and interaction are still locked.
+		MenuPlay.Until(s, () =>
+		{
+			if (Globals.interfazDialogos.activeSelf) s.Key(KeyCode.Space);
+			return Globals.caminanteScript.caminanteMovimientoInicio.enabled;
+		}, 60f);
+		s.Key(KeyCode.Escape);
+		s.RunSeconds(1f);
+		Assert.False(s.Scene.menuScript.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void NewGameWithAnAutosaveGoesToTheSavedGames()
+	{
+		HostSession s = MenuPlay.WithProfile("ana");
+		MenuPlay.NewGame(s);
+		s.Frame();
+		MenuPlay.Pause(s);
+		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "NuevaPartida"));
+		MenuPlay.WaitMenu(s, 7);
+	}
+}
