@@ -269,7 +269,8 @@ public class InterfazTunelesScript : MonoBehaviour {
                 s.color = new Color(0, 0, 0, 0);
             }
         }
-        foreach (BotonTunel b in botones.GetComponentsInChildren<BotonTunel>())
+        // The buttons are still hidden here (they show once the fade-in ends), so inactive ones are included.
+        foreach (BotonTunel b in botones.GetComponentsInChildren<BotonTunel>(true))
         {
             // The lair button is available from anywhere but the lair itself; other tunnels only
             // once found and not the current location.

@@ -9,10 +9,16 @@ using Xunit;
 public class AchievementTests : GameTest
 {
 	/// <summary>A game under way whose AchievementsManager lists, as the scene's inspector does, two achievements with parts.</summary>
-	private static HostSession NewGame()
+	private static HostSession NewGame(bool demo = false)
 	{
 		return DayTests.NewGame(g =>
 		{
+			g.main.GetComponent<AppInit>().buildDemo = demo;
+			// A second scenery, not yet visited, so the sceneries' achievements are not complete at the start.
+			ConfiguracionEscenario faro = GameScene.Add<ConfiguracionEscenario>(g.Obj("Faro", g.escenarios));
+			faro.escenario = "Rocosa/Faro/Exterior";
+			faro.textId = "ESCENARIO_FARO";
+			faro.baseObjetosActiva = g.Obj("Objetos", faro.gameObject, false);
 			AchievementsManager am = g.main.GetComponent<AchievementsManager>();
 			am.achievements = new[] {
 				new AchievementsManager.Achievement { id = "LOGRO_ESPEJOS", parts = new[] { "REFLEJO_ESCENARIO_FARO", "REFLEJO_ESCENARIO_TUNDRA" } },
@@ -106,21 +112,25 @@ public class AchievementTests : GameTest
 	}
 
 	[Fact]
-	public void UnknownIdsAndTheDemoBuildGiveNothing()
+	public void UnknownIdsGiveNothing()
 	{
 		HostSession s = NewGame();
 		Settings.SaveAchievement("LOGRO_NINGUNO");
 		Settings.SaveProfileAchievement("LOGRO_NINGUNO");
 		AchievementsManager.AddProgress("LOGRO_NINGUNO", "X");
+		s.RunSeconds(1f);
 		Assert.Empty(Settings.achievements);
 		Assert.Empty(Settings.GetCurrentProfile().achievements);
+		Assert.False(Notification().gameObject.activeSelf);
+	}
 
-		AppInit._buildDemo = true;
+	[Fact]
+	public void TheDemoBuildCountsOnlyItsOwnAchievements()
+	{
+		HostSession s = NewGame(true);
 		AchievementsManager.AddProgress("LOGRO_ESPEJOS", "REFLEJO_ESCENARIO_FARO");
 		AchievementsManager.AddProfileProgress("LOGRO_MUERTES", "MuerteTorvo");
 		Assert.Empty(Settings.achievementProgress["LOGRO_ESPEJOS"]);
-		Assert.Empty(Settings.GetCurrentProfile().achievementProgress["LOGRO_MUERTES"]);
-		s.RunSeconds(1f);
-		Assert.False(Notification().gameObject.activeSelf);
+		Assert.Equal(new[] { "MuerteTorvo" }, Settings.GetCurrentProfile().achievementProgress["LOGRO_MUERTES"]);
 	}
 }

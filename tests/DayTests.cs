@@ -65,17 +65,18 @@ public class DayTests : GameTest
 	}
 
 	/// <summary>
-	/// A scenery object of the first scenery, as the scene holds one: its ObjetoScript, and the scenery form (blank
+	/// A scenery object (of the first scenery unless another is given), as the scene holds one: its ObjetoScript, and the scenery form (blank
 	/// sprite, renderer, fades, a 0.2-unit collider, ObjetoEscenarioScript with its navigation point and the
 	/// observe script) at (x, y). Built before the scene loads, so the registry finds it.
 	/// </summary>
-	internal static ObjetoScript SceneryObject(GameScene g, string name, float x, float y, string textId = "ESCENARIO_LLANURA")
+	internal static ObjetoScript SceneryObject(GameScene g, string name, float x, float y, ConfiguracionEscenario scenery = null)
 	{
-		GameObject root = g.Obj(name, g.firstScenery.baseObjetosActiva);
+		scenery = scenery ?? g.firstScenery;
+		GameObject root = g.Obj(name, scenery.baseObjetosActiva);
 		ObjetoScript os = GameScene.Add<ObjetoScript>(root);
 		os.objectName = name;
-		os.escenario = GameScene.FirstScenery;
-		os.escenarioTextoId = textId;
+		os.escenario = scenery.escenario;
+		os.escenarioTextoId = "ESCENARIO_LLANURA";
 		GameObject esc = g.Fading(name + "Escenario", root);
 		GameScene.At(esc, x, y);
 		GameScene.Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);

@@ -2,16 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 // Jobs 6 to 9 (issue 10): a new game, continuing and loading, saving, and the pause menu and quitting.
 public class GameFlowTests : GameTest
 {
-	private readonly ITestOutputHelper log;
-	public GameFlowTests(ITestOutputHelper log) { this.log = log; }
-
 	private string Gameshot(string id) { return Path.Combine(workDirectory, "gamedata", "gameshots", id + ".png"); }
 
 	[Fact]
@@ -87,8 +82,11 @@ public class GameFlowTests : GameTest
 		MenuPlay.WalkTo(s, -1f, -0.5f);
 		MenuPlay.Save(s);
 		MenuPlay.WalkTo(s, 0.5f, -1f);
+		// What an achievement asks for: an autosave at the next free frame.
 		Settings.autosave = true;
 		s.Frame();
+		Vector3 auto = Settings.GetCurrentProfile().autosaved.caminantePosition.ToUnityVector3();
+		Assert.NotEqual(Settings.GetCurrentProfile().gameStore.Values.Single().caminantePosition.ToUnityVector3(), auto);
 
 		s = new HostSession(TextWriter.Null);
 		MenuPlay.WaitMenu(s, 1);
@@ -96,7 +94,7 @@ public class GameFlowTests : GameTest
 		MenuPlay.WaitMenu(s, 6);
 		MenuPlay.PlayUntilWalking(s);
 
-		Assert.Equal(Settings.GetCurrentProfile().autosaved.caminantePosition.ToUnityVector3(), Globals.caminante.transform.position);
+		Assert.Equal(auto, Globals.caminante.transform.position);
 	}
 
 	[Fact]

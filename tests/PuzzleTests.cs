@@ -138,7 +138,7 @@ public class PuzzleTests : StoryTest
 		Assert.Equal("000100000", Settings.sceneryObjects["Monolito"].Status);
 		Assert.Equal(0, Settings.essences["Luz"]);
 		ClickOn(panel.botonConfirmar);
-		RunUntil(() => false, 0.5f);
+		session.RunSeconds(0.5f);
 		Assert.Equal("000100000", Settings.sceneryObjects["Monolito"].Status);
 
 		ClickOn(panel.botonesMonolito[3]);

@@ -1,29 +1,322 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>
+/// Job 10 (issue 10): walking over the scenery's walk mask (a click plans NavegacionScript's A* path, the arrow
+/// keys step), and the camera zoom (ZoomScript on Z and the wheel). The first scenery's blank mask gets a wall:
+/// a white band x -0.6..-0.4 from the bottom edge up to y 0.6, with walkable ground over it.
+/// Job 11: walking into a doorway (TransicionEscenario) switches Settings.scenery, the walk mask and the objects.
+/// </summary>
 public class WalkTests : GameTest
 {
-	private readonly ITestOutputHelper log;
-	public WalkTests(ITestOutputHelper log) { this.log = log; }
+	private readonly List<string> errors = new List<string>();
+
+	private HostSession NewGame(Action<GameScene> more = null)
+	{
+		return DayTests.NewGame(g =>
+		{
+			Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
+			if (more != null) more(g);
+			Texture2D mask = g.firstNavigation.caminos.sprite.texture;
+			for (int x = 260; x < 280; x++)
+				for (int y = 0; y < 240; y++)
+					mask.SetPixel(x, y, Color.white);
+		});
+	}
+
+	private static bool InWall(Vector3 p) { return p.x > -0.6f && p.x < -0.4f && p.y < 0.6f; }
+
+	private static void PointAt(HostSession s, float x, float y)
+	{
+		Vector3 p = Globals.cam.WorldToScreenPoint(new Vector3(x, y, 0f));
+		s.Mouse(p.x, p.y);
+		s.Frame();
+	}
+
+	/// <summary>
+	/// Waits (in real time, no frames) for the A* search a click started on its own thread: the click locks
+	/// interaction and the search unlocks it when the path is there.
+	/// </summary>
+	internal static void Planned()
+	{
+		for (int i = 0; i < 10000 && InterfacesCaminanteScript.interactionLock; i++) System.Threading.Thread.Sleep(1);
+		Assert.False(InterfacesCaminanteScript.interactionLock, "the path search did not end");
+	}
+
+	private static string PointerClip() { return Globals.puntero.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
 
 	[Fact]
-	public void Explore2() { Explore(); }
-	[Fact]
-	public void Explore()
+	public void AClickOnTheFarSideOfAWallWalksAroundItToThere()
 	{
-		HostSession s = new HostSession(TextWriter.Null);
-		for (int i = 0; i < 600 && !(MenuScript.interaction && s.CurrentMenu() != null); i++) s.Frame();
-		log.WriteLine("menu " + s.CurrentMenu() + " t=" + Time.time);
-		DevController._skipIntro = true;
-		for (int i = 0; i < 2000 && !Globals.gameStarted; i++)
+		HostSession s = NewGame();
+		Vector3 goal = Globals.navegacionEscenarioActivo.Nearest(new Vector3(-1.2f, -0.5f, 0f), Globals.navegacionEscenarioActivo.navigationPoints);
+		PointAt(s, -1.2f, -0.5f);
+		Assert.Equal("Puntero", PointerClip());
+		s.Click();
+		Planned();
+
+		float highest = float.MinValue;
+		for (int i = 0; i < 30 * 20 && Globals.caminante.transform.position != goal; i++)
 		{
-			if (MenuScript.interaction) s.Scene.menuScript.ComenzarPartida();
 			s.Frame();
+			Vector3 p = Globals.caminante.transform.position;
+			Assert.False(InWall(p), "the walker went through the wall at " + p);
+			highest = Math.Max(highest, p.y);
 		}
-		log.WriteLine("started " + Globals.gameStarted + " nav=" + NavegacionScript.navigation + " t=" + Time.time + " scenery=" + Settings.scenery);
-		log.WriteLine(s.Show());
+		Assert.Equal(goal, Globals.caminante.transform.position);
+		Assert.True(highest > 0.6f, "the path did not go over the wall");
+		s.RunSeconds(0.2f);
+		Assert.Empty(NavegacionScript.path);
+		Assert.False(NavegacionScript.IsAuto());
+		Assert.True(NavegacionScript.navigation);
+		Assert.False(InterfacesCaminanteScript.interactionLock);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void AClickOnTheMaskWallIsRefusedAndTheWalkerStays()
+	{
+		HostSession s = NewGame();
+		Vector3 start = Globals.caminante.transform.position;
+		PointAt(s, -0.5f, -1f);
+		Assert.Equal("Puntero-error", PointerClip());
+		s.Click();
+		s.RunSeconds(2f);
+		Assert.Equal(start, Globals.caminante.transform.position);
+		Assert.False(NavegacionScript.IsAuto());
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void ADoubleClickWalksFasterThanOneClick()
+	{
+		HostSession s = NewGame();
+		float Walked(bool twice)
+		{
+			Vector3 from = Globals.caminante.transform.position;
+			PointAt(s, from.x > 1.5f ? 0.5f : 2.5f, -1.2f);
+			s.Click();
+			if (twice) s.Click();
+			Planned();
+			s.RunSeconds(1f);
+			float d = Vector2.Distance(from, Globals.caminante.transform.position);
+			s.RunSeconds(6f);
+			return d;
+		}
+		float normal = Walked(false);
+		float fast = Walked(true);
+		Assert.InRange(normal, 0.3f, 0.55f);
+		Assert.InRange(fast, 0.6f, 0.95f);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void ArrowKeysWalkUntilTheMaskWallBlocks()
+	{
+		HostSession s = NewGame();
+		Vector3 start = Globals.caminante.transform.position;
+		Assert.InRange(start.y, -1.5f, 0.5f);
+
+		s.Key(KeyCode.UpArrow, 0.5f);
+		Assert.InRange(Globals.caminante.transform.position.y - start.y, 0.15f, 0.3f);
+		Assert.Equal(start.x, Globals.caminante.transform.position.x, 3);
+
+		s.Key(KeyCode.LeftArrow, 6f);
+		Vector3 stop = Globals.caminante.transform.position;
+		Assert.InRange(stop.x, -0.4f, -0.2f);
+		Assert.True(Globals.IsIdle());
+	}
+
+	[Fact]
+	public void ZAndTheWheelZoomBetweenOneAndTheSceneryMinimumOnlyWhileWalking()
+	{
+		HostSession s = NewGame();
+		tk2dCamera cam = Globals.cam.GetComponent<tk2dCamera>();
+		Transform interfaces = Globals.zoomScript.interfacesCamara.transform;
+		float min = EscenariosScript.dictionary[Settings.scenery].minZoom;
+		Assert.Equal(1f, cam.ZoomFactor);
+
+		s.Key(KeyCode.Z);
+		Assert.True(Globals.zoomScript.IsActive());
+		Assert.Equal(Vector3.zero, interfaces.localScale);
+		s.RunSeconds(1f);
+		Assert.False(Globals.zoomScript.IsActive());
+		Assert.Equal(min, cam.ZoomFactor, 3);
+		Assert.Equal(1f / cam.ZoomFactor, interfaces.localScale.x, 3);
+
+		s.Key(KeyCode.Z);
+		s.RunSeconds(1f);
+		Assert.Equal(1f, cam.ZoomFactor, 3);
+
+		Input.SetScrollDelta(new Vector2(0f, -1f));
+		s.RunSeconds(1f);
+		Assert.Equal(min, cam.ZoomFactor, 3);
+		Input.SetScrollDelta(new Vector2(0f, 1f));
+		s.RunSeconds(1f);
+		Assert.Equal(1f, cam.ZoomFactor, 3);
+
+		// With the pause menu open the walker does not walk, and neither key nor wheel zooms.
+		s.Key(KeyCode.Escape);
+		s.RunSeconds(2f);
+		Assert.False(NavegacionScript.navigation);
+		s.Key(KeyCode.Z);
+		Input.SetScrollDelta(new Vector2(0f, -1f));
+		s.RunSeconds(1f);
+		Assert.Equal(1f, cam.ZoomFactor);
+		Assert.Empty(errors);
+	}
+
+	// --- job 11: into another scenery -------------------------------------------------------------------------
+
+	private const string Inside = "Antano/Llanura/CupulaInterior";
+	private ConfiguracionEscenario cupula;
+	private TransicionEscenario entrada, salida;
+	private ObjetoScript lampara;
+
+	/// <summary>
+	/// A second scenery (the dome's inside, its own blank mask, a lamp among its objects, zoom at least 0.9) that a
+	/// doorway at (2.5, 1) of the first leads into; a doorway at (2.5, -1) inside leads back out.
+	/// </summary>
+	private void Cupula(GameScene g)
+	{
+		GameObject root = g.Obj("Cupula", g.escenarios);
+		cupula = GameScene.Add<ConfiguracionEscenario>(root);
+		cupula.escenario = Inside;
+		cupula.sonidosAmbiente = Inside;
+		cupula.musica = "Antano/Llanura/Musica";
+		cupula.textId = "ESCENARIO_LLANURA";
+		cupula.minZoom = 0.9f;
+		GameObject b = g.Obj("Base", root);
+		GameScene.Add<tk2dSprite>(b);
+		cupula.basesVisibles = new[] { b };
+		cupula.navegacionActiva = g.Obj("Navegacion", root, false);
+		NavegacionScript nav = GameScene.Add<NavegacionScript>(cupula.navegacionActiva);
+		nav.identificador = "Cupula";
+		nav.escenario = Inside;
+		nav.caminos = GameScene.Mask(g.Obj("Caminos", cupula.navegacionActiva), 640, 360);
+		nav.objetos = GameScene.Mask(g.Obj("Objetos", cupula.navegacionActiva), 640, 360);
+		cupula.caminoActivo = g.Obj("Camino", root, false);
+		cupula.baseObjetosActiva = g.Obj("Objetos", root, false);
+		lampara = Props.Thing(g, "Lampara", 2f, 0.5f, "ESCENARIO_LLANURA", new[] { "observar" }, cupula);
+		entrada = Doorway(g, g.firstScenery, cupula, 2.5f, 1f);
+		salida = Doorway(g, cupula, g.firstScenery, 2.5f, -1f);
+		entrada.activarTransiciones = new[] { salida };
+		salida.activarTransiciones = new[] { entrada };
+		g.firstScenery.transicionesActivas = new[] { entrada };
+		cupula.transicionesActivas = new[] { salida };
+	}
+
+	private static TransicionEscenario Doorway(GameScene g, ConfiguracionEscenario from, ConfiguracionEscenario to, float x, float y)
+	{
+		GameObject go = g.Obj("Transicion" + to.name, from.gameObject, false);
+		GameScene.At(go, x, y);
+		TransicionEscenario t = GameScene.Add<TransicionEscenario>(go);
+		t.rect = new Rect(-0.2f, -0.2f, 0.4f, 0.4f);
+		t.origen = from;
+		t.destino = to;
+		t.navegacionOff = from.navegacionActiva;
+		t.navegacionOn = to.navegacionActiva;
+		t.caminoOff = from.caminoActivo;
+		t.caminoOn = to.caminoActivo;
+		t.baseObjetosOff = from.baseObjetosActiva;
+		t.baseObjetosOn = to.baseObjetosActiva;
+		t.basesOut = from.basesVisibles;
+		t.basesIn = to.basesVisibles;
+		t.desactivarTransiciones = new[] { t };
+		return t;
+	}
+
+	private static void WalkTo(HostSession s, float x, float y)
+	{
+		PointAt(s, x, y);
+		s.Click();
+		Planned();
+	}
+
+	private static void Until(HostSession s, Func<bool> condition, float seconds = 20f)
+	{
+		for (float t = 0; t < seconds && !condition(); t += HostSession.FrameTime) s.Frame();
+		Assert.True(condition());
+	}
+
+	[Fact]
+	public void WalkingIntoTheDoorwaySwitchesTheSceneryItsMaskAndItsObjects()
+	{
+		HostSession s = NewGame(Cupula);
+		Assert.True(entrada.active);
+		WalkTo(s, 2.5f, 1f);
+		Until(s, () => Settings.scenery == Inside);
+		Assert.True(Globals.transicionEscenario);
+		Until(s, () => !Globals.transicionEscenario, 3f);
+
+		Assert.Same(cupula.navegacionActiva.GetComponent<NavegacionScript>(), Globals.navegacionEscenarioActivo);
+		Assert.False(GameSceneNavigation(s).activeSelf);
+		Assert.True(cupula.caminoActivo.activeSelf);
+		Assert.False(s.Scene.firstScenery.caminoActivo.activeSelf);
+		Assert.False(s.Scene.firstScenery.baseObjetosActiva.activeSelf);
+		Assert.Equal(1f, cupula.basesVisibles[0].GetComponent<tk2dSprite>().color.a);
+		Assert.False(s.Scene.firstScenery.basesVisibles[0].activeSelf);
+		Assert.True(lampara.gameObject.activeInHierarchy);
+		Assert.True(lampara.objetoEscenarioScript.ready);
+		Assert.False(entrada.gameObject.activeSelf);
+		Assert.True(salida.gameObject.activeSelf && salida.active);
+
+		// The way back leads out again.
+		s.RunSeconds(1f);
+		WalkTo(s, 2.5f, -1f);
+		Until(s, () => Settings.scenery == GameScene.FirstScenery && !Globals.transicionEscenario);
+		Assert.Same(s.Scene.firstNavigation, Globals.navegacionEscenarioActivo);
+		Assert.False(lampara.gameObject.activeInHierarchy);
+		Assert.True(entrada.active);
+		Assert.Empty(errors);
+	}
+
+	private static GameObject GameSceneNavigation(HostSession s) { return s.Scene.firstScenery.navegacionActiva; }
+
+	[Fact]
+	public void DroppedObjectsFollowTheSceneryTheZoomRisesToItsMinimumAndNoDoorwayOpensInATeleport()
+	{
+		GameObject prefabs = null;
+		ObjetoScript item = null;
+		HostSession s = NewGame(g =>
+		{
+			Cupula(g);
+			prefabs = Props.Prefabs();
+			item = Props.Item(g, prefabs, "Llave", "ESCENARIO_LLANURA");
+			g.objetos.GetComponent<ObjetosScript>().inventoryObjects = new[] { item };
+		});
+		ObjetoScript Dropped(string scenery, float x)
+		{
+			ObjetoScript o = UnityEngine.Object.Instantiate(item.prefab, new Vector3(x, -1.2f, 0f), Quaternion.identity).GetComponent<ObjetoScript>();
+			o.transform.SetParent(Globals.objetos.transform);
+			o.escenario = scenery;
+			o.SetReadyOnSceneryImmediate(scenery == Settings.scenery);
+			return o;
+		}
+		ObjetoScript outside = Dropped(GameScene.FirstScenery, -2f);
+		ObjetoScript inside = Dropped(Inside, -1.5f);
+		Assert.True(outside.gameObject.activeSelf);
+		Assert.False(inside.gameObject.activeSelf);
+
+		Globals.teletransporteEscenario = true;
+		WalkTo(s, 2.5f, 1f);
+		s.RunSeconds(8f);
+		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
+		Assert.True(entrada.active);
+
+		// Zoomed out to the first scenery's 0.7, the dome raises it to its own 0.9.
+		s.Key(KeyCode.Z);
+		s.RunSeconds(1f);
+		Assert.Equal(0.7f, Globals.zoomScript.GetZoomFactor(), 3);
+		Globals.teletransporteEscenario = false;
+		Until(s, () => Settings.scenery == Inside && !Globals.transicionEscenario);
+		s.RunSeconds(0.6f);
+		Assert.Equal(0.9f, Globals.zoomScript.GetZoomFactor(), 3);
+		Assert.True(inside.gameObject.activeSelf);
+		Assert.True(inside.objetoEscenarioScript.ready);
+		Assert.False(outside.gameObject.activeSelf);
+		Assert.Empty(errors);
 	}
 }

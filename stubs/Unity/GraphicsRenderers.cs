@@ -52,6 +52,14 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer
 	{
+		private bool boundsSet;
+
+		/// <summary>The mesh a tk2d sprite on the object builds (its dimensions), unless set.</summary>
+		public override Bounds localBounds
+		{
+			get { tk2dBaseSprite s = GetComponent<tk2dBaseSprite>(); return boundsSet || s == null ? base.localBounds : s.GetBounds(); }
+			set { boundsSet = true; base.localBounds = value; }
+		}
 	}
 
 	public class SpriteRenderer : Renderer

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 13 (issue 10): the object inventory. Taking a scenery object (ObjetoCogerScript, refused at
+/// Globals.inventoryMax), dropping it and using it on oneself from the top bar's inventory (InventarioObjetosScript),
+/// and the chest (ArconLongevo, InterfazArconScript, ArconSlot, ArconBotonCoger, ArconBotonDejar).
+/// </summary>
+public class InventoryTests : GameTest
+{
+	private readonly List<string> errors = new List<string>();
+	private ObjetoScript llave;
+	private ObjetoScript arcon;
+	private InterfazArconScript chest;
+
+	/// <summary>
+	/// A game under way whose scenery holds a key to take (next to where the walker wakes up), a chest, and the jade
+	/// flask (whose dynamic object registers the spots a dropped object is checked against); the key, a rope and the
+	/// night lamp are inventory objects.
+	/// </summary>
+	private HostSession NewGame()
+	{
+		return DayTests.NewGame(g =>
+		{
+			Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
+			Props.ActionMenu(g);
+			Props.Text("O_LLAVE", "LLAVE_1");
+			Props.Text("O_CUERDA", "CUERDA_1");
+			Props.Text("O_LAMPARA", "LAMPARA_1");
+			GameObject prefabs = Props.Prefabs();
+			g.objetos.GetComponent<ObjetosScript>().inventoryObjects = new[]
+			{
+				Props.Item(g, prefabs, "Llave", "O_LLAVE"),
+				Props.Item(g, prefabs, "Cuerda", "O_CUERDA"),
+				Props.Item(g, prefabs, "LamparaNocturna", "O_LAMPARA", true),
+			};
+
+			llave = Props.Thing(g, "Llave", 1.6f, -0.2f, "O_LLAVE", new string[0]);
+			Props.Takeable(g, llave);
+
+			ObjetoScript flask = Props.Thing(g, "CantimploraJadeZonaQue", -2.5f, -1.5f, "O_LLAVE", new[] { "coger" });
+			GameScene.Add<CantimploraJadeScript>(flask.gameObject).cantimplora = flask;
+
+			arcon = Props.Thing(g, "ArconLongevo", 0.6f, 0.6f, "O_CUERDA", new[] { "usar" });
+			ArconLongevo al = GameScene.Add<ArconLongevo>(arcon.objetoEscenario);
+			al.anim = GameScene.Add<tk2dSpriteAnimator>(arcon.objetoEscenario);
+			al.arcon = arcon.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
+			al.arcon.accionUsar.AddPersistentListener(al.OpenVault);
+			chest = ChestInterface(g);
+
+			// The night lamp the walker holds up when using it on himself.
+			GameObject lamp = g.caminante.GetComponent<CaminanteObjetosScript>().lamparaNocturna;
+			GameScene.Add<tk2dSprite>(lamp);
+			GameScene.Add<tk2dSpriteAnimator>(lamp);
+			GameScene.Off(GameScene.Add<MovingScript>(lamp)).duration = 0.5f;
+			GameScene.Off(GameScene.Add<FadeInScript>(lamp));
+			GameScene.Off(GameScene.Add<FadeOutScript>(lamp));
+		});
+	}
+
+	/// <summary>The chest's interface (the scene's InterfazArcon): background, both grids' templates, the two buttons.</summary>
+	private static InterfazArconScript ChestInterface(GameScene g)
+	{
+		GameObject ui = g.gameInit.interfazArcon;
+		GameScene.Add<tk2dSprite>(ui);
+		GameScene.Add<tk2dSpriteAnimator>(ui);
+		InterfazArconScript ia = GameScene.Add<InterfazArconScript>(ui);
+		ia.fondo = g.Fading("Fondo", ui, true, false);
+		ia.fondo.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(440, 300), new Rect(0f, 0f, 440f, 300f), new Vector2(0.5f, 0.5f), 100f);
+		ia.inventarioObjetos = g.Obj("InventarioObjetos", ui);
+		GameScene.Add<tk2dSprite>(ia.inventarioObjetos);
+		GameScene.Add<tk2dSpriteAnimator>(ia.inventarioObjetos);
+		ia.slotsArcon = g.Obj("SlotsArcon", ui).transform;
+		ia.slotIcon = g.Fading("SlotIcon", ui, false);
+		GameObject amount = g.Obj("Cantidad", ia.slotIcon);
+		GameScene.Add<tk2dTextMesh>(amount);
+		GameScene.Off(GameScene.Add<FadeInTextScript>(amount));
+		GameScene.Off(GameScene.Add<FadeOutTextScript>(amount));
+		ia.slotButton = g.Fading("SlotButton", ui, false, false);
+		GameScene.At(ia.slotButton, -1f, 0.9f);
+		GameScene.Add<BoxCollider2D>(ia.slotButton).size = new Vector2(0.1f, 0.1f);
+		GameScene.Add<ArconSlot>(ia.slotButton).arcon = ia;
+		ia.botonDejar = g.Fading("BotonDejar", ui, false);
+		GameScene.At(ia.botonDejar, 1.2f, 0.9f);
+		GameScene.Add<BoxCollider2D>(ia.botonDejar).size = new Vector2(0.15f, 0.15f);
+		ArconBotonDejar dejar = GameScene.Add<ArconBotonDejar>(ia.botonDejar);
+		dejar.arcon = ia;
+		dejar.back = g.Obj("Back", ia.botonDejar, false);
+		ia.botonCoger = g.Fading("BotonCoger", ui, false);
+		GameScene.At(ia.botonCoger, 1.2f, 0.6f);
+		GameScene.Add<BoxCollider2D>(ia.botonCoger).size = new Vector2(0.15f, 0.15f);
+		ArconBotonCoger coger = GameScene.Add<ArconBotonCoger>(ia.botonCoger);
+		coger.arcon = ia;
+		coger.back = g.Obj("Back", ia.botonCoger, false);
+		return ia;
+	}
+
+	private void Until(HostSession s, Func<bool> condition, float seconds = 20f)
+	{
+		for (float t = 0; t < seconds && !condition(); t += HostSession.FrameTime) s.Frame();
+		Assert.True(condition(), string.Join("\n", errors));
+	}
+
+	private static bool Free() { return NavegacionScript.navigation && !InterfacesCaminanteScript.interactionLock; }
+
+	private static string Shown() { return Globals.interfazIdentificacion.activeSelf ? Globals.textoIdentificacion.GetComponent<TextMesh>().text : null; }
+
+	private static List<ObjetoScript> Dropped()
+	{
+		List<ObjetoScript> list = new List<ObjetoScript>();
+		foreach (Transform t in Globals.objetos.transform) list.Add(t.GetComponent<ObjetoScript>());
+		return list;
+	}
+
+	/// <summary>The pointer up to the top edge until the bar with the inventory is down.</summary>
+	private InventarioObjetosScript OpenBar(HostSession s)
+	{
+		s.Mouse(960f, 1075f);
+		Until(s, () => BarraSuperiorScript.opened, 3f);
+		return Globals.inventarioObjetos.GetComponent<InventarioObjetosScript>();
+	}
+
+	[Fact]
+	public void ATakenObjectGoesIntoTheInventoryAndADroppedOneLiesAtTheWalkersFeet()
+	{
+		HostSession s = NewGame();
+		DayTests.Act(s, llave);
+		Until(s, () => Settings.inventoryObjects.Contains("Llave") && Free());
+		Assert.False(llave.IsVisibleOnScenery());
+		Assert.False(llave.IsInteractiveOnScenery());
+		Until(s, () => Settings.GetCurrentProfile().autosaved.inventoryObjects.Count > 0, 2f);
+		Assert.Equal(new List<string> { "Llave" }, Settings.GetCurrentProfile().autosaved.inventoryObjects);
+
+		InventarioObjetosScript inventory = OpenBar(s);
+		// The slot's click and the bar's drop button.
+		inventory.SelectObject(0);
+		Assert.True(BarraSuperiorScript.soltar);
+		inventory.DropObject();
+		Until(s, () => Free() && Dropped().Count == 1, 8f);
+		Assert.Empty(Settings.inventoryObjects);
+		ObjetoScript dropped = Dropped()[0];
+		Assert.Equal("Llave", dropped.objectName);
+		Assert.Equal(GameScene.FirstScenery, dropped.escenario);
+		Assert.Equal((Vector2)Globals.caminante.transform.position, (Vector2)dropped.transform.position);
+		Assert.True(dropped.objetoEscenario.activeInHierarchy);
+		s.RunSeconds(1f);
+		Assert.True(dropped.objetoEscenarioScript.ready);
+		Assert.False(dropped.objetoEscenarioScript.aura.activeSelf);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void AFullInventoryRefusesTheObject()
+	{
+		HostSession s = NewGame();
+		for (int i = 0; i < Globals.inventoryMax; i++) Settings.inventoryObjects.Add("Cuerda");
+		DayTests.Act(s, llave);
+		Until(s, () => Shown() == "INVENTARIO_LLENO", 5f);
+		Until(s, Free, 4f);
+		Assert.Equal(Globals.inventoryMax, Settings.inventoryObjects.Count);
+		Assert.DoesNotContain("Llave", Settings.inventoryObjects);
+		Assert.True(llave.IsInteractiveAndVisibleOnScenery());
+		Assert.True(llave.objetoEscenarioScript.ready);
+		Assert.False(Globals.interfazIdentificacion.activeSelf);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void OnlyASelfUsableObjectIsUsedOnOneself()
+	{
+		HostSession s = NewGame();
+		Settings.inventoryObjects.Add("Cuerda");
+		Settings.inventoryObjects.Add("LamparaNocturna");
+		InventarioObjetosScript inventory = OpenBar(s);
+		// Sorted: the rope first, which is not for oneself.
+		inventory.SelectObject(0);
+		Assert.False(BarraSuperiorScript.usarEnMi);
+		inventory.UseObject();
+		s.Frame();
+		Assert.True(Free());
+
+		inventory.SelectObject(1);
+		Assert.True(BarraSuperiorScript.usarEnMi);
+		inventory.UseObject();
+		Assert.False(NavegacionScript.navigation);
+		Until(s, () => CaminanteObjetosScript.planoAstral, 15f);
+		Until(s, Free, 3f);
+		Assert.False(Globals.caminanteScript.caminanteObjetos.lamparaNocturna.activeSelf);
+		Assert.False(BarraSuperiorScript.opened);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void TheChestTakesAndGivesObjectsAndSavesWhenTheInventoryChanged()
+	{
+		HostSession s = NewGame();
+		Settings.inventoryObjects.Add("Llave");
+		Settings.vaultObjects.Add("Cuerda", 2);
+		DayTests.Act(s, arcon);
+		Until(s, () => InterfazArconScript.opened, 6f);
+		Assert.Equal(8 + 102, chest.slots.Count);
+		Assert.Equal("Llave", chest.slots[0].objectName);
+		Assert.Equal("Cuerda", chest.slots[8].objectName);
+		Assert.Equal("2", chest.slots[8].amount.text);
+
+		// Into the chest: the key's slot, then the drop button.
+		DayTests.PointAt(s, chest.slots[0].transform.position);
+		Assert.Equal("LLAVE_1", Globals.textoDescripcionInv.GetComponent<TextMesh>().text);
+		DayTests.ClickAt(s, chest.slots[0].transform.position);
+		Assert.Equal(0, chest.selectedIndex);
+		DayTests.ClickAt(s, chest.botonDejar.transform.position);
+		Assert.Empty(Settings.inventoryObjects);
+		Assert.Equal(1, Settings.vaultObjects["Llave"]);
+		Assert.Equal(9, chest.selectedIndex);
+
+		// Out of it: one of the two ropes.
+		DayTests.ClickAt(s, chest.slots[8].transform.position);
+		DayTests.ClickAt(s, chest.botonCoger.transform.position);
+		Assert.Equal(new List<string> { "Cuerda" }, Settings.inventoryObjects);
+		Assert.Equal(1, Settings.vaultObjects["Cuerda"]);
+		Assert.Equal("", chest.slots[8].amount.text);
+		// The take button has nothing to take while an inventory slot is selected.
+		DayTests.ClickAt(s, chest.slots[0].transform.position);
+		DayTests.ClickAt(s, chest.botonCoger.transform.position);
+		Assert.Equal(new List<string> { "Cuerda" }, Settings.inventoryObjects);
+
+		s.Key(KeyCode.Escape);
+		Until(s, () => !Globals.interfazArcon.activeSelf && Free(), 6f);
+		Assert.Contains("LOGRO_ARCON", Settings.achievements);
+		Until(s, () => Settings.GetCurrentProfile().autosaved.vaultObjects.Count > 1, 2f);
+		Assert.Equal(new List<string> { "Cuerda" }, Settings.GetCurrentProfile().autosaved.inventoryObjects);
+		Assert.Equal(1, Settings.GetCurrentProfile().autosaved.vaultObjects["Llave"]);
+		Assert.True(arcon.objetoEscenarioScript.ready);
+		Assert.Empty(errors);
+	}
+}
