@@ -41,6 +41,9 @@ public static class AnimationScene
 
 		TK2DAnimationManager tool = GameScene.Add<TK2DAnimationManager>(Child("Herramienta"));
 		tool.cam = GameScene.Add<Camera>(camera);
+		tk2dCamera tkCamera = GameScene.Add<tk2dCamera>(camera);
+		tkCamera.nativeResolutionWidth = 960;
+		tkCamera.nativeResolutionHeight = 540;
 		tool.animator = GameScene.Add<tk2dSpriteAnimator>(sprite);
 		tool.captureArea = GameScene.Add<tk2dSlicedSprite>(Child("AreaCaptura"));
 		tool.background = background;

@@ -44,12 +44,6 @@ public class ToolTests : GameTest
 		CatchErrors();
 		TK2DAnimationManager tool = s.AnimationTool;
 		tk2dSpriteAnimator animator = tool.animator;
-		// The tool's camera is a tk2d camera (the capture scales by its native width), as the game's is; the
-		// host's tool scene has a plain one.
-		tk2dCamera tkCamera = tool.cam.gameObject.AddComponent<tk2dCamera>();
-		tkCamera.nativeResolutionHeight = 540;
-		tkCamera.ZoomFactor = 1f;
-		s.Frame();
 
 		// Browse: the library folders, one below the other; the first (Personajes) opens on a click and lists
 		// its library's clips under it.

@@ -252,7 +252,7 @@ public class WalkTests : GameTest
 		Until(s, () => !Globals.transicionEscenario, 3f);
 
 		Assert.Same(cupula.navegacionActiva.GetComponent<NavegacionScript>(), Globals.navegacionEscenarioActivo);
-		Assert.False(GameSceneNavigation(s).activeSelf);
+		Assert.False(s.Scene.firstScenery.navegacionActiva.activeSelf);
 		Assert.True(cupula.caminoActivo.activeSelf);
 		Assert.False(s.Scene.firstScenery.caminoActivo.activeSelf);
 		Assert.False(s.Scene.firstScenery.baseObjetosActiva.activeSelf);
@@ -272,8 +272,6 @@ public class WalkTests : GameTest
 		Assert.True(entrada.active);
 		Assert.Empty(errors);
 	}
-
-	private static GameObject GameSceneNavigation(HostSession s) { return s.Scene.firstScenery.navegacionActiva; }
 
 	[Fact]
 	public void DroppedObjectsFollowTheSceneryTheZoomRisesToItsMinimumAndNoDoorwayOpensInATeleport()
