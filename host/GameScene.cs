@@ -199,9 +199,17 @@ public class GameScene
 		pasos.pasoIzqAtras = Obj("PasoIzqAtras", caminante); Add<tk2dSpriteAnimator>(pasos.pasoIzqAtras);
 		pasos.pasoDerAtras = Obj("PasoDerAtras", caminante); Add<tk2dSpriteAnimator>(pasos.pasoDerAtras);
 		InterfacesCaminanteScript ic = Off(Add<InterfacesCaminanteScript>(caminante));
+		Off(Add<MovingScript>(caminante));
 		CaminanteObjetosScript co = Add<CaminanteObjetosScript>(caminante);
+		// The items the walker uses on himself: sprites with their animations and fades; the smoke bomb and the
+		// night lamp rise from his hands.
 		foreach (string n in new[] { "bombaHumo", "capaEterea", "escaramurjo", "haloAstral", "fondoAstral", "lamparaNocturna", "transistor", "tunelCuantico" })
-			typeof(CaminanteObjetosScript).GetField(n).SetValue(co, Obj(n, caminante, false));
+		{
+			GameObject item = Fading(n, caminante, false);
+			Add<tk2dSpriteAnimator>(item);
+			if (n == "bombaHumo" || n == "lamparaNocturna") Off(Add<MovingScript>(item)).duration = 0.5f;
+			typeof(CaminanteObjetosScript).GetField(n).SetValue(co, item);
+		}
 		GameObject sprite = Obj("Sprite", caminante);
 		tk2dClippedSprite walkerSprite = Add<tk2dClippedSprite>(sprite);
 		Add<MeshRenderer>(sprite);
@@ -292,16 +300,28 @@ public class GameScene
 		GameObject meditacion = Obj("InterfazMeditacion", interfaces);
 		ic.meditacionHalo = Obj("Halo", meditacion, false); Add<tk2dSpriteAnimator>(ic.meditacionHalo);
 		ic.meditacionCaminante = Obj("Caminante", meditacion); Add<BoxCollider2D>(ic.meditacionCaminante);
+		Add<tk2dSprite>(ic.meditacionCaminante);
+		Add<tk2dSpriteAnimator>(ic.meditacionCaminante);
+		Off(Add<FadeOutScript>(ic.meditacionCaminante));
 		ic.meditacionFondo = Fading("Fondo", meditacion, false);
 		ic.meditacionFiltro = Fading("Filtro", meditacion, false);
-		ic.inventarioEsencias = Obj("InventarioEsencias", interfaces, false);
+		Add<MeditacionFiltroScript>(ic.meditacionFiltro);
+		ic.inventarioEsencias = EssenceInventory();
 		ic.interfazFormulas = Obj("InterfazFormulas", interfaces, false);
+		Add<tk2dSprite>(ic.interfazFormulas);
+		Off(Add<FadeInScript>(ic.interfazFormulas));
+		Off(Add<FadeOutScript>(ic.interfazFormulas));
 
+		// The description panel (the forge fades it).
 		GameObject descripciones = Obj("InterfazDescripciones", interfaces, false);
+		Add<tk2dSprite>(descripciones);
 		Add<MeshRenderer>(descripciones);
+		Off(Add<FadeInScript>(descripciones));
+		Off(Add<FadeOutScript>(descripciones));
 		TextMesh textoDescripcion = TextMeshObj("Texto", descripciones);
 		GameObject identificacion = Obj("InterfazIdentificacion", interfaces, false);
 		Add<MeshRenderer>(identificacion);
+		Add<tk2dSpriteAnimator>(identificacion);
 		TextMesh textoIdentificacion = TextMeshObj("Texto", identificacion);
 
 		GameObject dialogos = Obj("InterfazDialogos", interfaces, false);
@@ -352,9 +372,13 @@ public class GameScene
 		Add<tk2dSprite>(iconoGuardado);
 		Add<tk2dSpriteAnimator>(iconoGuardado);
 
-		// The action menu: one ObjetoAccionScript per action, shown by ObjetoEscenarioScript.
-		GameObject menuAcciones = Obj("MenuAcciones", interfaces);
+		// The action menu: one ObjetoAccionScript per action, shown by ObjetoEscenarioScript (the renderer's bounds
+		// close it on a click beside it).
+		GameObject menuAcciones = Obj("MenuAcciones", interfaces, false);
 		Add<tk2dSlicedSprite>(menuAcciones);
+		Add<MeshRenderer>(menuAcciones);
+		Off(Add<FadeInScript>(menuAcciones));
+		Off(Add<FadeOutScript>(menuAcciones));
 		GameObject accionesObj = Obj("Acciones", menuAcciones);
 		foreach (string a in new[] { "observar", "usar", "coger", "escuchar", "combinar" })
 		{
@@ -369,6 +393,8 @@ public class GameScene
 			Add<tk2dSprite>(oa.back);
 			oa.icon = Obj("Icono", go);
 			Add<tk2dSprite>(oa.icon);
+			Off(Add<FadeInScript>(oa.icon));
+			Off(Add<FadeOutScript>(oa.icon));
 		}
 
 		GameObject filtroNegro = Fading("FiltroNegro", interfaces, false);
@@ -440,15 +466,13 @@ public class GameScene
 		gi.textoDescripcionInv = textoDescripcion.gameObject;
 		gi.interfazIdentificacion = identificacion;
 		gi.textoIdentificacion = textoIdentificacion.gameObject;
-		gi.interfazTextos = Obj("InterfazTextos", interfaces, false);
+		gi.interfazTextos = TextsPanel();
 		gi.interfazDialogos = dialogos;
 		gi.interfazNotificaciones = notificaciones;
 		gi.interfazCuadroTexto = cuadroTexto;
-		gi.interfazArcon = Obj("InterfazArcon", interfaces, false);
-		gi.interfazTransportes = Obj("InterfazTransportes", interfaces, false);
-		gi.interfazTuneles = Obj("InterfazTuneles", interfaces, false);
-		gi.interfazEspejos = Obj("InterfazEspejos", interfaces, false);
-		gi.interfazMonolito = Obj("InterfazMonolito", interfaces, false);
+		gi.interfazArcon = Chest();
+		gi.interfazTransportes = TravelMaps(out gi.interfazTuneles, out gi.interfazEspejos);
+		gi.interfazMonolito = MonolithPanel();
 		gi.interfazTextosLogros = textosLogros;
 		gi.interfazNotificacionLogro = notificacionLogro;
 		gi.iconoGuardado = iconoGuardado;
@@ -460,6 +484,207 @@ public class GameScene
 		gi.objetos = objetos;
 		gi.menu = menu;
 		gi.pointPrefab = pointPrefab;
+	}
+
+	// The chest's interface: background (a blank 4.4 x 3 units sprite, whose bounds close it on a click beside it),
+	// both grids' templates, the two buttons.
+	private GameObject Chest()
+	{
+		GameObject ui = Obj("InterfazArcon", interfaces, false);
+		Add<tk2dSprite>(ui);
+		Add<tk2dSpriteAnimator>(ui);
+		InterfazArconScript ia = Add<InterfazArconScript>(ui);
+		ia.fondo = Fading("Fondo", ui, true, false);
+		ia.fondo.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(440, 300), new Rect(0f, 0f, 440f, 300f), new Vector2(0.5f, 0.5f), 100f);
+		ia.inventarioObjetos = Obj("InventarioObjetos", ui);
+		Add<tk2dSprite>(ia.inventarioObjetos);
+		Add<tk2dSpriteAnimator>(ia.inventarioObjetos);
+		ia.slotsArcon = Obj("SlotsArcon", ui).transform;
+		ia.slotIcon = Fading("SlotIcon", ui, false);
+		GameObject amount = Obj("Cantidad", ia.slotIcon);
+		Add<tk2dTextMesh>(amount);
+		Off(Add<FadeInTextScript>(amount));
+		Off(Add<FadeOutTextScript>(amount));
+		ia.slotButton = Fading("SlotButton", ui, false, false);
+		At(ia.slotButton, -1f, 0.9f);
+		Add<BoxCollider2D>(ia.slotButton).size = new Vector2(0.1f, 0.1f);
+		Add<ArconSlot>(ia.slotButton).arcon = ia;
+		ia.botonDejar = Fading("BotonDejar", ui, false);
+		At(ia.botonDejar, 1.2f, 0.9f);
+		Add<BoxCollider2D>(ia.botonDejar).size = new Vector2(0.15f, 0.15f);
+		ArconBotonDejar dejar = Add<ArconBotonDejar>(ia.botonDejar);
+		dejar.arcon = ia;
+		dejar.back = Obj("Back", ia.botonDejar, false);
+		ia.botonCoger = Fading("BotonCoger", ui, false);
+		At(ia.botonCoger, 1.2f, 0.6f);
+		Add<BoxCollider2D>(ia.botonCoger).size = new Vector2(0.15f, 0.15f);
+		ArconBotonCoger coger = Add<ArconBotonCoger>(ia.botonCoger);
+		coger.arcon = ia;
+		coger.back = Obj("Back", ia.botonCoger, false);
+		return ui;
+	}
+
+	// The text panel: the text, its page counter and background.
+	private GameObject TextsPanel()
+	{
+		GameObject go = Obj("InterfazTextos", interfaces, false);
+		Add<tk2dSprite>(go);
+		Add<MeshRenderer>(go);
+		Add<tk2dSpriteAnimator>(go);
+		InterfazTextosScript panel = Add<InterfazTextosScript>(go);
+		panel.texto = TextMeshObj("Texto", go).gameObject;
+		panel.pagina = TextMeshObj("Pagina", go).gameObject;
+		panel.fondo = Fading("Fondo", go, true, false);
+		return go;
+	}
+
+	// The essence inventory: six essence slots, the three-slot recipient, the page and confirm buttons, its
+	// mask (all white: the whole panel) and the heard and learnt formula grids.
+	private GameObject EssenceInventory()
+	{
+		GameObject inv = Obj("InventarioEsencias", interfaces, false);
+		Add<tk2dSprite>(inv);
+		Add<MeshRenderer>(inv);
+		Add<tk2dSpriteAnimator>(inv);
+		InventarioEsenciasScript s = Add<InventarioEsenciasScript>(inv);
+		s.essences = new GameObject[6];
+		for (int i = 0; i < s.essences.Length; i++)
+		{
+			GameObject e = Fading("Esencia" + i, inv);
+			At(e, -1.5f + i * 0.3f, 0.7f);
+			Add<tk2dSpriteAnimator>(e);
+			Add<BoxCollider2D>(e).size = new Vector2(0.2f, 0.2f);
+			EsenciaScript es = Add<EsenciaScript>(e);
+			es.cantidad = TextMeshObj("Cantidad", e).gameObject;
+			Add<tk2dTextMesh>(es.cantidad);
+			s.essences[i] = e;
+		}
+		s.recipient = new GameObject[3];
+		for (int i = 0; i < s.recipient.Length; i++)
+		{
+			GameObject r = Fading("Ingrediente" + i, inv);
+			At(r, -0.6f + i * 0.3f, -0.7f);
+			Add<tk2dSpriteAnimator>(r);
+			Add<BoxCollider2D>(r).size = new Vector2(0.2f, 0.2f);
+			IngredienteScript ing = Add<IngredienteScript>(r);
+			ing.back = Obj("Back", r, false);
+			Add<SpriteRenderer>(ing.back);
+			s.recipient[i] = r;
+		}
+		s.upButton = Obj("Arriba", inv, false);
+		s.downButton = Obj("Abajo", inv, false);
+		s.confirmButton = Obj("Confirmar", inv, false);
+		At(s.confirmButton, 0.6f, -0.7f);
+		Add<BoxCollider2D>(s.confirmButton).size = new Vector2(0.2f, 0.2f);
+		Add<InventarioEsenciasConfirmScript>(s.confirmButton);
+		Texture2D white = new Texture2D(400, 200);
+		Color[] pixels = new Color[400 * 200];
+		for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.white;
+		white.SetPixels(pixels);
+		s.mask = Add<SpriteRenderer>(Obj("Mascara", inv));
+		s.mask.sprite = Sprite.Create(white, new Rect(0f, 0f, 400f, 200f), new Vector2(0.5f, 0.5f), 100f);
+		s.slotsLeft = Obj("FormulasEscuchadas", inv).transform;
+		TextMeshObj("Titulo", s.slotsLeft.gameObject);
+		s.slotsRight = Obj("FormulasAprendidas", inv).transform;
+		s.slotsRight.localPosition = new Vector3(1.2f, 0f, 0f);
+		TextMeshObj("Titulo", s.slotsRight.gameObject);
+		s.botonEscuchada = Fading("BotonEscuchada", inv, false, false);
+		Add<FormulaEscuchadaSlot>(s.botonEscuchada).inventory = s;
+		s.iconoEscuchada = Fading("IconoEscuchada", inv, false);
+		s.botonAprendida = Fading("BotonAprendida", inv, false, false);
+		Add<BoxCollider2D>(s.botonAprendida).size = new Vector2(0.12f, 0.15f);
+		Add<FormulaAprendidaSlot>(s.botonAprendida).inventory = s;
+		s.iconoAprendida = Fading("IconoAprendida", inv, false);
+		return inv;
+	}
+
+	// The essence monolith's panel: the player's nine essences above (with their amounts), the monolith's nine
+	// slots below, confirm; the background is a blank 4 x 2.4 units sprite.
+	private GameObject MonolithPanel()
+	{
+		GameObject go = Obj("InterfazMonolito", interfaces, false);
+		Add<tk2dSpriteAnimator>(go);
+		InterfazMonolitoScript panel = Add<InterfazMonolitoScript>(go);
+		panel.fondo = Obj("Fondo", go);
+		Mask(panel.fondo, 400, 240);
+		Off(Add<FadeOutScript>(panel.fondo));
+		int n = 9;
+		panel.botonesInventario = new GameObject[n];
+		panel.iconosInventario = new GameObject[n];
+		panel.cantidadesInventario = new GameObject[n];
+		panel.botonesMonolito = new GameObject[n];
+		panel.iconosMonolito = new GameObject[n];
+		for (int i = 0; i < n; i++)
+		{
+			float x = -1.6f + i * 0.4f;
+			panel.botonesInventario[i] = MonolithSlot<MonolitoEsencia>("Esencia" + i, go, x, 0.5f, i, out panel.iconosInventario[i]);
+			panel.cantidadesInventario[i] = TextMeshObj("Cantidad" + i, go).gameObject;
+			Add<tk2dTextMesh>(panel.cantidadesInventario[i]);
+			panel.botonesMonolito[i] = MonolithSlot<MonolitoIngrediente>("Ingrediente" + i, go, x, -0.2f, i, out panel.iconosMonolito[i]);
+		}
+		panel.botonConfirmar = Fading("Confirmar", go, false);
+		At(panel.botonConfirmar, 0f, -0.8f);
+		Add<BoxCollider2D>(panel.botonConfirmar).size = new Vector2(0.3f, 0.2f);
+		Add<MonolitoBotonConfirmar>(panel.botonConfirmar).back = Obj("Back", panel.botonConfirmar, false);
+		return go;
+	}
+
+	private GameObject MonolithSlot<T>(string name, GameObject parent, float x, float y, int index, out GameObject icon) where T : MonoBehaviour
+	{
+		GameObject button = Fading(name, parent, true, false);
+		At(button, x, y);
+		Add<BoxCollider2D>(button).size = new Vector2(0.3f, 0.3f);
+		icon = Fading("Icono", button);
+		tk2dSpriteAnimator anim = Add<tk2dSpriteAnimator>(icon);
+		T slot = Add<T>(button);
+		typeof(T).GetField("index").SetValue(slot, index);
+		typeof(T).GetField("animator").SetValue(slot, anim);
+		return button;
+	}
+
+	// The three travel maps (transport platforms, tunnels, mirrors): each a frame, title and layers over a blank
+	// 4 x 3 units background; the sceneries add their icons, routes and buttons.
+	private GameObject TravelMaps(out GameObject tuneles, out GameObject espejos)
+	{
+		GameObject transportes = Obj("InterfazTransportes", interfaces, false);
+		InterfazTransportesScript it = Add<InterfazTransportesScript>(transportes);
+		MapPanel(transportes, out it.fondo, out it.marco, out it.titulo, out it.enlacesDirectos);
+		it.fondoAlpha = 0.8f;
+		it.areas = Obj("Areas", transportes);
+		it.iconos = Obj("Iconos", transportes);
+		it.caminos = Obj("Caminos", transportes);
+		it.botones = Obj("Botones", transportes, false);
+
+		tuneles = Obj("InterfazTuneles", interfaces, false);
+		InterfazTunelesScript itu = Add<InterfazTunelesScript>(tuneles);
+		MapPanel(tuneles, out itu.fondo, out itu.marco, out itu.titulo, out itu.enlacesDirectos);
+		itu.fondoAlpha = 0.8f;
+		itu.caminosFijos = Add<tk2dSprite>(Obj("CaminosFijos", tuneles));
+		itu.area = Add<tk2dSprite>(Obj("Area", tuneles));
+		itu.iconos = Obj("Iconos", tuneles);
+		itu.caminos = Obj("Caminos", tuneles);
+		itu.botones = Obj("Botones", tuneles, false);
+
+		espejos = Obj("InterfazEspejos", interfaces, false);
+		InterfazEspejosScript ie = Add<InterfazEspejosScript>(espejos);
+		MapPanel(espejos, out ie.fondo, out ie.marco, out ie.titulo, out ie.enlacesDirectos);
+		ie.fondoAlpha = 0.8f;
+		ie.caminosFijos = Add<tk2dSprite>(Obj("CaminosFijos", espejos));
+		ie.area = Add<tk2dSprite>(Obj("Area", espejos));
+		ie.iconos = Obj("Iconos", espejos);
+		ie.caminos = Obj("Caminos", espejos);
+		ie.botones = Obj("Botones", espejos, false);
+		return transportes;
+	}
+
+	private void MapPanel(GameObject ui, out SpriteRenderer fondo, out tk2dBaseSprite marco, out tk2dSprite titulo, out tk2dSprite enlaces)
+	{
+		fondo = Mask(Obj("Fondo", ui), 400, 300);
+		marco = Add<tk2dSlicedSprite>(Obj("Marco", ui));
+		titulo = Add<tk2dSprite>(Obj("Titulo", ui));
+		Add<MeshRenderer>(titulo.gameObject);
+		TextMeshObj("Texto", titulo.gameObject);
+		enlaces = Add<tk2dSprite>(Obj("EnlacesDirectos", ui));
 	}
 
 	// A spirit the walker meets (the dreamer child): a character with its fades and 3D sound settings.

@@ -16,8 +16,7 @@ public class EssenceTests : StoryTest
 	{
 		// The scene's meditation switch (the dev panel's flag that a new game copies to Settings.meditation).
 		scene.main.GetComponent<DevController>().meditation = true;
-		MeditationInterfaces();
-		inventory = EssenceInventory();
+		inventory = scene.gameInit.inventarioEsencias.GetComponent<InventarioEsenciasScript>();
 
 		// A street lamp that sounds the light-seed formula and holds three light essences.
 		farola = SceneryObject("Farola", new Vector2(1.2f, 0.4f), "escuchar");
@@ -156,91 +155,6 @@ public class EssenceTests : StoryTest
 		Assert.True(RunUntil(() => InterfacesCaminanteScript.meditation && !InterfacesCaminanteScript.interactionLock, 8f));
 		session.Key(KeyCode.M);
 		Assert.True(RunUntil(() => InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f));
-	}
-
-	private static T Ensure<T>(GameObject go) where T : Component
-	{
-		return go.GetComponent<T>() ?? GameScene.Add<T>(go);
-	}
-
-	/// The meditation parts the walker's interfaces show (halo, sitting walker, background, filter) and the
-	/// description panel the forge fades.
-	private void MeditationInterfaces()
-	{
-		InterfacesCaminanteScript ic = scene.caminante.GetComponent<InterfacesCaminanteScript>();
-		Ensure<tk2dSprite>(ic.meditacionCaminante);
-		Ensure<tk2dSpriteAnimator>(ic.meditacionCaminante);
-		Ensure<FadeOutScript>(ic.meditacionCaminante).enabled = false;
-		Ensure<MeditacionFiltroScript>(ic.meditacionFiltro);
-		GameObject descripciones = scene.gameInit.interfazDescripciones;
-		Ensure<tk2dSprite>(descripciones);
-		Ensure<FadeInScript>(descripciones).enabled = false;
-		Ensure<FadeOutScript>(descripciones).enabled = false;
-		Ensure<tk2dSprite>(ic.interfazFormulas);
-		Ensure<FadeInScript>(ic.interfazFormulas).enabled = false;
-		Ensure<FadeOutScript>(ic.interfazFormulas).enabled = false;
-	}
-
-	/// The essence inventory: six essence slots, the three-slot recipient, the page and confirm buttons, its
-	/// mask (all white: the whole panel) and the heard and learnt formula grids.
-	private InventarioEsenciasScript EssenceInventory()
-	{
-		GameObject inv = scene.gameInit.inventarioEsencias;
-		InventarioEsenciasScript s = inv.GetComponent<InventarioEsenciasScript>();
-		if (s != null) return s;
-		GameScene.Add<tk2dSprite>(inv);
-		GameScene.Add<MeshRenderer>(inv);
-		GameScene.Add<tk2dSpriteAnimator>(inv);
-		s = GameScene.Add<InventarioEsenciasScript>(inv);
-		s.essences = new GameObject[6];
-		for (int i = 0; i < s.essences.Length; i++)
-		{
-			GameObject e = scene.Fading("Esencia" + i, inv);
-			GameScene.At(e, -1.5f + i * 0.3f, 0.7f);
-			GameScene.Add<tk2dSpriteAnimator>(e);
-			GameScene.Add<BoxCollider2D>(e).size = new Vector2(0.2f, 0.2f);
-			EsenciaScript es = GameScene.Add<EsenciaScript>(e);
-			es.cantidad = scene.TextMeshObj("Cantidad", e).gameObject;
-			GameScene.Add<tk2dTextMesh>(es.cantidad);
-			s.essences[i] = e;
-		}
-		s.recipient = new GameObject[3];
-		for (int i = 0; i < s.recipient.Length; i++)
-		{
-			GameObject r = scene.Fading("Ingrediente" + i, inv);
-			GameScene.At(r, -0.6f + i * 0.3f, -0.7f);
-			GameScene.Add<tk2dSpriteAnimator>(r);
-			GameScene.Add<BoxCollider2D>(r).size = new Vector2(0.2f, 0.2f);
-			IngredienteScript ing = GameScene.Add<IngredienteScript>(r);
-			ing.back = scene.Obj("Back", r, false);
-			GameScene.Add<SpriteRenderer>(ing.back);
-			s.recipient[i] = r;
-		}
-		s.upButton = scene.Obj("Arriba", inv, false);
-		s.downButton = scene.Obj("Abajo", inv, false);
-		s.confirmButton = scene.Obj("Confirmar", inv, false);
-		GameScene.At(s.confirmButton, 0.6f, -0.7f);
-		GameScene.Add<BoxCollider2D>(s.confirmButton).size = new Vector2(0.2f, 0.2f);
-		GameScene.Add<InventarioEsenciasConfirmScript>(s.confirmButton);
-		Texture2D white = new Texture2D(400, 200);
-		Color[] pixels = new Color[400 * 200];
-		for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.white;
-		white.SetPixels(pixels);
-		s.mask = GameScene.Add<SpriteRenderer>(scene.Obj("Mascara", inv));
-		s.mask.sprite = Sprite.Create(white, new Rect(0f, 0f, 400f, 200f), new Vector2(0.5f, 0.5f), 100f);
-		s.slotsLeft = scene.Obj("FormulasEscuchadas", inv).transform;
-		scene.TextMeshObj("Titulo", s.slotsLeft.gameObject);
-		s.slotsRight = scene.Obj("FormulasAprendidas", inv).transform;
-		s.slotsRight.localPosition = new Vector3(1.2f, 0f, 0f);
-		scene.TextMeshObj("Titulo", s.slotsRight.gameObject);
-		s.botonEscuchada = scene.Fading("BotonEscuchada", inv, false, false);
-		GameScene.Add<FormulaEscuchadaSlot>(s.botonEscuchada).inventory = s;
-		s.iconoEscuchada = scene.Fading("IconoEscuchada", inv, false);
-		s.botonAprendida = scene.Fading("BotonAprendida", inv, false, false);
-		GameScene.Add<BoxCollider2D>(s.botonAprendida).size = new Vector2(0.12f, 0.15f);
-		GameScene.Add<FormulaAprendidaSlot>(s.botonAprendida).inventory = s;
-		s.iconoAprendida = scene.Fading("IconoAprendida", inv, false);
-		return s;
 	}
 
 	/// The object's meditation form (hidden until meditation shows it): its collider, effects, aura and the

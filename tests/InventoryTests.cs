@@ -25,7 +25,6 @@ public class InventoryTests : GameTest
 		return DayTests.NewGame(g =>
 		{
 			Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
-			Props.ActionMenu(g);
 			Props.Text("O_LLAVE", "LLAVE_1");
 			Props.Text("O_CUERDA", "CUERDA_1");
 			Props.Text("O_LAMPARA", "LAMPARA_1");
@@ -48,53 +47,8 @@ public class InventoryTests : GameTest
 			al.anim = GameScene.Add<tk2dSpriteAnimator>(arcon.objetoEscenario);
 			al.arcon = arcon.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
 			al.arcon.accionUsar.AddPersistentListener(al.OpenVault);
-			chest = ChestInterface(g);
-
-			// The night lamp the walker holds up when using it on himself.
-			GameObject lamp = g.caminante.GetComponent<CaminanteObjetosScript>().lamparaNocturna;
-			GameScene.Add<tk2dSprite>(lamp);
-			GameScene.Add<tk2dSpriteAnimator>(lamp);
-			GameScene.Off(GameScene.Add<MovingScript>(lamp)).duration = 0.5f;
-			GameScene.Off(GameScene.Add<FadeInScript>(lamp));
-			GameScene.Off(GameScene.Add<FadeOutScript>(lamp));
+			chest = g.gameInit.interfazArcon.GetComponent<InterfazArconScript>();
 		});
-	}
-
-	/// <summary>The chest's interface (the scene's InterfazArcon): background, both grids' templates, the two buttons.</summary>
-	private static InterfazArconScript ChestInterface(GameScene g)
-	{
-		GameObject ui = g.gameInit.interfazArcon;
-		GameScene.Add<tk2dSprite>(ui);
-		GameScene.Add<tk2dSpriteAnimator>(ui);
-		InterfazArconScript ia = GameScene.Add<InterfazArconScript>(ui);
-		ia.fondo = g.Fading("Fondo", ui, true, false);
-		ia.fondo.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(440, 300), new Rect(0f, 0f, 440f, 300f), new Vector2(0.5f, 0.5f), 100f);
-		ia.inventarioObjetos = g.Obj("InventarioObjetos", ui);
-		GameScene.Add<tk2dSprite>(ia.inventarioObjetos);
-		GameScene.Add<tk2dSpriteAnimator>(ia.inventarioObjetos);
-		ia.slotsArcon = g.Obj("SlotsArcon", ui).transform;
-		ia.slotIcon = g.Fading("SlotIcon", ui, false);
-		GameObject amount = g.Obj("Cantidad", ia.slotIcon);
-		GameScene.Add<tk2dTextMesh>(amount);
-		GameScene.Off(GameScene.Add<FadeInTextScript>(amount));
-		GameScene.Off(GameScene.Add<FadeOutTextScript>(amount));
-		ia.slotButton = g.Fading("SlotButton", ui, false, false);
-		GameScene.At(ia.slotButton, -1f, 0.9f);
-		GameScene.Add<BoxCollider2D>(ia.slotButton).size = new Vector2(0.1f, 0.1f);
-		GameScene.Add<ArconSlot>(ia.slotButton).arcon = ia;
-		ia.botonDejar = g.Fading("BotonDejar", ui, false);
-		GameScene.At(ia.botonDejar, 1.2f, 0.9f);
-		GameScene.Add<BoxCollider2D>(ia.botonDejar).size = new Vector2(0.15f, 0.15f);
-		ArconBotonDejar dejar = GameScene.Add<ArconBotonDejar>(ia.botonDejar);
-		dejar.arcon = ia;
-		dejar.back = g.Obj("Back", ia.botonDejar, false);
-		ia.botonCoger = g.Fading("BotonCoger", ui, false);
-		GameScene.At(ia.botonCoger, 1.2f, 0.6f);
-		GameScene.Add<BoxCollider2D>(ia.botonCoger).size = new Vector2(0.15f, 0.15f);
-		ArconBotonCoger coger = GameScene.Add<ArconBotonCoger>(ia.botonCoger);
-		coger.arcon = ia;
-		coger.back = g.Obj("Back", ia.botonCoger, false);
-		return ia;
 	}
 
 	private void Until(HostSession s, Func<bool> condition, float seconds = 20f)

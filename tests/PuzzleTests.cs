@@ -10,11 +10,6 @@ public class PuzzleTests : StoryTest
 {
 	private static readonly string[] MonolithEssences = { "Apertura", "Caos", "Espacio", "Luz", "Oscuridad", "Orden", "Relacion", "Sonido", "Tiempo" };
 
-	private static T Ensure<T>(GameObject go) where T : Component
-	{
-		return go.GetComponent<T>() ?? GameScene.Add<T>(go);
-	}
-
 	/// A sprite-less collider box of the given size at a local position.
 	private BoxCollider2D Box(string name, GameObject parent, float x, float y, float w = 0.2f, float h = 0.2f)
 	{
@@ -52,47 +47,8 @@ public class PuzzleTests : StoryTest
 		m.objetoPiedra = scene.Fading("PiedraAstral", monolito.gameObject, false);
 		GameScene.Off(GameScene.Add<MovingScript>(m.objetoPiedra));
 		monolito.objetoEscenario.GetComponent<ObjetoEscenarioScript>().accionUsar.AddPersistentListener(m.AbrirInterfaz);
-
-		// The monolith panel: the player's nine essences above, the monolith's nine slots below, confirm.
-		GameObject go = scene.gameInit.interfazMonolito;
-		GameScene.Add<tk2dSpriteAnimator>(go);
-		InterfazMonolitoScript panel = GameScene.Add<InterfazMonolitoScript>(go);
-		panel.fondo = scene.Obj("Fondo", go);
-		Background(panel.fondo, 4f, 2.4f);
-		GameScene.Off(GameScene.Add<FadeOutScript>(panel.fondo));
-		int n = MonolithEssences.Length;
-		panel.botonesInventario = new GameObject[n];
-		panel.iconosInventario = new GameObject[n];
-		panel.cantidadesInventario = new GameObject[n];
-		panel.botonesMonolito = new GameObject[n];
-		panel.iconosMonolito = new GameObject[n];
-		for (int i = 0; i < n; i++)
-		{
-			float x = -1.6f + i * 0.4f;
-			panel.botonesInventario[i] = Slot<MonolitoEsencia>("Esencia" + i, go, x, 0.5f, i, out panel.iconosInventario[i]);
-			panel.cantidadesInventario[i] = scene.TextMeshObj("Cantidad" + i, go).gameObject;
-			GameScene.Add<tk2dTextMesh>(panel.cantidadesInventario[i]);
-			panel.botonesMonolito[i] = Slot<MonolitoIngrediente>("Ingrediente" + i, go, x, -0.2f, i, out panel.iconosMonolito[i]);
-		}
-		panel.botonConfirmar = scene.Fading("Confirmar", go, false);
-		GameScene.At(panel.botonConfirmar, 0f, -0.8f);
-		GameScene.Add<BoxCollider2D>(panel.botonConfirmar).size = new Vector2(0.3f, 0.2f);
-		GameScene.Add<MonolitoBotonConfirmar>(panel.botonConfirmar).back = scene.Obj("Back", panel.botonConfirmar, false);
 		foreach (string e in MonolithEssences) AddText("I_ESENCIA_" + e.ToUpper(), e);
 		return m;
-	}
-
-	private GameObject Slot<T>(string name, GameObject parent, float x, float y, int index, out GameObject icon) where T : MonoBehaviour
-	{
-		GameObject button = scene.Fading(name, parent, true, false);
-		GameScene.At(button, x, y);
-		GameScene.Add<BoxCollider2D>(button).size = new Vector2(0.3f, 0.3f);
-		icon = scene.Fading("Icono", button);
-		tk2dSpriteAnimator anim = GameScene.Add<tk2dSpriteAnimator>(icon);
-		T slot = GameScene.Add<T>(button);
-		typeof(T).GetField("index").SetValue(slot, index);
-		typeof(T).GetField("animator").SetValue(slot, anim);
-		return button;
 	}
 
 	[Fact]

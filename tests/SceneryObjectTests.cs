@@ -21,7 +21,6 @@ public class SceneryObjectTests : GameTest
 		return DayTests.NewGame(g =>
 		{
 			Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
-			Props.ActionMenu(g);
 			Props.Text("O_PIEDRA", "PIEDRA_1", "PIEDRA_2", "PIEDRA_3|status:ROTA");
 			Props.Text("O_LLAVE", "LLAVE_1");
 			GameObject prefabs = Props.Prefabs();
@@ -175,26 +174,6 @@ public class SceneryObjectTests : GameTest
 /// </summary>
 internal static class Props
 {
-	/// <summary>
-	/// The action menu as the scene has it: a tk2d sprite comes with its MeshRenderer (whose bounds close the
-	/// menu on a click beside it), and the menu and the combine entry's icon fade. The description box under the
-	/// pointer plays its animation when an observation changes the text.
-	/// </summary>
-	internal static void ActionMenu(GameScene g)
-	{
-		if (g.gameInit.interfazIdentificacion.GetComponent<tk2dSpriteAnimator>() == null) GameScene.Add<tk2dSpriteAnimator>(g.gameInit.interfazIdentificacion);
-		GameObject menu = g.gameInit.menuAcciones;
-		if (menu.GetComponent<MeshRenderer>() == null) GameScene.Add<MeshRenderer>(menu);
-		Fades(menu);
-		foreach (ObjetoAccionScript a in menu.GetComponentsInChildren<ObjetoAccionScript>(true)) Fades(a.icon);
-	}
-
-	private static void Fades(GameObject go)
-	{
-		if (go.GetComponent<FadeInScript>() == null) GameScene.Off(GameScene.Add<FadeInScript>(go));
-		if (go.GetComponent<FadeOutScript>() == null) GameScene.Off(GameScene.Add<FadeOutScript>(go));
-	}
-
 	/// <summary>A text of the texts resource (the same in both languages): rows "text" or "text|rules".</summary>
 	internal static void Text(string id, params string[] rows)
 	{

@@ -91,22 +91,6 @@ public abstract class StoryTest : GameTest
 		return os;
 	}
 
-	/// The text panel (Globals.interfazTextos) with its text, page counter and background.
-	protected InterfazTextosScript TextsPanel()
-	{
-		GameObject go = scene.gameInit.interfazTextos;
-		InterfazTextosScript panel = go.GetComponent<InterfazTextosScript>();
-		if (panel != null) return panel;
-		GameScene.Add<tk2dSprite>(go);
-		GameScene.Add<MeshRenderer>(go);
-		GameScene.Add<tk2dSpriteAnimator>(go);
-		panel = GameScene.Add<InterfazTextosScript>(go);
-		panel.texto = scene.TextMeshObj("Texto", go).gameObject;
-		panel.pagina = scene.TextMeshObj("Pagina", go).gameObject;
-		panel.fondo = scene.Fading("Fondo", go, true, false);
-		return panel;
-	}
-
 	/// A text of the given pages in every language, as the texts resource holds it.
 	protected static void AddText(string id, params string[] pages)
 	{
@@ -124,7 +108,7 @@ public class TextDialogTests : StoryTest
 
 	public TextDialogTests()
 	{
-		panel = TextsPanel();
+		panel = scene.gameInit.interfazTextos.GetComponent<InterfazTextosScript>();
 		ObjetoScript os = SceneryObject("Pergamino", new Vector2(1f, 0f), "observar");
 		pergamino = GameScene.Add<ObjetoObservarTextoScript>(os.objetoEscenario);
 		pergamino.textId = "text:/TDEMO";

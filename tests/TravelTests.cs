@@ -31,17 +31,6 @@ public class TravelTests : GameTest
 		return c;
 	}
 
-	/// <summary>A map panel's frame, title and layers, as the three travel maps share them (fondo 4 x 3 units at the centre).</summary>
-	private static void MapPanel(GameScene g, GameObject ui, out SpriteRenderer fondo, out tk2dBaseSprite marco, out tk2dSprite titulo, out tk2dSprite enlaces)
-	{
-		fondo = GameScene.Mask(g.Obj("Fondo", ui), 400, 300);
-		marco = GameScene.Add<tk2dSlicedSprite>(g.Obj("Marco", ui));
-		titulo = GameScene.Add<tk2dSprite>(g.Obj("Titulo", ui));
-		GameScene.Add<MeshRenderer>(titulo.gameObject);
-		g.TextMeshObj("Texto", titulo.gameObject);
-		enlaces = GameScene.Add<tk2dSprite>(g.Obj("EnlacesDirectos", ui));
-	}
-
 	/// <summary>A map button of kind T at (x, y): a UI rect of 40 x 40 (0.2 units each way) and its tint image.</summary>
 	private static T MapButton<T>(GameScene g, GameObject botones, string name, float x, float y) where T : Component
 	{
@@ -65,13 +54,7 @@ public class TravelTests : GameTest
 			ConfiguracionEscenario faro = Scenery(g, Faro, "ESCENARIO_FARO", "Rocosa/Faro/Exterior", "Rocosa/Faro/Musica");
 
 			GameObject ui = g.gameInit.interfazTransportes;
-			InterfazTransportesScript it = GameScene.Add<InterfazTransportesScript>(ui);
-			MapPanel(g, ui, out it.fondo, out it.marco, out it.titulo, out it.enlacesDirectos);
-			it.fondoAlpha = 0.8f;
-			it.areas = g.Obj("Areas", ui);
-			it.iconos = g.Obj("Iconos", ui);
-			it.caminos = g.Obj("Caminos", ui);
-			it.botones = g.Obj("Botones", ui, false);
+			InterfazTransportesScript it = ui.GetComponent<InterfazTransportesScript>();
 			botonPalacio = MapButton<BotonTransporte>(g, it.botones, "Palacio", 1f, 0.5f);
 			botonPalacio.textId = "ESCENARIO_PALACIO";
 			botonPalacio.areaId = "ESCENARIO_LLANURA";
@@ -235,21 +218,13 @@ public class TravelTests : GameTest
 	{
 		return DayTests.NewGame(g =>
 		{
-			GameScene.Off(GameScene.Add<MovingScript>(g.caminante));
 			ConfiguracionEscenario lago = Scenery(g, Lago, "ESCENARIO_LAGO_ESPEJADO", "LagoEspejado/Interior", "LagoEspejado/Musica");
 			sendaLlanura = MirrorPath(g, g.firstScenery, "EspejoLlanura", "REFLEJO_ESCENARIO_LLANURA", false);
 			sendaLlanura.espejo.objetoEscenario.GetComponent<ObjetoEscenarioScript>().allowedActions = new[] { "usar" };
 			sendaLago = MirrorPath(g, lago, "ReflejoLagoLlanura", "REFLEJO_LAGO_LLANURA", true);
 
 			GameObject ui = g.gameInit.interfazEspejos;
-			InterfazEspejosScript ie = GameScene.Add<InterfazEspejosScript>(ui);
-			MapPanel(g, ui, out ie.fondo, out ie.marco, out ie.titulo, out ie.enlacesDirectos);
-			ie.fondoAlpha = 0.8f;
-			ie.caminosFijos = GameScene.Add<tk2dSprite>(g.Obj("CaminosFijos", ui));
-			ie.area = GameScene.Add<tk2dSprite>(g.Obj("Area", ui));
-			ie.iconos = g.Obj("Iconos", ui);
-			ie.caminos = g.Obj("Caminos", ui);
-			ie.botones = g.Obj("Botones", ui, false);
+			InterfazEspejosScript ie = ui.GetComponent<InterfazEspejosScript>();
 			botonLago = MapButton<BotonEspejo>(g, ie.botones, "ESCENARIO_LAGO_ESPEJADO", 0f, 0f);
 			botonLago.textId = "ESCENARIO_LAGO_ESPEJADO";
 			botonFaroEspejo = MapButton<BotonEspejo>(g, ie.botones, "ESCENARIO_FARO", 1f, 0.5f);
@@ -351,14 +326,7 @@ public class TravelTests : GameTest
 			SendaOscuraScript tunelFaro = Tunnel(g, faro, "TunelFaro", "TUNEL_ESCENARIO_FARO");
 
 			GameObject ui = g.gameInit.interfazTuneles;
-			InterfazTunelesScript it = GameScene.Add<InterfazTunelesScript>(ui);
-			MapPanel(g, ui, out it.fondo, out it.marco, out it.titulo, out it.enlacesDirectos);
-			it.fondoAlpha = 0.8f;
-			it.caminosFijos = GameScene.Add<tk2dSprite>(g.Obj("CaminosFijos", ui));
-			it.area = GameScene.Add<tk2dSprite>(g.Obj("Area", ui));
-			it.iconos = g.Obj("Iconos", ui);
-			it.caminos = g.Obj("Caminos", ui);
-			it.botones = g.Obj("Botones", ui, false);
+			InterfazTunelesScript it = ui.GetComponent<InterfazTunelesScript>();
 			botonTunelFaro = MapButton<BotonTunel>(g, it.botones, "ESCENARIO_FARO", 1f, 0.5f);
 			botonTunelFaro.textId = "ESCENARIO_FARO";
 			botonTunelGuarida = MapButton<BotonTunel>(g, it.botones, "ESCENARIO_LLANURA", -1f, 0.5f);
