@@ -443,6 +443,13 @@ public class GameScene
 		dev.debugHUDObj = TextObj("DebugHUD", main, "", false).gameObject;
 		Off(Add<ScreenRecorder>(main));
 		Add<FullscreenController>(main);
+		// The developer tools' sound-event table (its events are the sound project's data: none here) and the
+		// Sound panel's animation preview.
+		Add<FMODEvents>(Obj("FMODEvents", main));
+		dev.animatorPreview = Obj("AnimatorPreview", main, false);
+		Add<tk2dSprite>(dev.animatorPreview);
+		Add<tk2dSpriteAnimator>(dev.animatorPreview);
+		Add<SpriteRenderer>(Obj("Fondo", dev.animatorPreview));
 		gameInit = Add<GameInit>(main);
 		TimeScript ts = Add<TimeScript>(main);
 		ts.debugHUD = dev.debugHUDObj;

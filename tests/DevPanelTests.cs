@@ -76,12 +76,12 @@ internal static class Imgui
 public class DevPanelTests : GameTest
 {
 	/// <summary>
-	/// The objects the developer tools' scene adds to the game's: the sound-event table (FMODEvents) with a
-	/// pending event and two studio events, one of each called in the first scenery, and the animation preview.
+	/// The sound-event table the developer tools read (the host's FMODEvents): a pending event and two studio
+	/// events, one of each called in the first scenery.
 	/// </summary>
 	internal static void DevScene(GameScene g)
 	{
-		FMODEvents table = GameScene.Add<FMODEvents>(g.Obj("FMODEvents", g.main));
+		FMODEvents table = g.main.GetComponentInChildren<FMODEvents>(true);
 		FMODEvents.FMODEvent Event(string path, bool is3D, string playMode, params FMODEvents.FMODEvent.EventCall[] calls)
 		{
 			return new FMODEvents.FMODEvent { eventPath = path, event3D = is3D, minDistance = is3D ? 1f : 0f, maxDistance = is3D ? 10f : 0f, playMode = playMode, length = 2f, maxInstances = 65, stealing = "", calls = calls };
@@ -92,11 +92,6 @@ public class DevPanelTests : GameTest
 			Event("Ambientes/Antano/Llanura", false, "LOOP", new FMODEvents.FMODEvent.EventCall { objectPath = "GameInit", scenery = GameScene.FirstScenery, script = "EnvironmentSoundManager", notes = "Viento" }),
 			Event("FX/Personajes/Pasos_3D", true, "ONESHOT"),
 		};
-		DevController dev = g.main.GetComponent<DevController>();
-		dev.animatorPreview = g.Obj("AnimatorPreview", g.main, false);
-		GameScene.Add<tk2dSprite>(dev.animatorPreview);
-		GameScene.Add<tk2dSpriteAnimator>(dev.animatorPreview);
-		GameScene.Add<SpriteRenderer>(g.Obj("Fondo", dev.animatorPreview));
 	}
 
 	/// <summary>A game under way in the developer tools' scene, and the errors the game logs from then on.</summary>
