@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -22,24 +24,27 @@ public class ToolTests : GameTest
 	}
 
 	/// <summary>
-	/// The encoder the tool runs from the working folder (ffmpeg/ffmpeg.exe): a stand-in program that notes each
-	/// run's arguments and the frames there, and writes the output file it is given.
+	/// The encoder the tool runs from the working folder (ffmpeg/ffmpeg.exe): the stand-in in stubs/ffmpeg, which
+	/// hands on to the system's ffmpeg.
 	/// </summary>
-	private string Encoder()
+	private void Encoder([CallerFilePath] string source = "")
 	{
-		string dir = Path.Combine(workDirectory, "ffmpeg");
-		Directory.CreateDirectory(dir);
-		string runs = Path.Combine(dir, "runs.txt");
-		string exe = Path.Combine(dir, "ffmpeg.exe");
-		File.WriteAllText(exe, "#!/bin/sh\necho \"$@\" >> '" + runs + "'\nfor a; do out=\"$a\"; done\nls \"$(dirname \"$out\")\" >> '" + runs + "'\ntouch \"$out\"\n");
-		File.SetUnixFileMode(exe, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
-		return runs;
+		Directory.CreateSymbolicLink(Path.Combine(workDirectory, "ffmpeg"), Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "../stubs/ffmpeg")));
+	}
+
+	/// <summary>What ffprobe reads in a video: its codec, its size and the frames it decodes.</summary>
+	private static string Probe(string file)
+	{
+		Process p = Process.Start(new ProcessStartInfo("ffprobe", "-v error -count_frames -show_entries stream=codec_name,width,height,nb_read_frames -of compact=p=0 \"" + file + "\"") { RedirectStandardOutput = true });
+		string info = p.StandardOutput.ReadToEnd().Trim();
+		p.WaitForExit();
+		return info;
 	}
 
 	[Fact]
 	public void TheAnimationToolBrowsesTheLibrariesPlaysStepsAndExportsTheFrames()
 	{
-		string runs = Encoder();
+		Encoder();
 		HostSession s = HostSession.Animations(TextWriter.Null);
 		CatchErrors();
 		TK2DAnimationManager tool = s.AnimationTool;
@@ -87,19 +92,24 @@ public class ToolTests : GameTest
 		Imgui.Click(s, x + first + back + next, steps);
 		Assert.Equal(animator.CurrentClip.frames.Length - 1, animator.CurrentFrame);
 
-		// Export: under the tree, one frame a picture, then the encoder makes the video and the GIF of them.
+		// Export two clips ticked in the tree (their boxes lie right of the 245-wide clip buttons): each is captured
+		// one frame a picture, then ffmpeg makes its video (at 24 fps) and its GIF of them.
+		List<Vector2> boxes = Imgui.Runs(s, 272f, left[1].x, left[1].y);
+		Imgui.Click(s, 272f, boxes[0].x + 4f);
+		Imgui.Click(s, 272f, boxes[1].x + 4f);
 		Vector2 export = Imgui.Runs(s, 15f, Screen.height - 150f, Screen.height)[0];
-		Imgui.Click(s, 15f, export.x + 4f);
+		Imgui.Click(s, 15f + Imgui.ButtonSize("Export").x + 4f, export.x + 4f);
 		s.RunSeconds(1f);
 		string folder = Path.Combine(tool.exportPath, "Caminante");
-		Assert.True(File.Exists(Path.Combine(folder, "Idle-Up.mp4")));
-		Assert.True(File.Exists(Path.Combine(folder, "Idle-Up.gif")));
-		string[] log = File.ReadAllLines(runs);
-		Assert.StartsWith("-r 12 -i " + folder + "/Idle-Up_%d.png -c:v libx264", log[0]);
-		for (int i = 0; i < 8; i++) Assert.Contains("Idle-Up_" + i + ".png", log);
+		foreach (string clip in new[] { "Idle-Down", "Idle-Up" })
+		{
+			Assert.Equal("codec_name=h264|width=400|height=400|nb_read_frames=16", Probe(Path.Combine(folder, clip + ".mp4")));
+			Assert.Equal("codec_name=gif|width=400|height=400|nb_read_frames=8", Probe(Path.Combine(folder, clip + ".gif")));
+		}
 		// The frames are gone once encoded, and the tool shows itself again.
 		Assert.Empty(Directory.GetFiles(folder, "*.png"));
 		Assert.True(tool.captureArea.gameObject.activeSelf);
+		Assert.True(Imgui.ControlAt(s, 15f, export.x + 4f));
 		Assert.Empty(errors);
 	}
 
