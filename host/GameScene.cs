@@ -104,6 +104,20 @@ public class GameScene
 
 	public static void At(GameObject go, float x, float y) { go.transform.localPosition = new Vector3(x, y, 0f); }
 
+	/// A square collider of the given side with the scene's pointer trigger on it (see HostMouseEvents).
+	public static HostMouseEvents Trigger(GameObject go, float size)
+	{
+		Add<BoxCollider2D>(go).size = new Vector2(size, size);
+		return Add<HostMouseEvents>(go);
+	}
+
+	/// A listener that hands a mouse message on to a component of another object.
+	public static UnityAction Message(MonoBehaviour target, string message)
+	{
+		MethodInfo m = target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		return () => m.Invoke(target, null);
+	}
+
 	/// A menu button: a Text label (a MenuText of textId unless null), a background Image child, the MenuEvents
 	/// kind T, a ButtonNavigation with that index, and the listener the scene wires to its onClick.
 	public T Button<T>(string name, GameObject parent, string textId, int index, float y, UnityAction onClick, bool profileText = false, bool navigation = true) where T : MenuEvents
@@ -296,10 +310,65 @@ public class GameScene
 			Add<SpriteRenderer>(inv.backs[i]);
 		}
 		ic.inventarioObjetos = inventarioObjetos;
+		// The bar hangs from the top edge of the screen (placed there each frame), in native pixels (scale 0.01):
+		// as it opens its canvas slides 44 pixels down, which brings the buttons and slots into the pointer's zone.
+		PosicionamientoInventarioScript barraPos = Add<PosicionamientoInventarioScript>(barra);
+		barraPos.canvasPosition = Anchor("BarraPosition", 960f, 1080f);
+		barraPos.update = true;
+		barra.transform.localPosition = new Vector3(0f, -1.13f, 0f);
+		barra.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+		// The scene's event triggers on the bar: a button shows its name while pointed at and runs its action on a
+		// click (the notebook opens on the button's tab); a slot is hovered and selected; the eye describes the
+		// selected object.
+		void Notebook(string tab)
+		{
+			if (InterfacesCaminanteScript.interactionLock || !BarraSuperiorScript.opened || BarraSuperiorScript.closing) return;
+			bs.StartCoroutine(bs.Hide());
+			Globals.interfazTextosLogros.SetActive(true);
+			cs.StartCoroutine(Globals.interfazTextosLogros.GetComponent<InterfazTextosLogrosScript>().AbrirInterfazSub(tab));
+		}
+		UnityAction[] acciones =
+		{
+			() => main.GetComponent<TimeScript>().MementoMori(), () => main.GetComponent<TimeScript>().FastForward(),
+			inv.DropObject, inv.UseObject, ic.StartMeditation,
+			() => Notebook("Mapa"), () => Notebook("Textos"), () => Notebook("Logros"), cs.ShowMenu,
+		};
+		for (int i = 0; i < botones.Length; i++)
+		{
+			int b = i;
+			At(bs.buttons[i], i < 5 ? -440f + i * 50f : 240f + (i - 4) * 50f, -22f);
+			HostMouseEvents e = Trigger(bs.buttons[i], 40f);
+			e.over = () => bs.MouseOverButton(b);
+			e.exit = () => bs.MouseExitButton(b);
+			e.click = acciones[i];
+		}
+		for (int i = 0; i < inv.slots.Length; i++)
+		{
+			int n = i;
+			At(inv.slots[i], -175f + i * 50f, -22f);
+			At(inv.backs[i], -175f + i * 50f, -22f);
+			HostMouseEvents e = Trigger(inv.slots[i], 40f);
+			e.enter = () => inv.MouseOverObject(n);
+			e.exit = () => inv.MouseExitObject(n);
+			e.click = () => inv.SelectObject(n);
+		}
+		GameObject ojo = Obj("Ojo", inventarioObjetos);
+		At(ojo, 215f, -22f);
+		HostMouseEvents ojoEvents = Trigger(ojo, 40f);
+		ojoEvents.enter = inv.MouseOverEye;
+		ojoEvents.exit = inv.MouseExitEye;
 
 		GameObject meditacion = Obj("InterfazMeditacion", interfaces);
 		ic.meditacionHalo = Obj("Halo", meditacion, false); Add<tk2dSpriteAnimator>(ic.meditacionHalo);
-		ic.meditacionCaminante = Obj("Caminante", meditacion); Add<BoxCollider2D>(ic.meditacionCaminante);
+		ic.meditacionCaminante = Obj("Caminante", meditacion, false); Add<BoxCollider2D>(ic.meditacionCaminante).enabled = false;
+		// The halo and the meditating walker show where the walker sits; the pointer on the meditating walker
+		// reaches the walker's InterfacesCaminanteScript, whose mouse messages open and close the essences.
+		Add<PosicionamientoInventarioScript>(ic.meditacionHalo);
+		Add<PosicionamientoInventarioScript>(ic.meditacionCaminante);
+		HostMouseEvents walkerEvents = Add<HostMouseEvents>(ic.meditacionCaminante);
+		walkerEvents.over = Message(ic, "OnMouseOver");
+		walkerEvents.exit = Message(ic, "OnMouseExit");
+		walkerEvents.click = Message(ic, "OnMouseUpAsButton");
 		Add<tk2dSprite>(ic.meditacionCaminante);
 		Add<tk2dSpriteAnimator>(ic.meditacionCaminante);
 		Off(Add<FadeOutScript>(ic.meditacionCaminante));
@@ -428,7 +497,21 @@ public class GameScene
 		walkerNav.navegacion = firstNavigation;
 
 		objetos = Obj("Objetos");
-		Add<ObjetosScript>(objetos);
+		ObjetosScript objetosScript = Add<ObjetosScript>(objetos);
+		// The essences the formulas name, and a blank inventory object for each object they make (prefabs: assets,
+		// outside the scene).
+		List<string> esencias = new List<string>();
+		List<ObjetoScript> forjables = new List<ObjetoScript>();
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		foreach (Formula f in Globals.GetFormulas())
+		{
+			foreach (string e in f.recipe.Split('+')) if (!esencias.Contains(e)) esencias.Add(e);
+			forjables.Add(InventoryObject(f.result, prefabs));
+		}
+		esencias.Sort();
+		objetosScript.essences = esencias.ToArray();
+		objetosScript.inventoryObjects = forjables.ToArray();
 
 		GameObject pointPrefab = Obj("PointPrefab", interfaces, false);
 		Add<SpriteRenderer>(pointPrefab);
@@ -467,6 +550,8 @@ public class GameScene
 		gi.puntero = puntero;
 		gi.barraOpciones = barra;
 		gi.interfazMeditacion = meditacion;
+		// The scene's meditation switch (a new game copies it to Settings.meditation).
+		dev.meditation = true;
 		gi.inventarioEsencias = ic.inventarioEsencias;
 		gi.inventarioObjetos = inventarioObjetos;
 		gi.interfazDescripciones = descripciones;
@@ -528,28 +613,44 @@ public class GameScene
 		ArconBotonCoger coger = Add<ArconBotonCoger>(ia.botonCoger);
 		coger.arcon = ia;
 		coger.back = Obj("Back", ia.botonCoger, false);
+		// The eye beside the carried objects: it describes the selected one.
+		GameObject ojo = Obj("Ojo", ia.inventarioObjetos);
+		At(ojo, 0f, 0.9f);
+		Add<BoxCollider2D>(ojo).size = new Vector2(0.1f, 0.1f);
+		Add<ArconOjo>(ojo).arcon = ia;
 		return ui;
 	}
 
-	// The text panel: the text, its page counter and background.
+	// The text panel: a blank 5 x 3.4 units sprite (a click beside it closes the text), the text, its page counter,
+	// background and page buttons.
 	private GameObject TextsPanel()
 	{
 		GameObject go = Obj("InterfazTextos", interfaces, false);
-		Add<tk2dSprite>(go);
+		Add<tk2dSprite>(go).dimensions = new Vector2(500f, 340f);
 		Add<MeshRenderer>(go);
 		Add<tk2dSpriteAnimator>(go);
 		InterfazTextosScript panel = Add<InterfazTextosScript>(go);
 		panel.texto = TextMeshObj("Texto", go).gameObject;
 		panel.pagina = TextMeshObj("Pagina", go).gameObject;
 		panel.fondo = Fading("Fondo", go, true, false);
+		GameObject arriba = Obj("Arriba", go);
+		At(arriba, 2.2f, 1.4f);
+		Add<BoxCollider2D>(arriba).size = new Vector2(0.3f, 0.3f);
+		Add<InterfazTextosUpScript>(arriba).interfazTextos = panel;
+		GameObject abajo = Obj("Abajo", go);
+		At(abajo, 2.2f, -1.4f);
+		Add<BoxCollider2D>(abajo).size = new Vector2(0.3f, 0.3f);
+		Add<InterfazTextosDownScript>(abajo).interfazTextos = panel;
 		return go;
 	}
 
-	// The essence inventory: six essence slots, the three-slot recipient, the page and confirm buttons, its
-	// mask (all white: the whole panel) and the heard and learnt formula grids.
+	// The essence inventory, placed at the walker as it opens (he sits in its middle): six essence slots, the
+	// three-slot recipient, the page and confirm buttons, its mask (all white: the whole panel) and the heard and
+	// learnt formula grids with their page buttons.
 	private GameObject EssenceInventory()
 	{
 		GameObject inv = Obj("InventarioEsencias", interfaces, false);
+		Add<PosicionamientoInventarioScript>(inv);
 		Add<tk2dSprite>(inv);
 		Add<MeshRenderer>(inv);
 		Add<tk2dSpriteAnimator>(inv);
@@ -578,8 +679,8 @@ public class GameScene
 			Add<SpriteRenderer>(ing.back);
 			s.recipient[i] = r;
 		}
-		s.upButton = Obj("Arriba", inv, false);
-		s.downButton = Obj("Abajo", inv, false);
+		s.upButton = PageButton<InventarioEsenciasUpScript>("Arriba", inv, -1.8f, 0.7f, false);
+		s.downButton = PageButton<InventarioEsenciasDownScript>("Abajo", inv, 0.3f, 0.7f, false);
 		s.confirmButton = Obj("Confirmar", inv, false);
 		At(s.confirmButton, 0.6f, -0.7f);
 		Add<BoxCollider2D>(s.confirmButton).size = new Vector2(0.2f, 0.2f);
@@ -591,11 +692,17 @@ public class GameScene
 		s.mask = Add<SpriteRenderer>(Obj("Mascara", inv));
 		s.mask.sprite = Sprite.Create(white, new Rect(0f, 0f, 400f, 200f), new Vector2(0.5f, 0.5f), 100f);
 		s.slotsLeft = Obj("FormulasEscuchadas", inv).transform;
+		s.slotsLeft.localPosition = new Vector3(-1.9f, 0.35f, 0f);
 		TextMeshObj("Titulo", s.slotsLeft.gameObject);
 		s.slotsRight = Obj("FormulasAprendidas", inv).transform;
-		s.slotsRight.localPosition = new Vector3(1.2f, 0f, 0f);
+		s.slotsRight.localPosition = new Vector3(1f, 0.35f, 0f);
 		TextMeshObj("Titulo", s.slotsRight.gameObject);
+		PageButton<FormulasEscuchadasUpScript>("EscuchadasArriba", inv, -1.75f, -0.75f);
+		PageButton<FormulasEscuchadasDownScript>("EscuchadasAbajo", inv, -1.15f, -0.75f);
+		PageButton<FormulasAprendidasUpScript>("AprendidasArriba", inv, 1.15f, -0.75f);
+		PageButton<FormulasAprendidasDownScript>("AprendidasAbajo", inv, 1.75f, -0.75f);
 		s.botonEscuchada = Fading("BotonEscuchada", inv, false, false);
+		Add<BoxCollider2D>(s.botonEscuchada).size = new Vector2(0.12f, 0.15f);
 		Add<FormulaEscuchadaSlot>(s.botonEscuchada).inventory = s;
 		s.iconoEscuchada = Fading("IconoEscuchada", inv, false);
 		s.botonAprendida = Fading("BotonAprendida", inv, false, false);
@@ -603,6 +710,60 @@ public class GameScene
 		Add<FormulaAprendidaSlot>(s.botonAprendida).inventory = s;
 		s.iconoAprendida = Fading("IconoAprendida", inv, false);
 		return inv;
+	}
+
+	// A page button of the essence inventory: its highlight sprite, a collider and its script.
+	private GameObject PageButton<T>(string name, GameObject parent, float x, float y, bool active = true) where T : MonoBehaviour
+	{
+		GameObject go = Obj(name, parent, active);
+		At(go, x, y);
+		Add<SpriteRenderer>(go);
+		Add<BoxCollider2D>(go).size = new Vector2(0.2f, 0.2f);
+		Add<T>(go);
+		return go;
+	}
+
+	// A blank inventory object (the prefab the forge, the inventory and a drop copy): its inventory form, its scenery
+	// form to take it (collider, effects, aura, levitation, the take script) and its meditation form (the forge's
+	// effect and a closed essence). Its texts are its inventory text (I + the name in capitals).
+	private ObjetoScript InventoryObject(string name, GameObject holder)
+	{
+		GameObject root = Obj(name, holder);
+		ObjetoScript os = Add<ObjetoScript>(root);
+		os.objectName = name;
+		os.prefab = root.transform;
+		os.spriteInventario = "I" + name;
+		os.inventarioTextoId = os.escenarioTextoId = "I" + name.ToUpperInvariant();
+		os.objetoInventario = Obj("Inventario", root, false);
+		// The objects InventarioObjetosScript.UseObject uses on the walker.
+		string[] selfUsable = { "BombaHumo", "CantimploraJade", "CapaEterea", "LamparaNocturna", "TransistorOptimizado" };
+		Add<ObjetoInventarioScript>(os.objetoInventario).selfUsable = Array.IndexOf(selfUsable, name) >= 0;
+		GameObject esc = os.objetoEscenario = Fading("Escenario", root, false);
+		Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);
+		ObjetoEscenarioScript oe = Add<ObjetoEscenarioScript>(esc);
+		oe.allowedActions = new[] { "coger" };
+		oe.maxDistance = 0.3f;
+		oe.navigationPoint = Obj("PuntoNavegacion", esc);
+		oe.efectos = Fading("Efectos", esc, false);
+		Add<tk2dSpriteAnimator>(oe.efectos);
+		oe.aura = Fading("Aura", esc, false);
+		Add<ObjetoObservarScript>(esc);
+		Off(Add<ObjetoLevitacionScript>(esc));
+		Add<ObjetoCogerScript>(esc);
+		Add<HostTakeListener>(esc);
+		GameObject med = os.objetoMeditacion = Fading("Meditacion", root, false);
+		Add<BoxCollider2D>(med).size = new Vector2(0.2f, 0.2f);
+		ObjetoMeditacionScript m = Add<ObjetoMeditacionScript>(med);
+		m.tipoEsenciaInicial = "cerrada";
+		m.efectos = Fading("Efectos", med, false);
+		Add<tk2dSpriteAnimator>(m.efectos);
+		m.aura = Fading("Aura", med, false);
+		m.efectoForjado = Obj("EfectoForjado", med, false);
+		Add<tk2dSpriteAnimator>(m.efectoForjado);
+		m.esenciaObj = Fading("Esencia", med, false);
+		Add<tk2dSpriteAnimator>(m.esenciaObj);
+		Off(Add<MovingScript>(m.esenciaObj));
+		return os;
 	}
 
 	// The essence monolith's panel: the player's nine essences above (with their amounts), the monolith's nine
@@ -952,6 +1113,25 @@ public class HostListener : MonoBehaviour
 	public UnityAction<GameObject> action;
 
 	void Awake() { GetComponent<IMenuEvents>().GetOnClick().AddListener(() => action(gameObject)); }
+}
+
+/// The inspector listener of an inventory object's prefab: its take action (ObjetoEscenarioScript.accionCoger)
+/// calls ObjetoCogerScript.Execute of the same copy, so each copy the forge or a drop makes takes itself.
+public class HostTakeListener : MonoBehaviour
+{
+	void Awake() { GetComponent<ObjetoEscenarioScript>().accionCoger.AddListener(GetComponent<ObjetoCogerScript>().Execute); }
+}
+
+/// A scene's event trigger on a collider: the pointer entering it, staying over it (each frame), leaving it and
+/// clicking it call the listeners the scene wires (as on an inventory slot or a bar button).
+public class HostMouseEvents : MonoBehaviour
+{
+	public UnityAction enter, over, exit, click;
+
+	void OnMouseEnter() { enter?.Invoke(); }
+	void OnMouseOver() { over?.Invoke(); }
+	void OnMouseExit() { exit?.Invoke(); }
+	void OnMouseUpAsButton() { click?.Invoke(); }
 }
 
 /// The layout group of a scene list: stacks the active entries downwards, one entry's hit box (twice its

@@ -10,12 +10,9 @@ public class EssenceTests : StoryTest
 {
 	private readonly ObjetoScript farola;
 	private readonly InventarioEsenciasScript inventory;
-	private readonly GameObject prefabs;
 
 	public EssenceTests()
 	{
-		// The scene's meditation switch (the dev panel's flag that a new game copies to Settings.meditation).
-		scene.main.GetComponent<DevController>().meditation = true;
 		inventory = scene.gameInit.inventarioEsencias.GetComponent<InventarioEsenciasScript>();
 
 		// A street lamp that sounds the light-seed formula and holds three light essences.
@@ -29,17 +26,6 @@ public class EssenceTests : StoryTest
 		med.esencia = "Luz";
 		med.cantidad = 3;
 		med.tipoEsenciaInicial = "abierta";
-
-		// The forgeable light seed, as the game's inventory objects hold it (a prefab the forge instantiates).
-		prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
-		ObjetoScript semilla = ForgeableObject("SemillaLuz");
-		scene.objetos.GetComponent<ObjetosScript>().inventoryObjects = new[] { semilla };
-
-		// The texts resource has no essence names yet (I_ESENCIA_*): placeholders for the ones shown here.
-		foreach (string e in new[] { "Luz", "Fluido", "Inocencia", "Metal" }) AddText("I_ESENCIA_" + e.ToUpper(), e);
-		// Its inventory text: the name, then the description.
-		AddText("ISEMILLALUZ", "Semilla de luz", "Una semilla que brilla");
 	}
 
 	[Fact]
@@ -85,20 +71,37 @@ public class EssenceTests : StoryTest
 		Assert.Equal(("SemillaLuz", GameScene.FirstScenery), (forged.objectName, forged.escenario));
 		Assert.True(forged.objetoEscenarioScript.forged);
 		Assert.True(Settings.sceneryObjects["SemillaLuz"].listened);
+		// It lies beside the walker (under the meditating walker's forge collider), and a click takes it.
+		Assert.Equal(Globals.caminante.transform.position + new Vector3(0f, -0.07f, 0f), forged.transform.position);
+		ClickOn(forged.objetoEscenario);
+		Assert.True(RunUntil(() => Settings.inventoryObjects.Contains("SemillaLuz") && Free(), 10f));
 		NoErrors();
 	}
 
 	[Fact]
-	public void AFailedForgeSpendsTheEssences()
+	public void AFailedForgeSpendsTheEssencesAndTheEssencePagesTurn()
 	{
 		StartGame();
-		foreach (string e in new[] { "Fluido", "Inocencia", "Metal" }) Settings.AddEssence(e, 1);
+		foreach (string e in new[] { "Amor", "Apertura", "Caos", "Espacio", "Fluido", "Inocencia", "Metal" }) Settings.AddEssence(e, 1);
 		OpenInventory();
 
-		for (int i = 0; i < 3; i++) ClickOn(inventory.essences[i]);
+		// Pointing at an essence names it; the seventh is on the second page.
+		TextMesh description = Globals.textoDescripcionInv.GetComponent<TextMesh>();
+		PointAt(inventory.essences[0].transform.position);
+		Assert.Equal("I_ESENCIA_AMOR", description.text);
+		ClickOn(inventory.downButton);
+		Assert.Equal(1, Globals.essencePage);
+		PointAt(inventory.essences[0].transform.position);
+		Assert.Equal("I_ESENCIA_METAL", description.text);
+		ClickOn(inventory.essences[0]);
+		ClickOn(inventory.upButton);
+		Assert.Equal(0, Globals.essencePage);
+		ClickOn(inventory.essences[4]);
+		ClickOn(inventory.essences[5]);
+		Assert.Equal(new List<string> { "Metal", "Fluido", "Inocencia" }, inventory.formula);
 		ClickOn(inventory.confirmButton);
 		Assert.True(RunUntil(() => !InterfacesCaminanteScript.interactionLock, 5f));
-		Assert.Empty(Settings.essences);
+		Assert.Equal(new Dictionary<string, int> { { "Amor", 1 }, { "Apertura", 1 }, { "Caos", 1 }, { "Espacio", 1 } }, Settings.essences);
 		Assert.Empty(inventory.formula);
 		Assert.Empty(Settings.forgedObjects);
 		Assert.True(InterfacesCaminanteScript.essencesInv);
@@ -153,7 +156,9 @@ public class EssenceTests : StoryTest
 	{
 		session.Key(KeyCode.M);
 		Assert.True(RunUntil(() => InterfacesCaminanteScript.meditation && !InterfacesCaminanteScript.interactionLock, 8f));
-		session.Key(KeyCode.M);
+		// The meditating walker, pointed at and clicked, opens the essences.
+		ClickAt(Globals.caminante.transform.position);
+		Assert.Equal("FORJA_ABRIR", Globals.textoIdentificacion.GetComponent<TextMesh>().text);
 		Assert.True(RunUntil(() => InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f));
 	}
 
@@ -176,32 +181,5 @@ public class EssenceTests : StoryTest
 		GameScene.Off(GameScene.Add<MovingScript>(m.esenciaObj));
 		os.objetoMeditacion = med;
 		return m;
-	}
-
-	/// An inventory object the forge makes: its prefab with the scenery and meditation forms.
-	private ObjetoScript ForgeableObject(string name)
-	{
-		GameObject root = new GameObject(name);
-		root.transform.SetParent(prefabs.transform, false);
-		ObjetoScript os = GameScene.Add<ObjetoScript>(root);
-		os.objectName = name;
-		os.prefab = root.transform;
-		os.spriteInventario = "I" + name;
-		os.inventarioTextoId = "I" + name.ToUpper();
-		os.escenarioTextoId = "E_D_MAR";
-		GameObject esc = scene.Fading("Escenario", root, false);
-		GameScene.Add<BoxCollider2D>(esc).size = new Vector2(0.3f, 0.3f);
-		ObjetoEscenarioScript oe = GameScene.Add<ObjetoEscenarioScript>(esc);
-		oe.allowedActions = new[] { "coger" };
-		oe.navigationPoint = scene.Obj("PuntoNavegacion", esc);
-		oe.efectos = scene.Fading("Efectos", esc, false);
-		GameScene.Add<tk2dSpriteAnimator>(oe.efectos);
-		oe.aura = scene.Fading("Aura", esc, false);
-		GameScene.Add<ObjetoObservarScript>(esc);
-		GameScene.Off(GameScene.Add<ObjetoLevitacionScript>(esc));
-		os.objetoEscenario = esc;
-		ObjetoMeditacionScript med = MeditationObject(os, 0f, 0f);
-		med.tipoEsenciaInicial = "cerrada";
-		return os;
 	}
 }

@@ -47,7 +47,6 @@ public class PuzzleTests : StoryTest
 		m.objetoPiedra = scene.Fading("PiedraAstral", monolito.gameObject, false);
 		GameScene.Off(GameScene.Add<MovingScript>(m.objetoPiedra));
 		monolito.objetoEscenario.GetComponent<ObjetoEscenarioScript>().accionUsar.AddPersistentListener(m.AbrirInterfaz);
-		foreach (string e in MonolithEssences) AddText("I_ESENCIA_" + e.ToUpper(), e);
 		return m;
 	}
 

@@ -56,13 +56,19 @@ public abstract class StoryTest : GameTest
 		return condition();
 	}
 
-	/// The pointer over a world point (a frame for the hover), then a left click there.
-	protected void ClickAt(Vector3 world)
+	/// The pointer over a world point (two frames for the hover).
+	protected void PointAt(Vector3 world)
 	{
 		Vector3 p = Globals.cam.WorldToScreenPoint(world);
 		session.Mouse(p.x, p.y);
 		session.Frame();
 		session.Frame();
+	}
+
+	/// The pointer over a world point, then a left click there.
+	protected void ClickAt(Vector3 world)
+	{
+		PointAt(world);
 		session.Click();
 	}
 
@@ -165,8 +171,6 @@ public class TextDialogTests : StoryTest
 	public void ATwoPageTextTurnsPagesAndCompletesItsGroup()
 	{
 		AddText("T59ANT", "uno", "dos");
-		GameObject abajo = scene.Obj("Abajo", panel.gameObject);
-		GameScene.Add<InterfazTextosDownScript>(abajo).interfazTextos = panel;
 		StartGame();
 		pergamino.textId = "text:/T59ANT";
 		// The other text of the forge manual's group was read before.
@@ -178,13 +182,23 @@ public class TextDialogTests : StoryTest
 		Assert.Equal(("uno", "1/2"), (panel.texto.GetComponent<TextMesh>().text, pagina.text));
 		Assert.Contains("LOGRO_MANFORJA", Settings.achievements);
 
-		session.Key(KeyCode.PageDown);
+		// The page buttons and the keys turn the pages; a click a little off centre leaves the text open.
+		ClickOn(panel.GetComponentInChildren<InterfazTextosDownScript>().gameObject);
 		Assert.True(RunUntil(() => !panel.paging, 3f));
 		Assert.Equal(("dos", "2/2"), (panel.texto.GetComponent<TextMesh>().text, pagina.text));
 		Assert.Contains("ref:T59ANT:2", Settings.textRefs);
 		session.Key(KeyCode.PageDown);
 		Assert.False(panel.paging);
 		Assert.Equal(1, panel.currentDesc);
+		ClickOn(panel.GetComponentInChildren<InterfazTextosUpScript>().gameObject);
+		Assert.True(RunUntil(() => !panel.paging, 3f));
+		Assert.Equal(("uno", 0), (panel.texto.GetComponent<TextMesh>().text, panel.currentDesc));
+		session.Key(KeyCode.PageDown);
+		Assert.True(RunUntil(() => !panel.paging, 3f));
+		session.Key(KeyCode.PageUp);
+		Assert.True(RunUntil(() => !panel.paging && panel.currentDesc == 0, 3f));
+		ClickAt(panel.transform.position + new Vector3(1f, 0.5f, 0f));
+		Assert.True(panel.opened);
 		NoErrors();
 	}
 
