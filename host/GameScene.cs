@@ -323,6 +323,7 @@ public class GameScene
 		void Notebook(string tab)
 		{
 			if (InterfacesCaminanteScript.interactionLock || !BarraSuperiorScript.opened || BarraSuperiorScript.closing) return;
+			Globals.interfazIdentificacion.SetActive(false);
 			bs.StartCoroutine(bs.Hide());
 			Globals.interfazTextosLogros.SetActive(true);
 			cs.StartCoroutine(Globals.interfazTextosLogros.GetComponent<InterfazTextosLogrosScript>().AbrirInterfazSub(tab));

@@ -76,6 +76,16 @@ public class InventoryTests : GameTest
 		return Globals.inventarioObjetos.GetComponent<InventarioObjetosScript>();
 	}
 
+	/// <summary>The pointer over a slot or button of the bar (a frame for the bar to answer), then maybe a click.</summary>
+	private static void Press(HostSession s, GameObject go, bool click = true)
+	{
+		DayTests.PointAt(s, go.transform.position);
+		s.Frame();
+		if (click) s.Click();
+	}
+
+	private static GameObject Button(BarraSuperiorScript.BUTTONS b) { return Globals.barraOpciones.GetComponent<BarraSuperiorScript>().buttons[(int)b]; }
+
 	[Fact]
 	public void ATakenObjectGoesIntoTheInventoryAndADroppedOneLiesAtTheWalkersFeet()
 	{
@@ -88,10 +98,14 @@ public class InventoryTests : GameTest
 		Assert.Equal(new List<string> { "Llave" }, Settings.GetCurrentProfile().autosaved.inventoryObjects);
 
 		InventarioObjetosScript inventory = OpenBar(s);
-		// The slot's click and the bar's drop button.
-		inventory.SelectObject(0);
+		// The slot pointed at describes the key, a click selects it, and the bar's drop button drops it.
+		Press(s, inventory.slots[0], false);
+		Assert.Equal("LLAVE_1", Globals.textoDescripcionInv.GetComponent<TextMesh>().text);
+		Press(s, inventory.slots[0]);
 		Assert.True(BarraSuperiorScript.soltar);
-		inventory.DropObject();
+		Press(s, Button(BarraSuperiorScript.BUTTONS.SOLTAR), false);
+		Assert.Equal("BOTON_SOLTAR LLAVE_1", Shown());
+		Press(s, Button(BarraSuperiorScript.BUTTONS.SOLTAR));
 		Until(s, () => Free() && Dropped().Count == 1, 8f);
 		Assert.Empty(Settings.inventoryObjects);
 		ObjetoScript dropped = Dropped()[0];
@@ -129,20 +143,45 @@ public class InventoryTests : GameTest
 		Settings.inventoryObjects.Add("LamparaNocturna");
 		InventarioObjetosScript inventory = OpenBar(s);
 		// Sorted: the rope first, which is not for oneself.
-		inventory.SelectObject(0);
+		Press(s, inventory.slots[0]);
 		Assert.False(BarraSuperiorScript.usarEnMi);
-		inventory.UseObject();
+		Press(s, Button(BarraSuperiorScript.BUTTONS.USAR_EN_MI));
 		s.Frame();
 		Assert.True(Free());
 
-		inventory.SelectObject(1);
+		Press(s, inventory.slots[1]);
 		Assert.True(BarraSuperiorScript.usarEnMi);
-		inventory.UseObject();
+		Press(s, Button(BarraSuperiorScript.BUTTONS.USAR_EN_MI));
 		Assert.False(NavegacionScript.navigation);
 		Until(s, () => CaminanteObjetosScript.planoAstral, 15f);
 		Until(s, Free, 3f);
 		Assert.False(Globals.caminanteScript.caminanteObjetos.lamparaNocturna.activeSelf);
 		Assert.False(BarraSuperiorScript.opened);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void TheBarsButtonsShowTheirNamesAndStartFastForwardMementoMoriAndThePauseMenu()
+	{
+		HostSession s = NewGame();
+		Settings.memento = Settings.mementoMori = true;
+		OpenBar(s);
+		Press(s, Button(BarraSuperiorScript.BUTTONS.DORMIR), false);
+		Assert.Equal("BOTON_AVANZAR", Shown());
+		Press(s, Button(BarraSuperiorScript.BUTTONS.DORMIR));
+		Until(s, () => TimeScript.doingFastForward, 5f);
+		s.Click();
+		Until(s, () => !TimeScript.doingFastForward && Free(), 10f);
+
+		OpenBar(s);
+		Press(s, Button(BarraSuperiorScript.BUTTONS.MEMENTO_MORI));
+		Until(s, () => TimeScript.doingMemento, 5f);
+		DayTests.Until(s, () => NavegacionScript.navigation, true);
+		Assert.Contains("LOGRO_RESETEAR", Settings.achievements);
+
+		OpenBar(s);
+		Press(s, Button(BarraSuperiorScript.BUTTONS.SALIR));
+		Until(s, () => Globals.menu.activeSelf && MenuScript.interaction, 10f);
 		Assert.Empty(errors);
 	}
 
