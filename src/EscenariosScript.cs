@@ -21,7 +21,7 @@ public class EscenariosScript : MonoBehaviour {
 	public void Init(){
 		dictionary = new Dictionary<string, ConfiguracionEscenario>();
 		objetosDinamicos = new List<ObjetoScript>();
-		foreach(ConfiguracionEscenario configuracion in GetComponentsInChildren<ConfiguracionEscenario>(true)){
+		foreach(ConfiguracionEscenario configuracion in GetComponentsInChildren<ConfiguracionEscenario>()){
 			foreach(GameObject root in configuracion.basesVisibles){
 				DisableBases(root.transform);
 			}

@@ -229,8 +229,7 @@ public class InterfazEspejosScript : MonoBehaviour {
                 icono.color = new Color(0, 0, 0, 0);
             }
         }
-        // The buttons are still hidden here (they show once the fade-in ends), so inactive ones are included.
-        foreach (BotonEspejo boton in botones.GetComponentsInChildren<BotonEspejo>(true)) {
+        foreach (BotonEspejo boton in botones.GetComponentsInChildren<BotonEspejo>()) {
             // The lake button is always active except when the player is already at the lake.
             // Other buttons need their reflection unlocked and must not be the current scenery.
             if (boton.gameObject.name.Equals("ESCENARIO_LAGO_ESPEJADO") && !"ESCENARIO_LAGO_ESPEJADO".Equals(EscenariosScript.dictionary[Settings.scenery].textId)) {

@@ -269,8 +269,7 @@ public class InterfazTunelesScript : MonoBehaviour {
                 s.color = new Color(0, 0, 0, 0);
             }
         }
-        // The buttons are still hidden here (they show once the fade-in ends), so inactive ones are included.
-        foreach (BotonTunel b in botones.GetComponentsInChildren<BotonTunel>(true))
+        foreach (BotonTunel b in botones.GetComponentsInChildren<BotonTunel>())
         {
             // The lair button is available from anywhere but the lair itself; other tunnels only
             // once found and not the current location.

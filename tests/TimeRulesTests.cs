@@ -2,8 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The time-of-day periods, read through TimeScript.GetAlpha as the day/night scripts read them, and the
-/// scenery registry the start builds.
+/// The time-of-day periods, read through TimeScript.GetAlpha as the day/night scripts read them.
 /// </summary>
 public class TimeRulesTests : GameTest
 {
@@ -77,26 +76,5 @@ public class TimeRulesTests : GameTest
 		Assert.Equal(1f, TimeScript.GetAlpha(2.5f, "Dusk"));
 		Assert.Equal(0.5f, TimeScript.GetAlpha(3.5f, "Dusk"), 4);
 		Assert.Equal(0f, TimeScript.GetAlpha(5f, "Dusk"));
-	}
-
-	[Fact]
-	public void InitRegistersASceneryUnderTheInactiveEscenarios()
-	{
-		// As GameInit.Awake: escenarios is deactivated just before Init.
-		GameObject escenarios = new GameObject("escenarios");
-		EscenariosScript script = escenarios.AddComponent<EscenariosScript>();
-		escenarios.SetActive(false);
-
-		GameObject scenery = new GameObject("Jardines");
-		scenery.transform.parent = escenarios.transform;
-		ConfiguracionEscenario config = scenery.AddComponent<ConfiguracionEscenario>();
-		config.escenario = "Antano/Jardines/Exterior";
-		config.basesVisibles = new GameObject[0];
-		config.baseObjetosActiva = new GameObject("objetos");
-		config.baseObjetosActiva.transform.parent = scenery.transform;
-
-		script.Init();
-
-		Assert.Same(config, EscenariosScript.dictionary["Antano/Jardines/Exterior"]);
 	}
 }

@@ -194,7 +194,7 @@ public class TravelTests : GameTest
 	private const string Lago = "LagoEspejado/Interior";
 
 	private SendaEspejoScript sendaLlanura, sendaLago;
-	private BotonEspejo botonLago, botonFaroEspejo;
+	private BotonEspejo botonLago, botonFaroEspejo, botonOculto;
 
 	/// <summary>A mirror path (SendaEspejoScript on its scenery object) with its floating reflection.</summary>
 	private static SendaEspejoScript MirrorPath(GameScene g, ConfiguracionEscenario scenery, string name, string transportId, bool lago)
@@ -229,6 +229,9 @@ public class TravelTests : GameTest
 			botonLago.textId = "ESCENARIO_LAGO_ESPEJADO";
 			botonFaroEspejo = MapButton<BotonEspejo>(g, ie.botones, "ESCENARIO_FARO", 1f, 0.5f);
 			botonFaroEspejo.textId = "ESCENARIO_FARO";
+			// A button hidden on purpose: its reflection unlocked, it stays out of the map.
+			botonOculto = MapButton<BotonEspejo>(g, ie.botones, "ESCENARIO_PALACIO", -1f, 0.5f);
+			botonOculto.gameObject.SetActive(false);
 			ie.reflejoLagoLlanura = sendaLago;
 		});
 	}
@@ -239,12 +242,14 @@ public class TravelTests : GameTest
 		HostSession s = NewGameWithMirror();
 		Assert.DoesNotContain("usar", sendaLago.espejo.objetoEscenarioScript.allowedActions);
 		Settings.inventoryObjects.Add("EspejoFractal");
+		Settings.sceneryObjects.Add("REFLEJO_ESCENARIO_PALACIO", new ObjetoEstado("ON", true));
 
 		DayTests.Act(s, sendaLlanura.espejo);
 		DayTests.Until(s, () => BotonEspejo.interaction);
 		Assert.True(Settings.sceneryObjects.ContainsKey("REFLEJO_ESCENARIO_LLANURA"));
 		Assert.True(botonLago.active);
 		Assert.False(botonFaroEspejo.active);
+		Assert.False(botonOculto.active);
 
 		DayTests.PointAt(s, botonLago.transform.position);
 		Assert.Equal("E_SENDA_ESPEJO_2\nESCENARIO_LAGO_ESPEJADO", Globals.interfazEspejos.GetComponentInChildren<TextMesh>().text);

@@ -115,9 +115,10 @@ namespace UnityEngine
 		}
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		/// As Unity's: the object called on is always searched; each child by its own active flag (all children
+		/// with includeInactive).
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
-			if (!includeInactive && !activeInHierarchy) return default(T);
 			return FirstInChildren<T>(this, includeInactive);
 		}
 
@@ -137,7 +138,7 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> list = new List<T>();
-			if (includeInactive || activeInHierarchy) AllInChildren(this, includeInactive, list);
+			AllInChildren(this, includeInactive, list);
 			return list.ToArray();
 		}
 
