@@ -216,6 +216,19 @@ public class GameScene
 		Off(Add<FadeInScript>(sprite));
 		Off(Add<FadeOutScript>(sprite));
 		tk2dSpriteAnimator walkerAnim = Add<tk2dSpriteAnimator>(sprite);
+		// His library holds the clips the game plays on him by name (blank): a name it lacks is missing.
+		walkerAnim.Library = Add<tk2dSpriteAnimation>(sprite);
+		walkerAnim.Library.clips = Array.ConvertAll(new[]
+		{
+			"Astral/Down", "Astral/Left", "Astral/Right", "Astral/Up", "Death/Blood", "Death/Corruption", "Death/Electrocute",
+			"Death/Venom", "Denying", "Faint", "Falling", "Giving", "HandsDown", "HandsUp", "Hopeless", "Idle/Down",
+			"Idle/Down/Inside", "Idle/Down2", "Idle/Right", "Idle/Right/Inside", "Idle/Right2", "Idle/Up", "Idle/Up/Inside",
+			"Idle/Up/Right", "Idle/Up2", "Interact", "InteractDown", "InteractUp", "Look/Down/Front", "Look/Down/RightR",
+			"Look/RightR", "Look/Up/Front", "Meditation", "SadHeadFront", "Seated", "SitMeditation", "Sitting", "SleepBreathing",
+			"StandUp", "Taking", "Taking/Error", "Telekinesis/Back", "Telekinesis/Front", "Telekinesis/RightR", "TeleportGround",
+			"TeleportOff", "UpFromMeditation", "Walk/Down", "Walk/Right", "Walk/Up", "Walking/Down", "Walking/Left",
+			"Walking/Right", "Walking/Up", "Whistling",
+		}, tk2dSpriteAnimationClip.Placeholder);
 		GameObject reflejo = Obj("Reflejo", sprite);
 		Add<tk2dSprite>(reflejo);
 		Add<MeshRenderer>(reflejo);

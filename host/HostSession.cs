@@ -1,6 +1,6 @@
 // The host's part of Unity at run time: it starts the scene (GameScene) and runs the player loop at a fixed
 // frame time, turning command lines into device input: `key NAME [SECONDS]`, `type TEXT`, `mouse X Y`,
-// `click` / `click right`, `wait SECONDS`, `show`, `quit`. Tests drive the game through the same class.
+// `click` / `click right`, `wheel STEPS`, `wait SECONDS`, `show`, `quit`. Tests drive the game through the same class.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -86,11 +86,13 @@ public class HostSession
 
 	public void RunSeconds(float seconds) { RunFrames(Math.Max(1, (int)Math.Round(seconds / FrameTime))); }
 
-	/// A key pressed for one frame (or held for the given seconds), then released for one frame.
+	/// A key pressed for one frame (or held for the given seconds), then released for one frame; Tab and Return
+	/// carry their characters, as Unity's key events do.
 	public void Key(KeyCode key, float seconds = 0f)
 	{
 		Input.SetKey(key, true);
-		Frame(new Event { type = EventType.KeyDown, keyCode = key });
+		char ch = key == KeyCode.Tab ? '\t' : key == KeyCode.Return || key == KeyCode.KeypadEnter ? '\n' : '\0';
+		Frame(new Event { type = EventType.KeyDown, keyCode = key, character = ch });
 		if (seconds > 0f) RunSeconds(seconds - FrameTime);
 		Input.SetKey(key, false);
 		Frame(new Event { type = EventType.KeyUp, keyCode = key });
@@ -162,8 +164,15 @@ public class HostSession
 			case "mouse":
 				string[] xy = arg.Split(' ');
 				Mouse(Num(xy[0]), Num(xy[1]));
+				// The pointer rests there two frames, as it does before a hand clicks: hovers (and the developer
+				// tools' mouse-over, read a frame after the GUI finds it) answer first.
+				RunFrames(2);
 				break;
 			case "click": Click(arg == "right"); break;
+			case "wheel":
+				Input.SetScrollDelta(new Vector2(0f, Num(arg)));
+				Frame();
+				break;
 			case "wait": RunSeconds(Num(arg)); break;
 			case "show": Output.Write(Show()); break;
 			case "quit": return false;
@@ -196,7 +205,8 @@ public class HostSession
 	}
 
 	/// What the player sees, as text: the menu and scenery, then every active TextMesh, UI Text and tk2dTextMesh
-	/// with its object path (a menu button adds the screen point to click it).
+	/// with its object path (a menu button adds the screen point to click it), then the IMGUI controls of the
+	/// last GUI pass (kind, text and the screen point to click).
 	public string Show()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -225,6 +235,8 @@ public class HostSession
 			foreach (tk2dTextMesh t in root.GetComponentsInChildren<tk2dTextMesh>()) Line(sb, t, t.text);
 			foreach (Text t in root.GetComponentsInChildren<Text>()) Line(sb, t, t.text);
 		}
+		foreach (KeyValuePair<string, Rect> c in GUILayoutUtility.LastPassControls)
+			sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  gui {0} @{1:0} {2:0}", c.Key.Replace("\n", " / "), c.Value.x + c.Value.width / 2f, Screen.height - c.Value.y - c.Value.height / 2f));
 		return sb.ToString();
 	}
 

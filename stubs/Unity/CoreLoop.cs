@@ -48,6 +48,11 @@ namespace UnityEngine
 			FlushDestroyed();
 			ForEachBehaviour("LateUpdate");
 			FlushDestroyed();
+			// As Unity's: OnGUI gets a Layout event first, then the frame's event.
+			Event e = Event.current;
+			GUILayoutUtility.BeginPass(new Event { type = EventType.Layout, mousePosition = e.mousePosition });
+			ForEachBehaviour("OnGUI");
+			GUILayoutUtility.BeginPass(e);
 			ForEachBehaviour("OnGUI");
 			FlushDestroyed();
 			ResumeCoroutines(true);

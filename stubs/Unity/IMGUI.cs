@@ -1,8 +1,11 @@
 // Stand-in for Unity's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUILayoutUtility, GUIStyle, GUISkin,
 // RectOffset, Event, GUIUtility, TextEditor; see README). Nothing is drawn. GUILayout places each control after
 // the previous one in its group, with a size estimated from its text and style, so GetLastRect answers.
-// The input is Event.current, set by the host: a MouseUp over a button or toggle clicks it, a MouseDown or
-// MouseDrag over a slider moves it, and a KeyDown types into the focused (named) text field.
+// FlexibleSpace takes the room its group has left, as measured in the pass before (Engine runs a Layout pass
+// first, as Unity does); a group holding flexible space stretches along its parent, and a group across its
+// parent spans the parent's width or height. The input is Event.current, set by the host: a MouseUp over a button
+// or toggle clicks it, a MouseDown or MouseDrag over a slider moves it, and a KeyDown types into the focused text
+// field (named or not: each has its own control id), which uses the key events it edits with.
 using System;
 using System.Collections.Generic;
 
@@ -130,7 +133,11 @@ namespace UnityEngine
 		public static bool enabled = true;
 		public static bool changed;
 
-		public static bool Button(Rect position, string text) { return Clicked(position); }
+		public static bool Button(Rect position, string text)
+		{
+			GUILayoutUtility.List("button", text, position);
+			return Clicked(position);
+		}
 
 		public static void SetNextControlName(string name) { nextName = name; }
 		internal static string TakeName() { string n = nextName; nextName = null; return n; }
@@ -148,6 +155,12 @@ namespace UnityEngine
 
 		internal static int ControlId(string name) { return (name.GetHashCode() & 0x7fffffff) | 1; }
 
+		/// A text control's id: by its name, else (as Unity's unnamed controls) by its order among the pass's text
+		/// controls (even, unlike the named ones).
+		private static int textControls;
+		internal static void BeginPass() { textControls = 0; }
+		private static int TextControlId(string name) { return name != null ? ControlId(name) : 2 * ++textControls; }
+
 		/// Unity's buttons fire on the mouse release over them; the press over them is used too.
 		internal static bool Clicked(Rect r)
 		{
@@ -160,22 +173,38 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// A text field takes the keys while it is the named focused control (a press on it focuses it).
+		/// A text field takes the keys while it is the focused control (a press on it focuses it). The keys it edits
+		/// with (characters, Backspace, Delete, arrows, Home, End) are used; Return, Tab and the rest pass on.
 		internal static string Edit(string text, Rect r, string name, bool multiline)
 		{
 			Event e = Event.current;
 			text = text ?? "";
-			if (name == null || !enabled) return text;
-			if (e.type == EventType.MouseDown && e.button == 0 && r.Contains(e.mousePosition)) { FocusControl(name); e.Use(); }
-			if (GetNameOfFocusedControl() != name) return text;
-			TextEditor ed = (TextEditor)GUIUtility.GetStateObject(typeof(TextEditor), GUIUtility.keyboardControl);
+			int id = TextControlId(name);
+			if (!enabled) return text;
+			if (e.type == EventType.MouseDown && e.button == 0 && r.Contains(e.mousePosition))
+			{
+				FocusControl(name);
+				GUIUtility.keyboardControl = id;
+				e.Use();
+			}
+			if (GUIUtility.keyboardControl != id) return text;
+			TextEditor ed = (TextEditor)GUIUtility.GetStateObject(typeof(TextEditor), id);
 			// Text set from outside (or a new editor) puts the caret at its end.
 			if (ed.text != text) { ed.text = text; ed.MoveTextEnd(); }
 			int at = Mathf.Clamp(ed.cursorIndex, 0, text.Length);
 			if (e.type == EventType.KeyDown)
 			{
-				if ((e.keyCode == KeyCode.Backspace || e.character == '\b') && at > 0) { text = text.Remove(at - 1, 1); at--; e.Use(); }
-				else if (e.character >= ' ' || (multiline && e.character == '\n')) { text = text.Insert(at, e.character.ToString()); at++; e.Use(); }
+				KeyCode k = e.keyCode;
+				bool used = true;
+				if (k == KeyCode.Backspace || e.character == '\b') { if (at > 0) text = text.Remove(--at, 1); }
+				else if (k == KeyCode.Delete) { if (at < text.Length) text = text.Remove(at, 1); }
+				else if (k == KeyCode.LeftArrow) at = Math.Max(0, at - 1);
+				else if (k == KeyCode.RightArrow) at = Math.Min(text.Length, at + 1);
+				else if (k == KeyCode.UpArrow || k == KeyCode.Home) at = 0;
+				else if (k == KeyCode.DownArrow || k == KeyCode.End) at = text.Length;
+				else if (e.character >= ' ' || (multiline && e.character == '\n')) text = text.Insert(at++, e.character.ToString());
+				else used = false;
+				if (used) e.Use();
 				if (text != ed.text) changed = true;
 			}
 			ed.text = text;
@@ -192,31 +221,56 @@ namespace UnityEngine
 			public float x0, y0, cx, cy, maxW, maxH;
 			public RectOffset pad;
 			public GUILayoutOption[] options;
+			public int id;                                        // order begun in its pass: keys the measure
+			public float room = float.NaN, across = float.NaN;   // content length along its axis and across (NaN: unknown)
+			public float share;                                   // the length each flexible part takes this pass
+			public float fixedLength;                             // content along its axis, flexible parts aside
+			public int flexible;                                  // flexible spaces and stretching groups in it
 		}
 
 		private static readonly List<Group> stack = new List<Group>();
-		private static int frame = -1;
+		private static int groups;
 		private static Rect last;
+		private static Dictionary<int, Group> measured = new Dictionary<int, Group>(), measuring = new Dictionary<int, Group>();
+
+		/// The controls of the last event pass (kind, text, rect in GUI points), for the host's screen text.
+		public static readonly List<KeyValuePair<string, Rect>> LastPassControls = new List<KeyValuePair<string, Rect>>();
 
 		public static Rect GetLastRect() { return last; }
 
-		/// The group controls go into; a new frame starts again from a root group at the top left.
+		/// Engine starts each OnGUI sweep here with its event (a Layout pass, then the frame's event): the layout
+		/// starts again from a root group the size of the screen, with the groups measured in the pass before.
+		internal static void BeginPass(Event e)
+		{
+			Event.current = e;
+			stack.Clear();
+			Dictionary<int, Group> t = measured; measured = measuring; measuring = t;
+			measuring.Clear();
+			groups = 0;
+			GUI.BeginPass();
+			if (e.type != EventType.Layout) LastPassControls.Clear();
+		}
+
+		/// The group controls go into (a root group when none is open).
 		private static Group Top
 		{
 			get
 			{
-				if (frame != Time.frameCount || stack.Count == 0)
-				{
-					frame = Time.frameCount;
-					stack.Clear();
-					stack.Add(new Group { pad = new RectOffset() });
-				}
+				if (stack.Count == 0) stack.Add(new Group { pad = new RectOffset(), room = Screen.height, across = Screen.width });
 				return stack[stack.Count - 1];
 			}
 		}
 
-		/// Puts a control of the given size (options override it) after the previous one and returns its rect.
-		internal static Rect Place(Vector2 size, GUILayoutOption[] options)
+		private static float Option(GUILayoutOption[] options, GUILayoutOption.Kind kind)
+		{
+			float v = float.NaN;
+			foreach (GUILayoutOption o in options ?? new GUILayoutOption[0]) if (o.kind == kind) v = o.value;
+			return v;
+		}
+
+		/// Puts a control of the given size (options override it) after the previous one and returns its rect; a
+		/// control of a kind is listed for the host.
+		internal static Rect Place(Vector2 size, GUILayoutOption[] options, string kind = null, string text = null)
 		{
 			float w = size.x, h = size.y;
 			foreach (GUILayoutOption o in options ?? new GUILayoutOption[0])
@@ -233,43 +287,88 @@ namespace UnityEngine
 			}
 			Group g = Top;
 			Rect r = new Rect(g.cx, g.cy, w, h);
-			if (g.horizontal) { g.cx += w; g.maxH = Math.Max(g.maxH, h); }
-			else { g.cy += h; g.maxW = Math.Max(g.maxW, w); }
+			if (g.horizontal) { g.cx += w; g.fixedLength += w; g.maxH = Math.Max(g.maxH, h); }
+			else { g.cy += h; g.fixedLength += h; g.maxW = Math.Max(g.maxW, w); }
 			GUI.lastName = GUI.TakeName();
+			if (kind != null) List(kind, text, r);
 			return last = r;
+		}
+
+		internal static void List(string kind, string text, Rect r)
+		{
+			if (Event.current.type != EventType.Layout) LastPassControls.Add(new KeyValuePair<string, Rect>(kind + " \"" + text + "\"", r));
 		}
 
 		internal static void Space(float pixels)
 		{
 			Group g = Top;
 			if (g.horizontal) g.cx += pixels; else g.cy += pixels;
+			g.fixedLength += pixels;
 		}
 
+		/// Room for the group's flexible parts: what the pass before left of its room, shared among them.
+		internal static void FlexibleSpace()
+		{
+			Group g = Top;
+			g.flexible++;
+			if (g.horizontal) g.cx += g.share; else g.cy += g.share;
+		}
+
+		/// A group's room: its Width/Height, else across its parent the parent's width or height, else (holding
+		/// flexible parts) its length the pass before and its share of its parent's room left.
 		internal static void Begin(bool horizontal, GUIStyle style, GUILayoutOption[] options)
 		{
 			Group p = Top;
 			RectOffset pad = style != null ? style.padding : new RectOffset();
-			stack.Add(new Group { horizontal = horizontal, x0 = p.cx, y0 = p.cy, cx = p.cx + pad.left, cy = p.cy + pad.top, pad = pad, options = options });
+			Group g = new Group { horizontal = horizontal, x0 = p.cx, y0 = p.cy, cx = p.cx + pad.left, cy = p.cy + pad.top, pad = pad, options = options, id = ++groups };
+			float along = Option(options, horizontal ? GUILayoutOption.Kind.Width : GUILayoutOption.Kind.Height);
+			float over = Option(options, horizontal ? GUILayoutOption.Kind.Height : GUILayoutOption.Kind.Width);
+			Group before;
+			measured.TryGetValue(g.id, out before);
+			if (!float.IsNaN(along)) g.room = along;
+			else if (horizontal != p.horizontal) g.room = p.across;
+			else if (before != null && before.flexible > 0) g.room = before.fixedLength + (horizontal ? pad.horizontal : pad.vertical) + p.share;
+			g.room -= horizontal ? pad.horizontal : pad.vertical;
+			g.across = (!float.IsNaN(over) ? over : horizontal == p.horizontal ? p.across : float.NaN) - (horizontal ? pad.vertical : pad.horizontal);
+			Share(g, before);
+			stack.Add(g);
+		}
+
+		private static void Share(Group g, Group before)
+		{
+			if (before != null && before.flexible > 0 && !float.IsNaN(g.room)) g.share = Math.Max(0f, (g.room - before.fixedLength) / before.flexible);
 		}
 
 		internal static void BeginArea(Rect r, GUIStyle style)
 		{
 			_ = Top;
 			RectOffset pad = style != null ? style.padding : new RectOffset();
-			stack.Add(new Group { area = true, x0 = r.x, y0 = r.y, cx = r.x + pad.left, cy = r.y + pad.top, pad = pad });
+			Group g = new Group { area = true, x0 = r.x, y0 = r.y, cx = r.x + pad.left, cy = r.y + pad.top, pad = pad, id = ++groups, room = r.height - pad.vertical, across = r.width - pad.horizontal };
+			Group before;
+			measured.TryGetValue(g.id, out before);
+			Share(g, before);
+			stack.Add(g);
 			last = r;
 		}
 
-		/// Closes the innermost group (area or not, as asked) and places it in its parent.
+		/// Closes the innermost group (area or not, as asked) and places it in its parent; a group holding flexible
+		/// parts along its parent's axis (without a length of its own) is a flexible part of the parent.
 		internal static void End(bool area)
 		{
 			Group g = Top;
 			if (stack.Count < 2 || g.area != area) throw new ArgumentException("EndLayoutGroup: BeginLayoutGroup must be called first.");
 			stack.RemoveAt(stack.Count - 1);
+			measuring[g.id] = g;
 			if (area) return;
 			float w = (g.horizontal ? g.cx - g.x0 - g.pad.left : g.maxW) + g.pad.horizontal;
 			float h = (g.horizontal ? g.maxH : g.cy - g.y0 - g.pad.top) + g.pad.vertical;
 			Place(new Vector2(w, h), g.options);
+			Group p = Top;
+			if (g.flexible > 0 && g.horizontal == p.horizontal && float.IsNaN(Option(g.options, g.horizontal ? GUILayoutOption.Kind.Width : GUILayoutOption.Kind.Height)))
+			{
+				p.flexible++;
+				p.fixedLength -= g.flexible * g.share;
+			}
 		}
 	}
 
@@ -283,35 +382,39 @@ namespace UnityEngine
 		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandHeight, expand ? 1 : 0); }
 
 		public static void Label(string text, params GUILayoutOption[] options) { Label(text, GUI.skin.label, options); }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options, "label", text); }
 
 		public static void Box(string text, params GUILayoutOption[] options) { Box(text, GUI.skin.box, options); }
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options); }
+		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options, "box", text); }
 
 		public static bool Button(string text, params GUILayoutOption[] options) { return Button(text, GUI.skin.button, options); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return GUI.Clicked(GUILayoutUtility.Place(style.Size(text), options));
+			return GUI.Clicked(GUILayoutUtility.Place(style.Size(text), options, "button", text));
 		}
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return Toggle(value, text, GUI.skin.toggle, options); }
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return GUI.Clicked(GUILayoutUtility.Place(style.Size(text), options)) ? !value : value;
+			return GUI.Clicked(GUILayoutUtility.Place(style.Size(text), options, value ? "toggle on" : "toggle off", text)) ? !value : value;
 		}
 
 		public static string TextField(string text, params GUILayoutOption[] options) { return TextField(text, GUI.skin.textField, options); }
 		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
 			Rect r = GUILayoutUtility.Place(style.Size(text), options);
-			return GUI.Edit(text, r, GUI.lastName, false);
+			text = GUI.Edit(text, r, GUI.lastName, false);
+			GUILayoutUtility.List("field", text, r);
+			return text;
 		}
 
 		public static string TextArea(string text, params GUILayoutOption[] options) { return TextArea(text, GUI.skin.textArea, options); }
 		public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
 			Rect r = GUILayoutUtility.Place(style.Size(text), options);
-			return GUI.Edit(text, r, GUI.lastName, true);
+			text = GUI.Edit(text, r, GUI.lastName, true);
+			GUILayoutUtility.List("area", text, r);
+			return text;
 		}
 
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
@@ -322,7 +425,7 @@ namespace UnityEngine
 		/// A press or drag over the slider sets the value under the pointer.
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options)
 		{
-			Rect r = GUILayoutUtility.Place(new Vector2(100, 12), options);
+			Rect r = GUILayoutUtility.Place(new Vector2(100, 12), options, "slider", value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			Event e = Event.current;
 			if (GUI.enabled && e.button == 0 && (e.type == EventType.MouseDown || e.type == EventType.MouseDrag) && r.Contains(e.mousePosition) && r.width > 0)
 			{
@@ -334,7 +437,7 @@ namespace UnityEngine
 		}
 
 		public static void Space(float pixels) { GUILayoutUtility.Space(pixels); }
-		public static void FlexibleSpace() { }
+		public static void FlexibleSpace() { GUILayoutUtility.FlexibleSpace(); }
 
 		public static void BeginHorizontal(params GUILayoutOption[] options) { GUILayoutUtility.Begin(true, null, options); }
 		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Begin(true, style, options); }

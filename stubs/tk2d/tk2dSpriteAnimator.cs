@@ -1,8 +1,9 @@
 // Stand-in for 2D Toolkit's sprite animation (see README): tk2dSpriteAnimator, tk2dSpriteAnimation,
 // tk2dSpriteAnimationClip and tk2dSpriteAnimationFrame. Frames advance with Time.deltaTime in the
 // animator's Update at the clip's fps, following its wrap mode, and each shown frame sets the sprite on
-// the same GameObject. There is no art: a clip the library lacks is made as a blank placeholder clip of
-// that name (8 frames at 12 fps, looping), so CurrentClip.name reads back what was played.
+// the same GameObject. There is no art: a library the scene fills holds blank placeholder clips (8 frames at
+// 12 fps, looping) and lacks any other name; a library left empty makes a placeholder clip for each name asked,
+// so CurrentClip.name reads back what was played.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,7 +26,7 @@ public class tk2dSpriteAnimationClip
 	internal const float PlaceholderFps = 12f;
 
 	/// <summary>A blank clip of the given name whose frames show the sprites "name/0", "name/1"…</summary>
-	internal static tk2dSpriteAnimationClip Placeholder(string clipName)
+	public static tk2dSpriteAnimationClip Placeholder(string clipName)
 	{
 		var clip = new tk2dSpriteAnimationClip { name = clipName, fps = PlaceholderFps, frames = new tk2dSpriteAnimationFrame[PlaceholderFrames] };
 		tk2dSpriteCollectionData collection = tk2dSpriteCollectionData.Shared;
@@ -39,6 +40,7 @@ public class tk2dSpriteAnimationClip
 public class tk2dSpriteAnimation : MonoBehaviour
 {
 	public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
+	internal bool onDemand;   // left empty by the scene: clips are made as they are asked for
 
 	/// <summary>The clip of that name, or null when the library has none.</summary>
 	public tk2dSpriteAnimationClip GetClipByName(string clipName)
@@ -86,14 +88,19 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		set { fpsOverride = value > 0f ? value : 0f; }
 	}
 
-	/// <summary>The library's clip of that name; a name it lacks gets a placeholder clip added.</summary>
+	/// <summary>The library's clip of that name: null for a name a library filled by the scene lacks; a library
+	/// left empty gets a placeholder clip of that name added.</summary>
 	public tk2dSpriteAnimationClip GetClipByName(string clipName)
 	{
 		if (library == null)
 			library = GetComponent<tk2dSpriteAnimation>();
 		if (library == null)
 			library = gameObject.AddComponent<tk2dSpriteAnimation>();
-		return library.GetClipByName(clipName) ?? library.AddClip(tk2dSpriteAnimationClip.Placeholder(clipName));
+		tk2dSpriteAnimationClip clip = library.GetClipByName(clipName);
+		if (clip != null || (library.clips.Length > 0 && !library.onDemand))
+			return clip;
+		library.onDemand = true;
+		return library.AddClip(tk2dSpriteAnimationClip.Placeholder(clipName));
 	}
 
 	/// <summary>Plays the current clip (restarting it when stopped).</summary>
