@@ -160,7 +160,11 @@ public class HostSession
 				string[] k = arg.Split(' ');
 				Key(k[0], k.Length > 1 ? Num(k[1]) : 0f);
 				break;
-			case "type": Type(arg); break;
+			case "type":
+				// All after the word and one space, leading and trailing spaces included.
+				string typed = line.TrimStart();
+				Type(typed.Length > 5 ? typed.Substring(5) : "");
+				break;
 			case "mouse":
 				string[] xy = arg.Split(' ');
 				Mouse(Num(xy[0]), Num(xy[1]));

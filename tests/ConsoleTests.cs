@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -82,24 +83,43 @@ public class ConsoleTests : GameTest
 	}
 
 	[Fact]
-	public void TabCompletesAnObjectIdentifierFromTheSceneryObjectsAndReturnRunsTheLine()
+	public void TheToolbarOpensTheConsoleWhereTabCompletesAnObjectReturnRunsTheLineAndUpArrowStepsBack()
 	{
 		StartGame();
-		s.Key(KeyCode.F4);
-		Assert.True(dev.active);
+		Vector3 walker = Globals.caminante.transform.position;
+		// The console's button, as the screen text gives it, on the toolbar at the bottom: the click stays with the
+		// tools (the walker has not set off once the pointer leaves).
+		s.Run("mouse 960 540");
+		s.Run("key F12");
+		Match button = Regex.Match(s.Show(), "gui button \"Console\" @(\\d+) (\\d+)");
+		Assert.True(int.Parse(button.Groups[2].Value) < 46);
+		s.Run("mouse " + button.Groups[1].Value + " " + button.Groups[2].Value);
+		s.Run("click");
+		s.Run("mouse 960 540");
+		s.RunSeconds(1f);
+		Assert.Equal(walker, Globals.caminante.transform.position);
+
 		s.Type("getobj Ti");
-		s.Type("\t");
+		s.Key(KeyCode.Tab);
 		// Both objects start so: the line goes as far as they agree, and both are listed.
 		Assert.Equal("getobj Tin", Imgui.Field<string>(dev, "command"));
 		Assert.Contains("> getobj Tin</color>", Log);
 		Assert.Contains("Tinaja", Log);
 		Assert.Contains("Tintero", Log);
-		s.Type("a\t");
+		s.Type("a");
+		s.Key(KeyCode.Tab);
 		Assert.Equal("getobj Tinaja", Imgui.Field<string>(dev, "command"));
 		s.Key(KeyCode.Return);
 		Assert.Contains("> getobj Tinaja</color>", Log);
 		Assert.Contains("initial status: ", Log);
 		Assert.Equal("", Imgui.Field<string>(dev, "command"));
+
+		s.Type("getobj Tintero");
+		s.Key(KeyCode.Return);
+		s.Key(KeyCode.UpArrow);
+		Assert.Equal("getobj Tintero", Imgui.Field<string>(dev, "command"));
+		s.Key(KeyCode.UpArrow);
+		Assert.Equal("getobj Tinaja", Imgui.Field<string>(dev, "command"));
 		Assert.Empty(errors);
 	}
 
@@ -120,6 +140,7 @@ public class ConsoleTests : GameTest
 			"time mediodia",
 			"locate a 0",
 			"locate 1",
+			"wanderer Nada",
 			"frobnicate"));
 		Assert.Contains("> getobj Nada</color>\n<color=#" + FColor.purple + ">Object 'Nada' does not exist", Log);
 		Assert.Contains("> setobj Nada status X</color>\n<color=#" + FColor.purple + ">Object 'Nada' does not exist", Log);
@@ -130,6 +151,7 @@ public class ConsoleTests : GameTest
 		Assert.Contains("Moment 'mediodia' does not exist", Log);
 		Assert.Contains("Bad syntax: incorrect value 'a'. Use a float", Log);
 		Assert.Contains("Bad syntax: missing parameters</color>\n<color=#" + FColor.yellow + ">Usage: locate", Log);
+		Assert.Contains("Animation 'Nada' does not exist", Log);
 		Assert.EndsWith("<color=#" + FColor.red + ">Command not found</color>", Log);
 		Assert.Equal("", Settings.sceneryObjects["Tinaja"].Status);
 		Assert.Empty(Settings.inventoryObjects);

@@ -3,9 +3,10 @@
 // the previous one in its group, with a size estimated from its text and style, so GetLastRect answers.
 // FlexibleSpace takes the room its group has left, as measured in the pass before (Engine runs a Layout pass
 // first, as Unity does); a group holding flexible space stretches along its parent, and a group across its
-// parent spans the parent's width or height. The input is Event.current, set by the host: a MouseUp over a button
-// or toggle clicks it, a MouseDown or MouseDrag over a slider moves it, and a KeyDown types into the focused text
-// field (named or not: each has its own control id), which uses the key events it edits with.
+// parent spans the parent's width or height. The input is Event.current, set by the host: a MouseUp over a
+// button or toggle clicks it, a MouseDown or MouseDrag over a slider moves it, and a KeyDown types into the
+// focused text field (named or not: each has its own control id), which uses the key events it edits with.
+// The controls of the last event pass are listed for the host's screen text.
 using System;
 using System.Collections.Generic;
 
@@ -382,10 +383,10 @@ namespace UnityEngine
 		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandHeight, expand ? 1 : 0); }
 
 		public static void Label(string text, params GUILayoutOption[] options) { Label(text, GUI.skin.label, options); }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options, "label", text); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options, string.IsNullOrEmpty(text) ? null : "label", text); }
 
 		public static void Box(string text, params GUILayoutOption[] options) { Box(text, GUI.skin.box, options); }
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options, "box", text); }
+		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Place(style.Size(text), options, string.IsNullOrEmpty(text) ? null : "box", text); }
 
 		public static bool Button(string text, params GUILayoutOption[] options) { return Button(text, GUI.skin.button, options); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
