@@ -353,18 +353,28 @@ public class GameScene
 		nl.texto = TextMeshObj("Texto", nl.gameObject);
 		Add<InterfazNotificacionLogroScript>(notificacionLogro).notification = nl;
 
+		// The notebook: a blank 4.4 x 3 units background (whose bounds close it on a click beside it), the tab
+		// headers along its top edge, and on the map page a button for the first scenery.
 		GameObject textosLogros = Obj("InterfazTextosLogros", interfaces, false);
 		InterfazTextosLogrosScript itl = Add<InterfazTextosLogrosScript>(textosLogros);
 		itl.fondo = Add<SpriteRenderer>(Obj("Fondo", textosLogros));
+		itl.fondo.sprite = Sprite.Create(new Texture2D(440, 300), new Rect(0f, 0f, 440f, 300f), new Vector2(0.5f, 0.5f), 100f);
 		itl.paginas = new GameObject[InterfazTextosLogrosScript.tabs.Length];
 		itl.pestanas = new tk2dSprite[InterfazTextosLogrosScript.tabs.Length];
 		for (int i = 0; i < itl.paginas.Length; i++)
 		{
 			itl.paginas[i] = Obj(InterfazTextosLogrosScript.tabs[i], textosLogros, false);
 			itl.pestanas[i] = Add<tk2dSprite>(Obj("Pestana" + InterfazTextosLogrosScript.tabs[i], textosLogros));
+			itl.pestanas[i].dimensions = new Vector2(100f, 30f);
+			At(itl.pestanas[i].gameObject, -1.5f + i * 1.1f, 1.3f);
 			Add<MeshRenderer>(itl.pestanas[i].gameObject);
 		}
 		itl.tituloMapa = TextMeshObj("TituloMapa", itl.paginas[0]);
+		GameObject botonMapa = Obj("BotonLlanura", itl.paginas[0]);
+		((RectTransform)Add<RectTransform>(botonMapa)).sizeDelta = new Vector2(40f, 40f);
+		BotonMapa llanuraMapa = Add<BotonMapa>(botonMapa);
+		llanuraMapa.textId = "ESCENARIO_LLANURA";
+		llanuraMapa.icon = Add<tk2dSprite>(Obj("Icono", botonMapa));
 		itl.texto = TextMeshObj("Texto", textosLogros);
 		itl.pagina = TextMeshObj("Pagina", textosLogros);
 
@@ -426,6 +436,14 @@ public class GameScene
 		inicio.points = new[] { cabana.transform };
 		inicio.navegacion = firstNavigation;
 		walkerNav.navegacion = firstNavigation;
+		// The weather's layers, hidden until the day's weather (or the console) shows them.
+		WeatherScript weather = Add<WeatherScript>(Obj("Weather", escenarios));
+		weather.nublado = Fading("Nublado", weather.gameObject, false);
+		Add<DiaNocheColorScript>(weather.nublado);
+		weather.lluviaFondo = Obj("LluviaFondo", weather.gameObject, false);
+		weather.lluviaFiltro = Obj("LluviaFiltro", weather.gameObject, false);
+		weather.niebla = Fading("Niebla", weather.gameObject, false);
+		weather.sol = Obj("Sol", weather.gameObject, false);
 
 		objetos = Obj("Objetos");
 		Add<ObjetosScript>(objetos);
@@ -438,14 +456,23 @@ public class GameScene
 		// The object carrying the start scripts.
 		main = Obj("GameInit");
 		AppInit appInit = Add<AppInit>(main);
+		appInit.startDebugHUD = true;
 		appInit.notebookDemoInfo = Obj("NotebookDemoInfo", main, false);
 		DevController dev = Add<DevController>(main);
 		dev.debugHUDObj = TextObj("DebugHUD", main, "", false).gameObject;
-		Off(Add<ScreenRecorder>(main));
+		Add<ScreenRecorder>(main);
 		Add<FullscreenController>(main);
-		// The developer tools' sound-event table (its events are the sound project's data: none here) and the
-		// Sound panel's animation preview.
-		Add<FMODEvents>(Obj("FMODEvents", main));
+		// The developer tools' sound-event table: pending, the layers the first scenery plays (its rows of
+		// EnvironmentSoundManager.config, each with the call that plays it); the studio's, the interface sounds the
+		// game plays everywhere (FMODEvents keeps no calls for them). Then the Sound panel's animation preview.
+		FMODEvents fmodEvents = Add<FMODEvents>(Obj("FMODEvents", main));
+		List<FMODEvents.FMODEvent> firstSceneryEvents = new List<FMODEvents.FMODEvent>();
+		foreach (EnvironmentSoundManager.SceneryEvent e in EnvironmentSoundManager.config)
+			if (e.scenery == FirstScenery)
+				firstSceneryEvents.Add(SoundEvent(e.eventPath, "LOOP", new FMODEvents.FMODEvent.EventCall { objectPath = main.name, scenery = FirstScenery, script = typeof(EnvironmentSoundManager).Name, gameObject = main }));
+		fmodEvents.pending = firstSceneryEvents.ToArray();
+		fmodEvents.events = Array.ConvertAll(new[] { "FX/Interfaz/Acciones/Click", "FX/Interfaz/Acciones/MenuAcciones/ActionOn", "FX/Interfaz/Acciones/MenuAcciones/MenuAccionesAbrir",
+			"FX/Interfaz/Acciones/MenuAcciones/MenuAccionesCerrar", "FX/Interfaz/Esencias/EsenciaError", "FX/Interfaz/Menu/MenuClick" }, p => SoundEvent(p, "ONESHOT"));
 		dev.animatorPreview = Obj("AnimatorPreview", main, false);
 		Add<tk2dSprite>(dev.animatorPreview);
 		Add<tk2dSpriteAnimator>(dev.animatorPreview);
@@ -457,7 +484,23 @@ public class GameScene
 		ts.nieblaFinal = Fading("NieblaFinal", main, false);
 		ts.nieblaFinal2 = Fading("NieblaFinal2", main, false);
 		Add<EnvironmentSoundManager>(main);
-		Add<AchievementsManager>(main);
+		// The achievements whose parts the game's code names as it sends them (AchievementsManager.AddProgress and
+		// AddProfileProgress); the world's belong to one scenery. Those whose parts only the sceneries' content names
+		// (lenses, braziers, mirrors, engravings...) were not kept.
+		AchievementsManager achievements = Add<AchievementsManager>(main);
+		achievements.achievements = new[]
+		{
+			Achievement("LOGRO_BABILONIA", "TransporteMaranaJardines", "TransporteMaranaRemanso", "TransporteMaranaFaro", "TransporteMaranaOasis", "TransporteMaranaZonaQue"),
+			Achievement("LOGRO_CONFIANZA", "Torvo", "Cande", "Umbra"),
+			Achievement("LOGRO_FANTASMAS", "FantasmasCarromato", "Miragro"),
+			Achievement("LOGRO_MUERTES", "MuerteFinalDia", "MuerteBarreraEnergia", "MuerteContencionPergamino", "MuerteEsferaAlquimica", "MuerteGuardaespaldas",
+				"MuerteCaida", "MuerteRotura", "MuerteSendaOscura", "MuerteAtaqueTorvo"),
+		};
+		achievements.worldAchievements = new[]
+		{
+			Achievement("LOGRO_8ESTATUAS", "EstatuaMinistrosCripta", "EstatuaReyCripta", "EstatuaForasteroCripta", "EstatuaReinaCripta", "EstatuaDemiurgosCripta",
+				"EstatuaPrincipeCripta", "EstatuaSalvajesCripta", "EstatuaPrincesaCripta"),
+		};
 
 		GameInit gi = gameInit;
 		gi.escenarioInicial = FirstScenery;
@@ -708,6 +751,17 @@ public class GameScene
 		return go;
 	}
 
+	private static AchievementsManager.Achievement Achievement(string id, params string[] parts)
+	{
+		return new AchievementsManager.Achievement { id = id, parts = parts };
+	}
+
+	// A 2D sound event of the table, with an instance limit (65: none, so no stealing) and its calls.
+	private static FMODEvents.FMODEvent SoundEvent(string path, string playMode, params FMODEvents.FMODEvent.EventCall[] calls)
+	{
+		return new FMODEvents.FMODEvent { eventPath = path.Replace("event:/", ""), playMode = playMode, maxInstances = 65, stealing = "", calls = calls };
+	}
+
 	// --- the main menu ----------------------------------------------------------------------------------
 
 	// The MenuScript and its menus (MenuScript.menus indices): 0 profile creation, 1 the game menu, 2 options,
@@ -876,10 +930,11 @@ public class GameScene
 		MenuEvents back = Button<MenuEvents>("Volver", m, "MENU_VOLVER", 5, 0f, () => ms.ChangeMenu(1));
 		back.GetComponent<ButtonNavigation>().backButton = true;
 		Chain(cambiar, test, back);
-		cp.disableButtons = new[] { cambiar.gameObject, test.gameObject, back.gameObject };
+		// The test mode's button stays: it leaves test mode. The list's entries are placed above it.
+		cp.disableButtons = new[] { cambiar.gameObject, back.gameObject };
 		cp.controllersDialog = Obj("ListaControladores", m, false);
-		MenuEvents teclado = Button<MenuEvents>("Teclado", cp.controllersDialog, "CONTROL_TECLADO", 10, 0.3f, () => cp.SetController(0));
-		MenuEvents mando = Button<MenuEvents>("Mando", cp.controllersDialog, "CONTROL_MANDO", 11, 0.15f, () => cp.SetController(1));
+		MenuEvents teclado = Button<MenuEvents>("Teclado", cp.controllersDialog, "CONTROL_TECLADO", 10, 0.6f, () => cp.SetController(0));
+		MenuEvents mando = Button<MenuEvents>("Mando", cp.controllersDialog, "CONTROL_MANDO", 11, 0.45f, () => cp.SetController(1));
 		Chain(teclado, mando);
 		teclado.GetComponent<ButtonNavigation>().backButton = true;
 		cp.controllersButtons = new[] { teclado.GetComponent<Text>(), mando.GetComponent<Text>() };

@@ -137,7 +137,7 @@ public class OptionsTests : GameTest
 		s.Key(KeyCode.LeftControl);
 		Assert.True(ControlsPanel.testMode);
 		Assert.Equal("CONTROL_TECLADO_TEST", cp.infoText.text);
-		Assert.False(cp.disableButtons[2].activeSelf);
+		Assert.False(cp.disableButtons[1].activeSelf);
 		s.Key(KeyCode.Tab);
 		Assert.Equal("TAB", cp.infoText.text);
 		Assert.Equal(Color.green.g, keyboard.tab.GetComponentInChildren<Image>().color.g);
@@ -145,10 +145,12 @@ public class OptionsTests : GameTest
 		Assert.Equal("N2", cp.infoText.text);
 		Assert.Equal(1f, keyboard.tab.GetComponentInChildren<Image>().color.r);
 
-		s.Key(KeyCode.RightControl);
+		// Its button stays, relabelled, and leaves test mode.
+		Assert.Equal("CONTROL_MODO_TEST_OFF", cp.testModeButton.text);
+		MenuPlay.Click(s, cp.testModeButton.GetComponent<MenuEvents>());
 		Assert.False(ControlsPanel.testMode);
 		Assert.Equal("CONTROL_TECLADO_INFO", cp.infoText.text);
-		Assert.True(cp.disableButtons[2].activeSelf);
+		Assert.True(cp.disableButtons[1].activeSelf);
 
 		// The pad's diagram: its first button is the left click.
 		ChooseController(s, "Mando");
