@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -8,7 +9,7 @@ using Xunit;
 /// </summary>
 public class AchievementTests : GameTest
 {
-	/// <summary>A game under way whose AchievementsManager lists, as the scene's inspector does, two achievements with parts.</summary>
+	/// <summary>A game under way (the scene's AchievementsManager lists the achievements with their parts).</summary>
 	private static HostSession NewGame(bool demo = false)
 	{
 		return DayTests.NewGame(g =>
@@ -19,11 +20,6 @@ public class AchievementTests : GameTest
 			faro.escenario = "Rocosa/Faro/Exterior";
 			faro.textId = "ESCENARIO_FARO";
 			faro.baseObjetosActiva = g.Obj("Objetos", faro.gameObject, false);
-			AchievementsManager am = g.main.GetComponent<AchievementsManager>();
-			am.achievements = new[] {
-				new AchievementsManager.Achievement { id = "LOGRO_ESPEJOS", parts = new[] { "REFLEJO_ESCENARIO_FARO", "REFLEJO_ESCENARIO_TUNDRA" } },
-				new AchievementsManager.Achievement { id = "LOGRO_MUERTES", parts = new[] { "MuerteFinalDia", "MuerteTorvo" } },
-			};
 		});
 	}
 
@@ -38,23 +34,24 @@ public class AchievementTests : GameTest
 		HostSession s = NewGame();
 		AchievementsManager am = s.Scene.main.GetComponent<AchievementsManager>();
 
-		am.CallAddProgress("LOGRO_ESPEJOS#REFLEJO_ESCENARIO_FARO");
-		am.CallAddProgress("LOGRO_ESPEJOS#REFLEJO_ESCENARIO_FARO");
-		am.CallAddProgress("LOGRO_ESPEJOS#REFLEJO_ESCENARIO_LLANURA");
+		// The ghosts: the wagon's and Miragro; Torvo is a part of another achievement.
+		am.CallAddProgress("LOGRO_FANTASMAS#Miragro");
+		am.CallAddProgress("LOGRO_FANTASMAS#Miragro");
+		am.CallAddProgress("LOGRO_FANTASMAS#Torvo");
 		s.Frame();
-		Assert.Equal(new[] { "REFLEJO_ESCENARIO_FARO" }, Settings.achievementProgress["LOGRO_ESPEJOS"]);
-		Assert.DoesNotContain("LOGRO_ESPEJOS", Settings.achievements);
+		Assert.Equal(new[] { "Miragro" }, Settings.achievementProgress["LOGRO_FANTASMAS"]);
+		Assert.DoesNotContain("LOGRO_FANTASMAS", Settings.achievements);
 		Assert.False(Notification().gameObject.activeSelf);
 
-		am.CallAddProgress("LOGRO_ESPEJOS#REFLEJO_ESCENARIO_TUNDRA");
+		am.CallAddProgress("LOGRO_FANTASMAS#FantasmasCarromato");
 		s.Frame();
-		Assert.Contains("LOGRO_ESPEJOS", Settings.achievements);
-		Assert.Contains("LOGRO_ESPEJOS", Settings.GetCurrentProfile().achievements);
+		Assert.Contains("LOGRO_FANTASMAS", Settings.achievements);
+		Assert.Contains("LOGRO_FANTASMAS", Settings.GetCurrentProfile().achievements);
 		Assert.True(Notification().gameObject.activeSelf);
-		Assert.Equal("LOGRO_ESPEJOS", Notification().texto.text);
+		Assert.Equal("LOGRO_FANTASMAS", Notification().texto.text);
 		s.Frame();
-		Assert.Contains("LOGRO_ESPEJOS", Settings.GetCurrentProfile().autosaved.achievements);
-		Assert.Equal(2, Settings.GetCurrentProfile().autosaved.achievementProgress["LOGRO_ESPEJOS"].Count);
+		Assert.Contains("LOGRO_FANTASMAS", Settings.GetCurrentProfile().autosaved.achievements);
+		Assert.Equal(2, Settings.GetCurrentProfile().autosaved.achievementProgress["LOGRO_FANTASMAS"].Count);
 
 		s.RunSeconds(4f);
 		Assert.False(Notification().gameObject.activeSelf);
@@ -86,12 +83,13 @@ public class AchievementTests : GameTest
 	{
 		HostSession s = NewGame();
 		Settings.SaveAchievement("LOGRO_TRANSPORTE");
-		AchievementsManager.AddProfileProgress("LOGRO_MUERTES", "MuerteFinalDia");
-		AchievementsManager.AddProfileProgress("LOGRO_MUERTES", "MuerteTorvo");
+		// Every death the game tells of.
+		string[] deaths = Array.Find(s.Scene.main.GetComponent<AchievementsManager>().achievements, a => a.id == "LOGRO_MUERTES").parts;
+		foreach (string death in deaths) AchievementsManager.AddProfileProgress("LOGRO_MUERTES", death);
 		Assert.Contains("LOGRO_MUERTES", Settings.GetCurrentProfile().achievements);
 		// The deaths achievement alone asks for no autosave.
 		Settings.autosave = false;
-		AchievementsManager.AddProfileProgress("LOGRO_MUERTES", "MuerteTorvo");
+		AchievementsManager.AddProfileProgress("LOGRO_MUERTES", "MuerteRotura");
 		Assert.False(Settings.autosave);
 		s.RunSeconds(8f);
 
@@ -99,7 +97,7 @@ public class AchievementTests : GameTest
 		Settings.NewGame();
 		Assert.Empty(Settings.achievements);
 		Assert.False(Settings.achievementProgress.ContainsKey("LOGRO_MUERTES"));
-		Assert.Equal(2, Settings.GetCurrentProfile().achievementProgress["LOGRO_MUERTES"].Count);
+		Assert.Equal(deaths.Length, Settings.GetCurrentProfile().achievementProgress["LOGRO_MUERTES"].Count);
 
 		Settings.SaveAchievement("LOGRO_TRANSPORTE");
 		Settings.SaveProfileAchievement("LOGRO_MUERTES");
@@ -128,9 +126,9 @@ public class AchievementTests : GameTest
 	public void TheDemoBuildCountsOnlyItsOwnAchievements()
 	{
 		HostSession s = NewGame(true);
-		AchievementsManager.AddProgress("LOGRO_ESPEJOS", "REFLEJO_ESCENARIO_FARO");
-		AchievementsManager.AddProfileProgress("LOGRO_MUERTES", "MuerteTorvo");
-		Assert.Empty(Settings.achievementProgress["LOGRO_ESPEJOS"]);
-		Assert.Equal(new[] { "MuerteTorvo" }, Settings.GetCurrentProfile().achievementProgress["LOGRO_MUERTES"]);
+		AchievementsManager.AddProgress("LOGRO_FANTASMAS", "Miragro");
+		AchievementsManager.AddProfileProgress("LOGRO_MUERTES", "MuerteRotura");
+		Assert.Empty(Settings.achievementProgress["LOGRO_FANTASMAS"]);
+		Assert.Equal(new[] { "MuerteRotura" }, Settings.GetCurrentProfile().achievementProgress["LOGRO_MUERTES"]);
 	}
 }

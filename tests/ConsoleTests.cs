@@ -14,14 +14,13 @@ public class ConsoleTests : GameTest
 	private readonly List<string> errors = new List<string>();
 
 	/// <summary>
-	/// A game under way in the developer tools' scene, with two scenery objects (Tinaja, Tintero), an inventory
+	/// A game under way, with two scenery objects (Tinaja, Tintero), an inventory
 	/// object (Cantimplora) and the light essence.
 	/// </summary>
 	private void StartGame()
 	{
 		s = DayTests.NewGame(g =>
 		{
-			DevPanelTests.DevScene(g);
 			DayTests.SceneryObject(g, "Tinaja", 1f, 0.3f);
 			DayTests.SceneryObject(g, "Tintero", -1f, 0.3f);
 			GameObject holder = new GameObject("Inventario");

@@ -128,6 +128,7 @@ public class DayTests : GameTest
 
 		s.RunSeconds(6f);
 		Assert.Equal("5 (Muerte)", s.CurrentMenu());
+		Assert.Equal(new[] { "MuerteFinalDia" }, Settings.GetCurrentProfile().achievementProgress["LOGRO_MUERTES"]);
 		Assert.Contains("T_INTRO2", s.Show());
 		Assert.False(Globals.gameStarted);
 	}
@@ -156,19 +157,13 @@ public class DayTests : GameTest
 	[Fact]
 	public void WeatherRainsOutdoorsAndOnlyBehindIndoors()
 	{
-		HostSession s = NewGame(g =>
-		{
-			WeatherScript w = GameScene.Add<WeatherScript>(g.Obj("Weather", g.escenarios));
-			w.nublado = g.Fading("Nublado", w.gameObject, false);
-			GameScene.Add<DiaNocheColorScript>(w.nublado);
-			w.lluviaFondo = g.Obj("LluviaFondo", w.gameObject, false);
-			w.lluviaFiltro = g.Obj("LluviaFiltro", w.gameObject, false);
-			w.niebla = g.Fading("Niebla", w.gameObject, false);
-			w.sol = g.Obj("Sol", w.gameObject, false);
-		});
+		HostSession s = NewGame();
 		float inside;
 
-		WeatherScript.Rain(true);
+		// The console's weather command on the scene's layers.
+		s.Key(KeyCode.F4);
+		s.Type("weather rain on");
+		s.Key(KeyCode.Return);
 		s.RunSeconds(0.5f);
 		Assert.True(WeatherScript.rainBack.activeSelf);
 		Assert.True(WeatherScript.rainFront.activeSelf);
@@ -195,6 +190,9 @@ public class DayTests : GameTest
 		WeatherScript.Fog(false);
 		s.RunSeconds(1f);
 		Assert.False(WeatherScript.fog.activeSelf);
+		s.Type("weather rain off");
+		s.Key(KeyCode.Return);
+		Assert.False(WeatherScript.rainBack.activeSelf || WeatherScript.rainFront.activeSelf);
 	}
 
 	[Fact]

@@ -75,29 +75,10 @@ internal static class Imgui
 /// </summary>
 public class DevPanelTests : GameTest
 {
-	/// <summary>
-	/// The sound-event table the developer tools read (the host's FMODEvents): a pending event and two studio
-	/// events, one of each called in the first scenery.
-	/// </summary>
-	internal static void DevScene(GameScene g)
-	{
-		FMODEvents table = g.main.GetComponentInChildren<FMODEvents>(true);
-		FMODEvents.FMODEvent Event(string path, bool is3D, string playMode, params FMODEvents.FMODEvent.EventCall[] calls)
-		{
-			return new FMODEvents.FMODEvent { eventPath = path, event3D = is3D, minDistance = is3D ? 1f : 0f, maxDistance = is3D ? 10f : 0f, playMode = playMode, length = 2f, maxInstances = 65, stealing = "", calls = calls };
-		}
-		table.pending = new[] { Event("FX/Objetos/Campana", false, "ONESHOT", new FMODEvents.FMODEvent.EventCall { objectPath = "Campana", scenery = GameScene.FirstScenery, script = "ObjetoEscucharScript", notes = "Toque" }) };
-		table.events = new[]
-		{
-			Event("Ambientes/Antano/Llanura", false, "LOOP", new FMODEvents.FMODEvent.EventCall { objectPath = "GameInit", scenery = GameScene.FirstScenery, script = "EnvironmentSoundManager", notes = "Viento" }),
-			Event("FX/Personajes/Pasos_3D", true, "ONESHOT"),
-		};
-	}
-
-	/// <summary>A game under way in the developer tools' scene, and the errors the game logs from then on.</summary>
+	/// <summary>A game under way (the scene holds the developer tools' sound-event table), and the errors the game logs from then on.</summary>
 	internal static HostSession Game(List<string> errors)
 	{
-		HostSession s = DayTests.NewGame(DevScene);
+		HostSession s = DayTests.NewGame();
 		Application.logMessageReceived += (text, trace, type) =>
 		{
 			if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace);

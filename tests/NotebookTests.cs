@@ -14,19 +14,14 @@ public class NotebookTests : GameTest
 	private GameObject lakeMap;
 
 	/// <summary>
-	/// A game under way whose scene lists two achievements and holds a map image of the mirror lake path
-	/// (named after the entry that reveals it), and in whose game a text and a dialogue were read and one of
-	/// the achievements obtained.
+	/// A game under way whose scene holds a map image of the mirror lake path (named after the entry that
+	/// reveals it), and in whose game a text and a dialogue were read, an achievement obtained and a part of
+	/// another done.
 	/// </summary>
 	private void StartGame()
 	{
 		s = DayTests.NewGame(g =>
 		{
-			g.main.GetComponent<AchievementsManager>().achievements = new[]
-			{
-				new AchievementsManager.Achievement { id = "LOGRO_ESPEJOS", parts = new[] { "A", "B" } },
-				new AchievementsManager.Achievement { id = "LOGRO_TRANSPORTE", parts = new[] { "C", "D", "E" } },
-			};
 			InterfazTextosLogrosScript itl = g.interfaces.GetComponentInChildren<InterfazTextosLogrosScript>(true);
 			lakeMap = g.Obj("SendaEspejoLago", itl.paginas[0]);
 			GameScene.Add<SpriteRenderer>(lakeMap);
@@ -35,8 +30,8 @@ public class NotebookTests : GameTest
 		notebook = Globals.interfazTextosLogros.GetComponent<InterfazTextosLogrosScript>();
 		Settings.texts.Add(new SerializableSettings.Text { objectName = "Pergamino", descId = "E_D_MAR", scenery = "ESCENARIO_LLANURA", textId = "TDEMO" });
 		Settings.dialogs.Add(new SerializableSettings.Text { objectName = "Cande", descId = "E_D2_MAR", scenery = "ESCENARIO_JARDINES", textId = "DCANANT1", color = new SerializableSettings.Vector3(new Vector3(1f, 0.5f, 0f)) });
-		Settings.achievements.Add("LOGRO_TRANSPORTE");
-		Settings.achievementProgress["LOGRO_ESPEJOS"] = new List<string> { "A" };
+		Settings.achievements.Add("LOGRO_FANTASMAS");
+		Settings.achievementProgress["LOGRO_CONFIANZA"].Add("Cande");
 	}
 
 	/// <summary>The key, and the notebook's opening (or closing) time.</summary>
@@ -72,8 +67,9 @@ public class NotebookTests : GameTest
 		Press(KeyCode.Alpha3);
 		Assert.Equal("Logros", notebook.tab);
 		List<string> lines = new List<string>(notebook.texto.text.Split('\n'));
-		Assert.InRange(lines.IndexOf("LOGRO_TRANSPORTE"), 0, lines.FindIndex(l => l.StartsWith("<color")) - 1);
-		Assert.Contains("<color=#808080ff>LOGRO_ESPEJOS 1/2</color>", lines);
+		Assert.InRange(lines.IndexOf("LOGRO_FANTASMAS"), 0, lines.FindIndex(l => l.StartsWith("<color")) - 1);
+		Assert.Contains("<color=#808080ff>LOGRO_CONFIANZA 1/3</color>", lines);
+		Assert.Contains("<color=#808080ff>LOGRO_MUERTES 0/9</color>", lines);
 		Press(KeyCode.Escape);
 		Assert.False(Globals.interfazTextosLogros.activeSelf);
 
@@ -85,6 +81,11 @@ public class NotebookTests : GameTest
 		Assert.Equal("Mapa", notebook.tab);
 		Assert.True(notebook.paginas[0].activeSelf);
 		Assert.False(lakeMap.activeSelf);
+		// The first scenery's button: its name as the map's title under the pointer, lit by a click.
+		BotonMapa llanura = notebook.paginas[0].GetComponentInChildren<BotonMapa>();
+		DayTests.ClickAt(s, llanura.transform.position);
+		Assert.Equal("ESCENARIO_LLANURA", notebook.tituloMapa.text);
+		Assert.Equal(Color.white, llanura.icon.color);
 		Press(KeyCode.Alpha1);
 		Settings.sceneryObjects.Add("SendaEspejoLago", new ObjetoEstado("ON", true));
 		Press(KeyCode.Alpha1);
@@ -92,7 +93,7 @@ public class NotebookTests : GameTest
 	}
 
 	[Fact]
-	public void InsideTheNotebookTabSkipsTheClosedMapPageDownTurnsAPageAndAClickOutsideClosesIt()
+	public void InsideTheNotebookTabSkipsTheClosedMapPageDownTurnsAPageAClickOnAHeaderShowsItsTabAndOneOutsideClosesIt()
 	{
 		StartGame();
 		Press(KeyCode.Alpha2);
@@ -106,8 +107,12 @@ public class NotebookTests : GameTest
 		s.Key(KeyCode.Tab);
 		Assert.Equal("Textos", notebook.tab);
 		Assert.Equal("1/" + pages, notebook.pagina.text);
+		// A click on a tab's header shows it; one beside the notebook closes it.
+		DayTests.ClickAt(s, notebook.pestanas[2].transform.position);
+		Assert.Equal("Logros", notebook.tab);
+		Assert.True(notebook.opened);
 
-		DayTests.ClickAt(s, notebook.fondo.transform.position + new Vector3(2f, 1f, 0f));
+		DayTests.ClickAt(s, notebook.fondo.transform.position + new Vector3(2.5f, 1f, 0f));
 		s.RunSeconds(0.7f);
 		Assert.False(Globals.interfazTextosLogros.activeSelf);
 		Assert.True(NavegacionScript.navigation && !InterfacesCaminanteScript.interactionLock);

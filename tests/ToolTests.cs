@@ -7,7 +7,8 @@ using Xunit;
 
 /// <summary>
 /// Issue 10, jobs 24 and 25: the animation tool (TK2DAnimationManager, started by the host instead of the game
-/// with --animations) and the sound-events report (FMODEvents, from the developer tools' Sound panel).
+/// with --animations) and the sound-events report (FMODEvents, from the developer tools' Sound panel); the
+/// screen recorder and the HUD.
 /// </summary>
 public class ToolTests : GameTest
 {
@@ -112,11 +113,12 @@ public class ToolTests : GameTest
 		Imgui.Field<List<string>>(dev, "verticalPanels").Add("sound");
 		s.Frame();
 
-		// The event paths as folding trees, one for the pending events and one for the studio's.
+		// The event paths as folding trees: pending, the first scenery's music and ambient layers; the studio's, the
+		// interface sounds.
 		Tree<FMODEvents.FMODEvent> pending = Imgui.Field<Tree<FMODEvents.FMODEvent>>(dev, "pendingTree");
 		Tree<FMODEvents.FMODEvent> studio = Imgui.Field<Tree<FMODEvents.FMODEvent>>(dev, "fmodTree");
-		Assert.Same(FMODEvents.instance.pending[0], pending.children.Single().children.Single().children.Single().leaf);
-		Assert.Equal(new[] { "Ambientes", "FX" }, studio.children.Select(c => c.id));
+		Assert.Equal(new[] { "Musica", "Ambientes" }, pending.children.Select(c => c.id));
+		Assert.Equal("FX", studio.children.Single().id);
 
 		// "Export to file", below "Refresh": a column between their widths meets it last in the panel (then
 		// only the toolbar's DevTools button).
@@ -124,22 +126,40 @@ public class ToolTests : GameTest
 		List<Vector2> column = Imgui.Runs(s, x, 0f, Screen.height);
 		Vector2 export = column[column.Count - 2];
 		Imgui.Click(s, x, export.x + 4f);
-		Assert.Equal(string.Join("\n",
-			"Event: FX/Objetos/Campana",
-			new string('=', 120),
-			"2D Event",
-			"Play mode: ONESHOT",
-			"Length: 2",
-			"Max. instances: Infinite",
-			"Stealing: ",
-			"",
-			"Object path: Campana",
-			new string('-', 20),
-			"Scenery: " + GameScene.FirstScenery,
-			"Component/script: ObjetoEscucharScript",
-			"Notes: Toque",
-			"", ""), File.ReadAllText(Path.Combine(workDirectory, "gamedata", "fmod_pending_events.txt")));
+		string report = File.ReadAllText(Path.Combine(workDirectory, "gamedata", "fmod_pending_events.txt"));
+		foreach (string path in new[] { "Musica/Llanura", "Ambientes/AmbienteLlanura", "Ambientes/AmbienteLlanuraPajaros" })
+			Assert.Contains(string.Join("\n",
+				"Event: " + path,
+				new string('=', 120),
+				"2D Event",
+				"Play mode: LOOP",
+				"Length: 0",
+				"Max. instances: Infinite",
+				"Stealing: ",
+				"",
+				"Object path: GameInit",
+				new string('-', 21),
+				"Scenery: " + GameScene.FirstScenery,
+				"Component/script: EnvironmentSoundManager",
+				"", ""), report);
 		// The report is then opened with the program that shows text files: none here.
 		Assert.All(errors, e => Assert.Contains("start process '" + workDirectory + "/gamedata//fmod_pending_events.txt'", e));
+	}
+
+	/// <summary>The developer switches the scene has on: F3 records the screen, F9 shows the HUD's figures.</summary>
+	[Fact]
+	public void F3RecordsTheScreenUnderTheRecordingsFolderAndF9ShowsTheHUDsFigures()
+	{
+		HostSession s = DayTests.NewGame();
+		s.Key(KeyCode.F3);
+		s.Key(KeyCode.F3);
+		string take = Assert.Single(Directory.GetDirectories(Path.Combine(workDirectory, "gamedata", "recordings")));
+		Assert.NotEmpty(Directory.GetFiles(take, "*.png"));
+
+		UnityEngine.UI.Text hud = s.Scene.main.GetComponent<DevController>().debugHUDObj.GetComponent<UnityEngine.UI.Text>();
+		s.Key(KeyCode.F9);
+		s.RunSeconds(2f);
+		Assert.StartsWith("<color=#ffffffff>TJ: 8:", hud.text);
+		Assert.EndsWith("RES: 1920x1080 16/9 FPS: <color=#00ff00ff>30</color>", hud.text);
 	}
 }
