@@ -11,7 +11,6 @@ public class ConsoleTests : GameTest
 {
 	private HostSession s;
 	private DevController dev;
-	private readonly List<string> errors = new List<string>();
 
 	/// <summary>
 	/// A game under way in the developer tools' scene, with two scenery objects (Tinaja, Tintero), an inventory
@@ -33,10 +32,6 @@ public class ConsoleTests : GameTest
 			objetos.essences = new[] { "Luz" };
 		});
 		dev = s.Scene.main.GetComponent<DevController>();
-		Application.logMessageReceived += (text, trace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace);
-		};
 	}
 
 	private string Log { get { return Imgui.Field<string>(dev, "log"); } }
@@ -78,7 +73,6 @@ public class ConsoleTests : GameTest
 		Assert.False(Settings.sceneryObjects["Tintero"].listened);
 		s.RunSeconds(1f);
 		Assert.True(Settings.sceneryObjects["Tintero"].listened);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -100,7 +94,6 @@ public class ConsoleTests : GameTest
 		Assert.Contains("> getobj Tinaja</color>", Log);
 		Assert.Contains("initial status: ", Log);
 		Assert.Equal("", Imgui.Field<string>(dev, "command"));
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -141,6 +134,5 @@ public class ConsoleTests : GameTest
 		for (int i = 0; i < Globals.inventoryMax + 1; i++) RunScript("inventory add Cantimplora");
 		Assert.Equal(Globals.inventoryMax, Settings.inventoryObjects.Count);
 		Assert.EndsWith("Inventory is full</color>", Log);
-		Assert.Empty(errors);
 	}
 }

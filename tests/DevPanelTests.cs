@@ -94,22 +94,16 @@ public class DevPanelTests : GameTest
 		};
 	}
 
-	/// <summary>A game under way in the developer tools' scene, and the errors the game logs from then on.</summary>
-	internal static HostSession Game(List<string> errors)
+	/// <summary>A game under way in the developer tools' scene.</summary>
+	internal static HostSession Game()
 	{
-		HostSession s = DayTests.NewGame(DevScene);
-		Application.logMessageReceived += (text, trace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace);
-		};
-		return s;
+		return DayTests.NewGame(DevScene);
 	}
 
 	[Fact]
 	public void F12ShowsTheOverlayWhereEveryPanelDrawsAndHidesItAgain()
 	{
-		List<string> errors = new List<string>();
-		HostSession s = Game(errors);
+		HostSession s = Game();
 		DevController dev = s.Scene.main.GetComponent<DevController>();
 		Assert.False(dev.active);
 
@@ -125,7 +119,6 @@ public class DevPanelTests : GameTest
 		{
 			if (panels[key].type.Contains("horizontal")) horizontal.Add(key); else vertical.Add(key);
 			s.Frame();
-			Assert.True(errors.Count == 0, key + ": " + string.Join("\n", errors));
 			vertical.Clear();
 			horizontal.Clear();
 		}
@@ -137,8 +130,7 @@ public class DevPanelTests : GameTest
 	[Fact]
 	public void ACtrlClickOnATreeNodeFoldsOrUnfoldsAllBelowItAndAPlainClickOnlyThatNode()
 	{
-		List<string> errors = new List<string>();
-		HostSession s = Game(errors);
+		HostSession s = Game();
 		DevController dev = s.Scene.main.GetComponent<DevController>();
 		s.Key(KeyCode.F12);
 		Imgui.Field<List<string>>(dev, "verticalPanels").Add("sceneries");
@@ -163,6 +155,5 @@ public class DevPanelTests : GameTest
 		Imgui.Click(s, 27f, y);
 		Assert.False(root.opened);
 		Assert.True(antano.opened && llanura.opened);
-		Assert.Empty(errors);
 	}
 }

@@ -29,7 +29,7 @@ public class DynamicObjectTests : GameTest
 			adepto = DayTests.SceneryObject(g, "AdeptoPandillero", -1f, 0.3f);
 			adepto.status = "DIALOGO1";
 			AdeptoPandilleroScript ap = GameScene.Add<AdeptoPandilleroScript>(adepto.gameObject);
-			GameScene.Add<SoundEventEmitter>(adepto.gameObject);
+			GameScene.Add<SoundEventEmitter>(adepto.gameObject).eventPath = "event:/FX/Personajes/AdeptoPandillero_3D";
 			ap.pandillero = adepto.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
 			GameScene.Add<tk2dSpriteAnimator>(adepto.objetoEscenario);
 			ap.dialogo = GameScene.Add<PersonajeScript>(adepto.objetoEscenario);

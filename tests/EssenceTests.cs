@@ -61,7 +61,6 @@ public class EssenceTests : StoryTest
 		session.Key(KeyCode.Escape);
 		Assert.True(RunUntil(Free, 5f));
 		Assert.False(InterfacesCaminanteScript.meditation);
-		NoErrors();
 	}
 
 	[Fact]
@@ -85,7 +84,6 @@ public class EssenceTests : StoryTest
 		Assert.Equal(("SemillaLuz", GameScene.FirstScenery), (forged.objectName, forged.escenario));
 		Assert.True(forged.objetoEscenarioScript.forged);
 		Assert.True(Settings.sceneryObjects["SemillaLuz"].listened);
-		NoErrors();
 	}
 
 	[Fact]
@@ -103,7 +101,6 @@ public class EssenceTests : StoryTest
 		Assert.Empty(Settings.forgedObjects);
 		Assert.True(InterfacesCaminanteScript.essencesInv);
 		Assert.True(Settings.autosave);
-		NoErrors();
 	}
 
 	[Fact]
@@ -116,7 +113,6 @@ public class EssenceTests : StoryTest
 		session.Key(KeyCode.Escape);
 		Assert.True(RunUntil(Free, 5f));
 		Assert.Empty(Settings.essences);
-		NoErrors();
 	}
 
 	[Fact]
@@ -144,7 +140,6 @@ public class EssenceTests : StoryTest
 		session.Key(KeyCode.Escape);
 		Assert.True(RunUntil(() => !InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f));
 		Assert.Equal(new Dictionary<string, int> { { "Fluido", 1 }, { "Inocencia", 1 }, { "Luz", 1 }, { "Metal", 1 } }, Settings.essences);
-		NoErrors();
 	}
 
 	// --- the scene's parts ------------------------------------------------------------------------------

@@ -10,7 +10,6 @@ using Xunit;
 /// </summary>
 public class InventoryTests : GameTest
 {
-	private readonly List<string> errors = new List<string>();
 	private ObjetoScript llave;
 	private ObjetoScript arcon;
 	private InterfazArconScript chest;
@@ -24,7 +23,6 @@ public class InventoryTests : GameTest
 	{
 		return DayTests.NewGame(g =>
 		{
-			Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
 			Props.Text("O_LLAVE", "LLAVE_1");
 			Props.Text("O_CUERDA", "CUERDA_1");
 			Props.Text("O_LAMPARA", "LAMPARA_1");
@@ -54,7 +52,7 @@ public class InventoryTests : GameTest
 	private void Until(HostSession s, Func<bool> condition, float seconds = 20f)
 	{
 		for (float t = 0; t < seconds && !condition(); t += HostSession.FrameTime) s.Frame();
-		Assert.True(condition(), string.Join("\n", errors));
+		Assert.True(condition());
 	}
 
 	private static bool Free() { return NavegacionScript.navigation && !InterfacesCaminanteScript.interactionLock; }
@@ -102,7 +100,6 @@ public class InventoryTests : GameTest
 		s.RunSeconds(1f);
 		Assert.True(dropped.objetoEscenarioScript.ready);
 		Assert.False(dropped.objetoEscenarioScript.aura.activeSelf);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -118,7 +115,6 @@ public class InventoryTests : GameTest
 		Assert.True(llave.IsInteractiveAndVisibleOnScenery());
 		Assert.True(llave.objetoEscenarioScript.ready);
 		Assert.False(Globals.interfazIdentificacion.activeSelf);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -143,7 +139,6 @@ public class InventoryTests : GameTest
 		Until(s, Free, 3f);
 		Assert.False(Globals.caminanteScript.caminanteObjetos.lamparaNocturna.activeSelf);
 		Assert.False(BarraSuperiorScript.opened);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -187,6 +182,5 @@ public class InventoryTests : GameTest
 		Assert.Equal(new List<string> { "Cuerda" }, Settings.GetCurrentProfile().autosaved.inventoryObjects);
 		Assert.Equal(1, Settings.GetCurrentProfile().autosaved.vaultObjects["Llave"]);
 		Assert.True(arcon.objetoEscenarioScript.ready);
-		Assert.Empty(errors);
 	}
 }

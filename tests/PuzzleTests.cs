@@ -75,7 +75,6 @@ public class PuzzleTests : StoryTest
 		Assert.Contains("PiedraAstral", Settings.inventoryObjects);
 		Assert.False(Globals.interfazMonolito.activeSelf);
 		Assert.False(System.Array.Exists(monolith.monolito.objetoEscenarioScript.allowedActions, a => a == "usar"));
-		NoErrors();
 	}
 
 	[Fact]
@@ -102,7 +101,6 @@ public class PuzzleTests : StoryTest
 		Assert.Equal(1, Settings.essences["Luz"]);
 		session.Key(KeyCode.Escape);
 		Assert.True(RunUntil(Free, 5f));
-		NoErrors();
 	}
 
 	// --- the oasis monolith's figures -------------------------------------------------------------------
@@ -210,7 +208,6 @@ public class PuzzleTests : StoryTest
 		Assert.True(p.monolito.IsInteractiveAndVisibleOnScenery());
 		Assert.False(p.interfaz.activeSelf);
 		Assert.Equal("RESUELTO", Settings.sceneryObjects["PUZZLE_MONOLITO_OASIS_ESTADO"].Status);
-		NoErrors();
 	}
 
 	[Fact]
@@ -231,7 +228,6 @@ public class PuzzleTests : StoryTest
 		session.Key(KeyCode.Escape);
 		Assert.True(RunUntil(Free, 5f));
 		Assert.Equal("ACTIVADO", Settings.sceneryObjects["PuzzleMonolitoOasis"].Status);
-		NoErrors();
 	}
 
 	// --- the reflections --------------------------------------------------------------------------------
@@ -313,7 +309,6 @@ public class PuzzleTests : StoryTest
 		Assert.Contains(Settings.dialogs, d => d.textId == "DSONNQUE4");
 		Assert.True(RunUntil(Free, 5f));
 		Assert.False(r.interfaz.activeSelf);
-		NoErrors();
 	}
 
 	private static int FirstMisplaced(string status)

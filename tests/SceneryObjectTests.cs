@@ -10,7 +10,6 @@ using Xunit;
 /// </summary>
 public class SceneryObjectTests : GameTest
 {
-	private readonly List<string> errors = new List<string>();
 	private ObjetoScript piedra;
 	private readonly List<Vector3> used = new List<Vector3>();
 	private readonly List<string> combined = new List<string>();
@@ -20,7 +19,6 @@ public class SceneryObjectTests : GameTest
 	{
 		return DayTests.NewGame(g =>
 		{
-			Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
 			Props.Text("O_PIEDRA", "PIEDRA_1", "PIEDRA_2", "PIEDRA_3|status:ROTA");
 			Props.Text("O_LLAVE", "LLAVE_1");
 			GameObject prefabs = Props.Prefabs();
@@ -82,7 +80,6 @@ public class SceneryObjectTests : GameTest
 		Assert.False(piedra.objetoEscenarioScript.actionMenu);
 		Assert.True(piedra.objetoEscenarioScript.ready);
 		Assert.Empty(used);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -108,7 +105,6 @@ public class SceneryObjectTests : GameTest
 		Settings.sceneryObjects["Piedra"].SetStatus("ROTA");
 		Observe();
 		Assert.Equal(2, Settings.sceneryObjects["Piedra"].currentDescription);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -123,7 +119,6 @@ public class SceneryObjectTests : GameTest
 		Assert.InRange(Vector2.Distance(used[0], piedra.objetoEscenarioScript.navigationPoint.transform.position), 0.2f, 0.31f);
 		Assert.False(Globals.menuAcciones.activeSelf);
 		Assert.Equal(1f, Globals.zoomScript.GetZoomFactor());
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -141,7 +136,6 @@ public class SceneryObjectTests : GameTest
 		Assert.True(Free());
 		Assert.True(piedra.objetoEscenarioScript.ready);
 		Assert.False(piedra.objetoEscenarioScript.doing);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -165,7 +159,6 @@ public class SceneryObjectTests : GameTest
 		Assert.False(Globals.acciones.ContainsKey("Llave"));
 		Assert.True(entry == null);
 		Assert.Equal(5, Globals.acciones.Count);
-		Assert.Empty(errors);
 	}
 }
 

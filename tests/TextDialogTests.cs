@@ -13,13 +13,11 @@ public abstract class StoryTest : GameTest
 {
 	protected readonly HostSession session;
 	protected readonly GameScene scene;
-	protected readonly List<string> errors = new List<string>();
 
 	protected StoryTest()
 	{
 		session = new HostSession(TextWriter.Null, false);
 		scene = session.Scene;
-		Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
 	}
 
 	/// Loads the scene, waits for the main menu and starts a new game (intro lines skipped).
@@ -33,14 +31,7 @@ public abstract class StoryTest : GameTest
 			if (MenuScript.interaction) scene.menuScript.ComenzarPartida();
 			session.Frame();
 		}
-		Assert.True(RunUntil(Free, 20f), "the new game never gave the walker control\n" + string.Join("\n", errors));
-		NoErrors();
-	}
-
-	/// No exception was logged by the game (the player loop logs them and goes on, as Unity does).
-	protected void NoErrors()
-	{
-		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+		Assert.True(RunUntil(Free, 20f), "the new game never gave the walker control");
 	}
 
 	protected static bool Free() { return NavegacionScript.navigation && !InterfacesCaminanteScript.interactionLock; }
@@ -138,7 +129,6 @@ public class TextDialogTests : StoryTest
 		Assert.True(RunUntil(() => !panel.gameObject.activeSelf, 3f));
 		Assert.True(Free());
 		Assert.True(pergamino.GetComponent<ObjetoEscenarioScript>().ready);
-		NoErrors();
 	}
 
 	[Fact]
@@ -158,7 +148,6 @@ public class TextDialogTests : StoryTest
 		session.Key(KeyCode.Space);
 		Assert.True(RunUntil(() => !box.activeSelf, 3f));
 		Assert.True(Free());
-		NoErrors();
 	}
 
 	[Fact]
@@ -185,7 +174,6 @@ public class TextDialogTests : StoryTest
 		session.Key(KeyCode.PageDown);
 		Assert.False(panel.paging);
 		Assert.Equal(1, panel.currentDesc);
-		NoErrors();
 	}
 
 	[Fact]
@@ -209,6 +197,5 @@ public class TextDialogTests : StoryTest
 		Assert.True(InterfazDialogosScript.aborted);
 		Assert.True(RunUntil(() => !box.gameObject.activeSelf, 3f));
 		Assert.True(Free());
-		NoErrors();
 	}
 }

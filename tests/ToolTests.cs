@@ -11,16 +11,6 @@ using Xunit;
 /// </summary>
 public class ToolTests : GameTest
 {
-	private readonly List<string> errors = new List<string>();
-
-	private void CatchErrors()
-	{
-		Application.logMessageReceived += (text, trace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace);
-		};
-	}
-
 	/// <summary>
 	/// The encoder the tool runs from the working folder (ffmpeg/ffmpeg.exe): a stand-in program that notes each
 	/// run's arguments and the frames there, and writes the output file it is given.
@@ -41,7 +31,6 @@ public class ToolTests : GameTest
 	{
 		string runs = Encoder();
 		HostSession s = HostSession.Animations(TextWriter.Null);
-		CatchErrors();
 		TK2DAnimationManager tool = s.AnimationTool;
 		tk2dSpriteAnimator animator = tool.animator;
 
@@ -100,13 +89,12 @@ public class ToolTests : GameTest
 		// The frames are gone once encoded, and the tool shows itself again.
 		Assert.Empty(Directory.GetFiles(folder, "*.png"));
 		Assert.True(tool.captureArea.gameObject.activeSelf);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
 	public void TheSoundPanelTreesTheEventTableAndItsExportWritesThePendingEventsReport()
 	{
-		HostSession s = DevPanelTests.Game(errors);
+		HostSession s = DevPanelTests.Game();
 		DevController dev = s.Scene.main.GetComponent<DevController>();
 		s.Key(KeyCode.F12);
 		Imgui.Field<List<string>>(dev, "verticalPanels").Add("sound");
@@ -140,6 +128,6 @@ public class ToolTests : GameTest
 			"Notes: Toque",
 			"", ""), File.ReadAllText(Path.Combine(workDirectory, "gamedata", "fmod_pending_events.txt")));
 		// The report is then opened with the program that shows text files: none here.
-		Assert.All(errors, e => Assert.Contains("start process '" + workDirectory + "/gamedata//fmod_pending_events.txt'", e));
+		Assert.Contains("start process '" + workDirectory + "/gamedata//fmod_pending_events.txt'", TakeLogged());
 	}
 }

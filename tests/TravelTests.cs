@@ -200,8 +200,8 @@ public class TravelTests : GameTest
 	private static SendaEspejoScript MirrorPath(GameScene g, ConfiguracionEscenario scenery, string name, string transportId, bool lago)
 	{
 		ObjetoScript espejo = DayTests.SceneryObject(g, name, -1.2f, -0.4f, scenery);
-		GameScene.Add<SoundEventEmitter>(espejo.gameObject);
-		GameScene.Off(GameScene.Add<FadeBetweenColors>(espejo.objetoEscenario));
+		GameScene.Add<SoundEventEmitter>(espejo.gameObject).eventPath = "event:/FX/Escenarios/LagoEspejado/Espejo_3D";
+		GameScene.Off(GameScene.Add<FadeBetweenColors>(espejo.objetoEscenario)).colors = new[] { Color.white, Color.cyan };
 		SendaEspejoScript senda = GameScene.Add<SendaEspejoScript>(espejo.gameObject);
 		senda.espejo = espejo;
 		senda.transportId = transportId;

@@ -11,13 +11,11 @@ using Xunit;
 /// </summary>
 public class WalkTests : GameTest
 {
-	private readonly List<string> errors = new List<string>();
 
 	private HostSession NewGame(Action<GameScene> more = null)
 	{
 		return DayTests.NewGame(g =>
 		{
-			Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
 			if (more != null) more(g);
 			Texture2D mask = g.firstNavigation.caminos.sprite.texture;
 			for (int x = 260; x < 280; x++)
@@ -72,7 +70,6 @@ public class WalkTests : GameTest
 		Assert.False(NavegacionScript.IsAuto());
 		Assert.True(NavegacionScript.navigation);
 		Assert.False(InterfacesCaminanteScript.interactionLock);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -86,7 +83,6 @@ public class WalkTests : GameTest
 		s.RunSeconds(2f);
 		Assert.Equal(start, Globals.caminante.transform.position);
 		Assert.False(NavegacionScript.IsAuto());
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -109,7 +105,6 @@ public class WalkTests : GameTest
 		float fast = Walked(true);
 		Assert.InRange(normal, 0.3f, 0.55f);
 		Assert.InRange(fast, 0.6f, 0.95f);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -165,7 +160,6 @@ public class WalkTests : GameTest
 		Input.SetScrollDelta(new Vector2(0f, -1f));
 		s.RunSeconds(1f);
 		Assert.Equal(1f, cam.ZoomFactor);
-		Assert.Empty(errors);
 	}
 
 	// --- job 11: into another scenery -------------------------------------------------------------------------
@@ -270,7 +264,6 @@ public class WalkTests : GameTest
 		Assert.Same(s.Scene.firstNavigation, Globals.navegacionEscenarioActivo);
 		Assert.False(lampara.gameObject.activeInHierarchy);
 		Assert.True(entrada.active);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -315,6 +308,5 @@ public class WalkTests : GameTest
 		Assert.True(inside.gameObject.activeSelf);
 		Assert.True(inside.objetoEscenarioScript.ready);
 		Assert.False(outside.gameObject.activeSelf);
-		Assert.Empty(errors);
 	}
 }
