@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Jobs 6 to 9 (issue 10): a new game, continuing and loading, saving, and the pause menu and quitting.
@@ -147,5 +148,16 @@ public class GameFlowTests : GameTest
 		MenuPlay.Pause(s);
 		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "NuevaPartida"));
 		MenuPlay.WaitMenu(s, 7);
+
+		// The running game's autosave is listed and chosen, with its date and scenery; it can be loaded, not deleted.
+		GamesManager games = s.Scene.menuScript.menus[7].menu.GetComponent<GamesManager>();
+		Text auto = MenuPlay.Get<Text>(s, 7, Settings.GetCurrentProfile().autosaved.id);
+		Assert.EndsWith(" AUTO", auto.text);
+		Assert.Equal(auto.text, games.gameDate.text);
+		Assert.Equal("ESCENARIO_LLANURA", games.gameScenery.text);
+		Assert.True(games.image.enabled);
+		Assert.Equal(MenuPlay.Get<MenuEvents>(s, 7, "Cargar").GetComponent<ButtonNavigation>().index, MenuScript.currentButton);
+		Assert.True(Globals.gameStarted);
+		Assert.False(MenuPlay.Get<MenuEvents>(s, 7, "Borrar").IsActive());
 	}
 }
