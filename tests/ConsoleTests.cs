@@ -12,7 +12,6 @@ public class ConsoleTests : GameTest
 {
 	private HostSession s;
 	private DevController dev;
-	private readonly List<string> errors = new List<string>();
 
 	/// <summary>
 	/// A game under way, with two scenery objects (Tinaja, Tintero), an inventory
@@ -33,10 +32,6 @@ public class ConsoleTests : GameTest
 			objetos.essences = new[] { "Luz" };
 		});
 		dev = s.Scene.main.GetComponent<DevController>();
-		Application.logMessageReceived += (text, trace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace);
-		};
 	}
 
 	private string Log { get { return Imgui.Field<string>(dev, "log"); } }
@@ -78,7 +73,6 @@ public class ConsoleTests : GameTest
 		Assert.False(Settings.sceneryObjects["Tintero"].listened);
 		s.RunSeconds(1f);
 		Assert.True(Settings.sceneryObjects["Tintero"].listened);
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -119,7 +113,6 @@ public class ConsoleTests : GameTest
 		Assert.Equal("getobj Tintero", Imgui.Field<string>(dev, "command"));
 		s.Key(KeyCode.UpArrow);
 		Assert.Equal("getobj Tinaja", Imgui.Field<string>(dev, "command"));
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -162,6 +155,5 @@ public class ConsoleTests : GameTest
 		for (int i = 0; i < Globals.inventoryMax + 1; i++) RunScript("inventory add Cantimplora");
 		Assert.Equal(Globals.inventoryMax, Settings.inventoryObjects.Count);
 		Assert.EndsWith("Inventory is full</color>", Log);
-		Assert.Empty(errors);
 	}
 }

@@ -47,7 +47,6 @@ public class EssenceTests : StoryTest
 		session.Key(KeyCode.Escape);
 		Assert.True(RunUntil(Free, 5f));
 		Assert.False(InterfacesCaminanteScript.meditation);
-		NoErrors();
 	}
 
 	[Fact]
@@ -75,7 +74,6 @@ public class EssenceTests : StoryTest
 		Assert.Equal(Globals.caminante.transform.position + new Vector3(0f, -0.07f, 0f), forged.transform.position);
 		ClickOn(forged.objetoEscenario);
 		Assert.True(RunUntil(() => Settings.inventoryObjects.Contains("SemillaLuz") && Free(), 10f));
-		NoErrors();
 	}
 
 	[Fact]
@@ -106,7 +104,6 @@ public class EssenceTests : StoryTest
 		Assert.Empty(Settings.forgedObjects);
 		Assert.True(InterfacesCaminanteScript.essencesInv);
 		Assert.True(Settings.autosave);
-		NoErrors();
 	}
 
 	[Fact]
@@ -119,7 +116,6 @@ public class EssenceTests : StoryTest
 		session.Key(KeyCode.Escape);
 		Assert.True(RunUntil(Free, 5f));
 		Assert.Empty(Settings.essences);
-		NoErrors();
 	}
 
 	[Fact]
@@ -147,7 +143,6 @@ public class EssenceTests : StoryTest
 		session.Key(KeyCode.Escape);
 		Assert.True(RunUntil(() => !InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f));
 		Assert.Equal(new Dictionary<string, int> { { "Fluido", 1 }, { "Inocencia", 1 }, { "Luz", 1 }, { "Metal", 1 } }, Settings.essences);
-		NoErrors();
 	}
 
 	// --- the scene's parts ------------------------------------------------------------------------------

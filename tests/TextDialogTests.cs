@@ -13,13 +13,11 @@ public abstract class StoryTest : GameTest
 {
 	protected readonly HostSession session;
 	protected readonly GameScene scene;
-	protected readonly List<string> errors = new List<string>();
 
 	protected StoryTest()
 	{
 		session = new HostSession(TextWriter.Null, false);
 		scene = session.Scene;
-		Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Exception) errors.Add(condition + "\n" + trace); };
 	}
 
 	/// Loads the scene, waits for the main menu and starts a new game (intro lines skipped).
@@ -33,14 +31,7 @@ public abstract class StoryTest : GameTest
 			if (MenuScript.interaction) scene.menuScript.ComenzarPartida();
 			session.Frame();
 		}
-		Assert.True(RunUntil(Free, 20f), "the new game never gave the walker control\n" + string.Join("\n", errors));
-		NoErrors();
-	}
-
-	/// No exception was logged by the game (the player loop logs them and goes on, as Unity does).
-	protected void NoErrors()
-	{
-		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+		Assert.True(RunUntil(Free, 20f), "the new game never gave the walker control");
 	}
 
 	protected static bool Free() { return NavegacionScript.navigation && !InterfacesCaminanteScript.interactionLock; }
@@ -144,7 +135,6 @@ public class TextDialogTests : StoryTest
 		Assert.True(RunUntil(() => !panel.gameObject.activeSelf, 3f));
 		Assert.True(Free());
 		Assert.True(pergamino.GetComponent<ObjetoEscenarioScript>().ready);
-		NoErrors();
 	}
 
 	[Fact]
@@ -164,7 +154,6 @@ public class TextDialogTests : StoryTest
 		session.Key(KeyCode.Space);
 		Assert.True(RunUntil(() => !box.activeSelf, 3f));
 		Assert.True(Free());
-		NoErrors();
 	}
 
 	[Fact]
@@ -199,7 +188,6 @@ public class TextDialogTests : StoryTest
 		Assert.True(RunUntil(() => !panel.paging && panel.currentDesc == 0, 3f));
 		ClickAt(panel.transform.position + new Vector3(1f, 0.5f, 0f));
 		Assert.True(panel.opened);
-		NoErrors();
 	}
 
 	[Fact]
@@ -223,6 +211,5 @@ public class TextDialogTests : StoryTest
 		Assert.True(InterfazDialogosScript.aborted);
 		Assert.True(RunUntil(() => !box.gameObject.activeSelf, 3f));
 		Assert.True(Free());
-		NoErrors();
 	}
 }

@@ -14,16 +14,6 @@ using Xunit;
 /// </summary>
 public class ToolTests : GameTest
 {
-	private readonly List<string> errors = new List<string>();
-
-	private void CatchErrors()
-	{
-		Application.logMessageReceived += (text, trace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace);
-		};
-	}
-
 	/// <summary>
 	/// The encoder the tool runs from the working folder (ffmpeg/ffmpeg.exe): the stand-in in stubs/ffmpeg, which
 	/// hands on to the system's ffmpeg.
@@ -47,7 +37,6 @@ public class ToolTests : GameTest
 	{
 		Encoder();
 		HostSession s = HostSession.Animations(TextWriter.Null);
-		CatchErrors();
 		TK2DAnimationManager tool = s.AnimationTool;
 		tk2dSpriteAnimator animator = tool.animator;
 
@@ -111,13 +100,12 @@ public class ToolTests : GameTest
 		Assert.Empty(Directory.GetFiles(folder, "*.png"));
 		Assert.True(tool.captureArea.gameObject.activeSelf);
 		Assert.True(Imgui.ControlAt(s, 15f, export.x + 4f));
-		Assert.Empty(errors);
 	}
 
 	[Fact]
 	public void TheSoundPanelTreesTheEventTableAndItsExportWritesThePendingEventsReport()
 	{
-		HostSession s = DevPanelTests.Game(errors);
+		HostSession s = DevPanelTests.Game();
 		DevController dev = s.Scene.main.GetComponent<DevController>();
 		s.Key(KeyCode.F12);
 		Imgui.Field<List<string>>(dev, "verticalPanels").Add("sound");
@@ -153,7 +141,7 @@ public class ToolTests : GameTest
 				"Component/script: EnvironmentSoundManager",
 				"", ""), report);
 		// The report is then opened with the program that shows text files: none here.
-		Assert.All(errors, e => Assert.Contains("start process '" + workDirectory + "/gamedata//fmod_pending_events.txt'", e));
+		Assert.Contains("start process '" + workDirectory + "/gamedata//fmod_pending_events.txt'", TakeLogged());
 	}
 
 	/// <summary>The developer switches the scene has on: F3 records the screen, F9 shows the HUD's figures.</summary>
