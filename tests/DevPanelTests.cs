@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -70,71 +72,228 @@ internal static class Imgui
 }
 
 /// <summary>
-/// Issue 7: the developer tools (DevController) over a game under way: F12, every panel, and the folding trees
-/// (the console's completion of identifiers is in ConsoleTests).
+/// Issue 7: the developer tools (DevController) over a game under way: F12, and each panel opened from the toolbar
+/// (or from the panel that lists it) by a click where `show` puts its button, checked by what it computes; the
+/// console is in ConsoleTests.
 /// </summary>
 public class DevPanelTests : GameTest
 {
-	/// <summary>A game under way (the scene holds the developer tools' sound-event table).</summary>
-	internal static HostSession Game()
+	private string Saved(string file) { return File.ReadAllText(Path.Combine(workDirectory, "gamedata", file)); }
+
+	/// <summary>A click on the toolbar's button of that panel (it opens or closes the panel).</summary>
+	private static void Toolbar(HostSession s, string panel) { Press(s, "button \"" + panel + "\"", -1); }
+
+	[Fact]
+	public void TheConfigAndGraphicsPanelsExportTheirSettingsAndTheCameraPanelSetsTheResolution()
 	{
-		return DayTests.NewGame();
+		HostSession s = DayTests.NewGame();
+		DevController dev = s.Scene.main.GetComponent<DevController>();
+		s.Key(KeyCode.F12);
+		Assert.True(dev.active);
+
+		// Config: the time settings, each period that may be edited on a line.
+		Toolbar(s, "Config");
+		Press(s, "button \"Export\"");
+		Assert.Equal(string.Join("\n", new[] { "Therefore time settings", "dayLength = " + TimeScript.dayLength, "inicioJuego = " + TimeScript.inicioJuego, "finJuego = " + TimeScript.finJuego }
+			.Concat(TimeScript.timePeriods.Where(p => !p.Value.readOnly).Select(p => p.Key + " = " + p.Value)).Append("")), Saved("therefore_time_settings.txt"));
+		Toolbar(s, "Config");
+
+		// Graphics: a layer chosen gets a colour of its own (its sprite's), which the export then writes.
+		Toolbar(s, "Graphics");
+		Press(s, "button \"Show/Hide layers\"");
+		Press(s, "button \"Llanura / Base\"");
+		Press(s, "button \"Export\"");
+		Assert.Equal("Antano/Llanura/Exterior\nLlanura\nBase\nColor: RGBA (255, 255, 255, 255)\n", Saved("AntanoLlanuraExterior.txt"));
+		Toolbar(s, "Graphics");
+		// Both exports are then opened with the program that shows text files: none here.
+		Assert.Equal(2, Regex.Matches(TakeLogged(), "start process").Count);
+
+		Toolbar(s, "Camera/Screen");
+		Assert.Contains("gui label \"1920 x 1080 (16:9) windowed\"", s.Show());
+		Press(s, "button \"1280 x 720\"");
+		Assert.Equal((1280, 720), (Screen.width, Screen.height));
+		Assert.Contains("gui label \"1280 x 720 (16:9) windowed\"", s.Show());
+
+		s.Key(KeyCode.F12);
+		Assert.False(dev.active);
 	}
 
 	[Fact]
-	public void F12ShowsTheOverlayWhereEveryPanelDrawsAndHidesItAgain()
+	public void TheInteractionProgressEssencesInventoryTimelineAndRecorderPanelsChangeTheGame()
 	{
-		HostSession s = Game();
-		DevController dev = s.Scene.main.GetComponent<DevController>();
-		Assert.False(dev.active);
-
-		s.Key(KeyCode.F12);
-		Assert.True(dev.active);
-		// The panels that wait for a safe game status draw their bodies.
-		Assert.True((bool)Imgui.Call(dev, "IsGameStatusSafe"));
-
-		// Each panel opened on its own, as its toolbar button (or the button of the panel that opens it) does.
-		Dictionary<string, Panel> panels = Imgui.Field<Dictionary<string, Panel>>(dev, "panels");
-		List<string> vertical = Imgui.Field<List<string>>(dev, "verticalPanels"), horizontal = Imgui.Field<List<string>>(dev, "horizontalPanels");
-		foreach (string key in panels.Keys.ToList())
+		ObjetoScript tinaja = null;
+		HostSession s = DayTests.NewGame(g =>
 		{
-			if (panels[key].type.Contains("horizontal")) horizontal.Add(key); else vertical.Add(key);
-			s.Frame();
-			vertical.Clear();
-			horizontal.Clear();
-		}
-
+			tinaja = DayTests.SceneryObject(g, "Tinaja", -1.2f, -0.3f);
+			ObjetoEscenarioScript oe = tinaja.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
+			oe.allowedActions = new[] { "observar" };
+			oe.accionObservar.AddPersistentListener(oe.GetComponent<ObjetoObservarScript>().Execute);
+		});
 		s.Key(KeyCode.F12);
-		Assert.False(dev.active);
+
+		// Interaction: an object's button puts the walker at the point nearest its navigation point.
+		Toolbar(s, "Interaction");
+		Press(s, "button \"Tinaja\"");
+		s.RunSeconds(1f);
+		Vector3 at = Globals.navegacionEscenarioActivo.Nearest(tinaja.objetoEscenarioScript.navigationPoint.transform.position, Globals.navegacionEscenarioActivo.navigationPoints);
+		Assert.Equal((Vector2)at, (Vector2)Globals.caminante.transform.position);
+		Toolbar(s, "Interaction");
+		DayTests.Until(s, () => !InterfacesCaminanteScript.interactionLock, false, 5f);
+
+		// Shortcuts: the keys that work now (in a safe game status, with the recorder on).
+		Toolbar(s, "Shortcuts");
+		Assert.Contains("gui label \"F5 - New game\"", s.Show());
+		Assert.Contains("gui label \"F3 - Start/Stop recording\"", s.Show());
+		Toolbar(s, "Shortcuts");
+
+		// Progress: a save, listed under the autosave, and deleted again.
+		Toolbar(s, "Progress");
+		Assert.Contains("gui label \"Current profile: ANA\"", s.Show());
+		Press(s, "button \"Save\"");
+		Assert.Single(Settings.GetCurrentProfile().gameStore);
+		Assert.Contains("/ " + GameScene.FirstScenery + "\" @", s.Show().Split("button \"Overwrite\"")[1]);
+		Press(s, "button \"Delete\"");
+		Assert.Empty(Settings.GetCurrentProfile().gameStore);
+		Toolbar(s, "Progress");
+
+		// Essences: one more of every essence.
+		Toolbar(s, "Essences");
+		Press(s, "button \"Show/Hide\"");
+		Press(s, "button \"+\"");
+		string[] essences = Globals.objetos.GetComponent<ObjetosScript>().essences;
+		Assert.NotEmpty(essences);
+		Assert.All(essences, e => Assert.Equal(1, Settings.essences[e]));
+		Toolbar(s, "Essences");
+
+		// Inventory: the count of each object, and + takes one more.
+		Toolbar(s, "Inventory");
+		DayTests.Until(s, () => !InterfacesCaminanteScript.interactionLock, false, 5f);
+		Assert.Contains("gui label \"0 items\"", s.Show());
+		Press(s, "button \"+\"");
+		Assert.Equal(new List<string> { "AbanicoAtmosferico" }, Settings.inventoryObjects);
+		Assert.Contains("gui label \"1 items\"", s.Show());
+		Toolbar(s, "Inventory");
+		DayTests.Until(s, () => !InterfacesCaminanteScript.interactionLock, false, 5f);
+
+		// Timeline: the start of a game period sets the clock there.
+		Toolbar(s, "Timeline");
+		Press(s, "button \"Dusk\"");
+		Assert.Equal(TimeScript.HourToGameSeconds(TimeScript.timePeriods["GameDusk"].inStart), Settings.seconds, 0);
+		Toolbar(s, "Timeline");
+
+		// Recorder: a named take, one picture a frame.
+		Toolbar(s, "Recorder");
+		Press(s, "field \"\"");
+		s.Type("toma");
+		Press(s, "button \"Start\"");
+		s.RunFrames(3);
+		Assert.Contains("gui label \"Recording\"", s.Show());
+		Press(s, "button \"Stop\"");
+		Assert.NotEmpty(Directory.GetFiles(Path.Combine(workDirectory, "gamedata", "recordings", "toma"), "*.png"));
+	}
+
+	[Fact]
+	public void TheSoundPanelTreesTheEventTableShowsAnEventAndExportsThePendingEventsReport()
+	{
+		HostSession s = DayTests.NewGame();
+		s.Key(KeyCode.F12);
+		Toolbar(s, "Sound");
+		// The scenery's music and ambients, green as they play.
+		Assert.Contains("gui area \"<color=#ff99e6>Antano/Llanura/Exterior</color> / <color=#66ff66>Musica/Llanura</color> / <color=#66ff66>Ambientes/AmbienteLlanura</color> / <color=#66ff66>Ambientes/AmbienteLlanuraPajaros</color>\"", s.Show());
+
+		// The event paths as folding trees: pending, the first scenery's music and ambient layers; the studio's,
+		// the interface sounds.
+		Press(s, "button \"+\"");
+		Press(s, "button \"+\"", -1);
+		string shown = s.Show();
+		Assert.Equal(new[] { "Pending events", "Musica", "Ambientes", "FMOD events", "FX" }, Regex.Matches(shown, "gui box \"([^\"]*)\"").Select(m => m.Groups[1].Value));
+
+		// An event opens its panels: its path, and its description.
+		Press(s, "button \"+\"");
+		Press(s, "button \"Llanura\"");
+		Assert.Contains("gui area \"<color=#ff99e6>Musica</color> / <color=#ff99e6>  Llanura</color> /  / <color=#cc88ff>2D Event</color>", s.Show());
+
+		Press(s, "button \"Export to file\"");
+		string report = Saved("fmod_pending_events.txt");
+		foreach (string path in new[] { "Musica/Llanura", "Ambientes/AmbienteLlanura", "Ambientes/AmbienteLlanuraPajaros" })
+			Assert.Contains(string.Join("\n",
+				"Event: " + path,
+				new string('=', 120),
+				"2D Event",
+				"Play mode: LOOP",
+				"Length: 0",
+				"Max. instances: Infinite",
+				"Stealing: ",
+				"",
+				"Object path: GameInit",
+				new string('-', 21),
+				"Scenery: " + GameScene.FirstScenery,
+				"Component/script: EnvironmentSoundManager",
+				"", ""), report);
+		// The report is then opened with the program that shows text files: none here.
+		Assert.Contains("start process '" + workDirectory + "/gamedata//fmod_pending_events.txt'", TakeLogged());
+
+		// The sound log: what the sound layer did while the tools were on.
+		Press(s, "button \"Sound log\"");
+		Assert.Contains("<color=#66ff66>Start event:/Musica/Llanura (GLOBAL, FADE)</color>", s.Show());
+	}
+
+	[Fact]
+	public void TheStatsPanelsCountTheScriptsTheSceneAndTheBanks()
+	{
+		Directory.CreateDirectory("Scripts");
+		File.WriteAllText("Scripts/Uno.cs", "class Uno\n{\n\tstring s = \"event:/FX/Uno\";\n}\n");
+		HostSession s = DayTests.NewGame();
+		DevController dev = s.Scene.main.GetComponent<DevController>();
+		s.Key(KeyCode.F12);
+
+		// Stats, which no button opens (its panel is no tool): the code files and lines, the scene's objects.
+		Imgui.Field<List<string>>(dev, "verticalPanels").Add("stats");
+		s.Frame();
+		Press(s, "button \"Run\"");
+		string shown = s.Show();
+		Assert.Contains("gui label \" Code files: 1\"", shown);
+		Assert.Contains("gui label \" Lines of code: 4\"", shown);
+		Assert.DoesNotContain("gui label \" Unity objects in Hierarchy: 0\"", shown);
+
+		// Sound stats, from the Sound panel: the banks and their events (the studio's metadata of the first event
+		// is missing here, which ends the run).
+		Toolbar(s, "Sound");
+		Press(s, "button \"Sound stats\"");
+		Toolbar(s, "Sound");
+		Press(s, "button \"Run\"", -1);
+		Assert.Contains("gui label \"    bank:/Master: 85 events\"", s.Show());
+		Assert.Contains("Metadata/Event/", TakeLogged());
 	}
 
 	[Fact]
 	public void ACtrlClickOnATreeNodeFoldsOrUnfoldsAllBelowItAndAPlainClickOnlyThatNode()
 	{
-		HostSession s = Game();
-		DevController dev = s.Scene.main.GetComponent<DevController>();
+		HostSession s = DayTests.NewGame();
 		s.Key(KeyCode.F12);
-		Imgui.Field<List<string>>(dev, "verticalPanels").Add("sceneries");
-		s.Frame();
+		Toolbar(s, "Sceneries");
 
 		// The sceneries tree, one node per part of each scenery's path: / > Antano > Llanura > Exterior.
-		Tree<string> root = Imgui.Field<Tree<string>>(dev, "sceneriesTree");
-		Tree<string> antano = root.children.Single(), llanura = antano.children.Single(), exterior = llanura.children.Single();
-		Assert.Equal(new[] { "Antano", "Llanura", "Exterior" }, new[] { antano.id, llanura.id, exterior.id });
-		Assert.Equal(GameScene.FirstScenery, exterior.leaf);
-		Assert.True(root.opened);
-
-		// The root's fold button is the first control of the panel's left column.
-		Vector2 button = Imgui.Runs(s, 27f, 0f, 200f)[0];
-		float y = button.x + 4f;
+		Assert.Equal("/ Antano", Tree(s));
 		Input.SetKey(KeyCode.LeftControl, true);
-		Imgui.Click(s, 27f, y);
-		Assert.False(root.opened || antano.opened || llanura.opened || exterior.opened);
-		Imgui.Click(s, 27f, y);
-		Assert.True(root.opened && antano.opened && llanura.opened && exterior.opened);
+		Press(s, "button \"-\"");
+		Assert.Equal("/", Tree(s));
+		Press(s, "button \"+\"");
+		Assert.Equal("/ Antano Llanura button:Exterior", Tree(s));
 		Input.SetKey(KeyCode.LeftControl, false);
-		Imgui.Click(s, 27f, y);
-		Assert.False(root.opened);
-		Assert.True(antano.opened && llanura.opened);
+		Press(s, "button \"-\"");
+		Assert.Equal("/", Tree(s));
+		Press(s, "button \"+\"");
+		Assert.Equal("/ Antano Llanura button:Exterior", Tree(s));
+		// Its leaf takes the walker to that scenery.
+		Press(s, "button \"Exterior\"");
+		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
+	}
+
+	/// <summary>The sceneries tree as shown: its nodes' boxes, and its leaves' buttons.</summary>
+	private static string Tree(HostSession s)
+	{
+		string panel = s.Show().Split("gui label \"Sceneries\"")[1];
+		return string.Join(" ", Regex.Matches(panel, "gui (box|button) \"([^\"+-]+)\" @\\d+ (\\d+)").Where(m => m.Groups[3].Value != "16" && m.Groups[2].Value != " X").Select(m => (m.Groups[1].Value == "box" ? "" : "button:") + m.Groups[2].Value));
 	}
 }

@@ -9,8 +9,8 @@ using Xunit;
 
 /// <summary>
 /// Issue 10, jobs 24 and 25: the animation tool (TK2DAnimationManager, started by the host instead of the game
-/// with --animations) and the sound-events report (FMODEvents, from the developer tools' Sound panel); the
-/// screen recorder and the HUD.
+/// with --animations) (the sound-events report of job 25 is in DevPanelTests); the screen recorder and
+/// the HUD.
 /// </summary>
 public class ToolTests : GameTest
 {
@@ -100,48 +100,6 @@ public class ToolTests : GameTest
 		Assert.Empty(Directory.GetFiles(folder, "*.png"));
 		Assert.True(tool.captureArea.gameObject.activeSelf);
 		Assert.True(Imgui.ControlAt(s, 15f, export.x + 4f));
-	}
-
-	[Fact]
-	public void TheSoundPanelTreesTheEventTableAndItsExportWritesThePendingEventsReport()
-	{
-		HostSession s = DevPanelTests.Game();
-		DevController dev = s.Scene.main.GetComponent<DevController>();
-		s.Key(KeyCode.F12);
-		Imgui.Field<List<string>>(dev, "verticalPanels").Add("sound");
-		s.Frame();
-
-		// The event paths as folding trees: pending, the first scenery's music and ambient layers; the studio's, the
-		// interface sounds.
-		Tree<FMODEvents.FMODEvent> pending = Imgui.Field<Tree<FMODEvents.FMODEvent>>(dev, "pendingTree");
-		Tree<FMODEvents.FMODEvent> studio = Imgui.Field<Tree<FMODEvents.FMODEvent>>(dev, "fmodTree");
-		Assert.Equal(new[] { "Musica", "Ambientes" }, pending.children.Select(c => c.id));
-		Assert.Equal("FX", studio.children.Single().id);
-
-		// "Export to file", below "Refresh": a column between their widths meets it last in the panel (then
-		// only the toolbar's DevTools button).
-		float x = 15f + (Imgui.ButtonSize("Refresh").x + Imgui.ButtonSize("Export to file").x) / 2f;
-		List<Vector2> column = Imgui.Runs(s, x, 0f, Screen.height);
-		Vector2 export = column[column.Count - 2];
-		Imgui.Click(s, x, export.x + 4f);
-		string report = File.ReadAllText(Path.Combine(workDirectory, "gamedata", "fmod_pending_events.txt"));
-		foreach (string path in new[] { "Musica/Llanura", "Ambientes/AmbienteLlanura", "Ambientes/AmbienteLlanuraPajaros" })
-			Assert.Contains(string.Join("\n",
-				"Event: " + path,
-				new string('=', 120),
-				"2D Event",
-				"Play mode: LOOP",
-				"Length: 0",
-				"Max. instances: Infinite",
-				"Stealing: ",
-				"",
-				"Object path: GameInit",
-				new string('-', 21),
-				"Scenery: " + GameScene.FirstScenery,
-				"Component/script: EnvironmentSoundManager",
-				"", ""), report);
-		// The report is then opened with the program that shows text files: none here.
-		Assert.Contains("start process '" + workDirectory + "/gamedata//fmod_pending_events.txt'", TakeLogged());
 	}
 
 	/// <summary>The developer switches the scene has on: F3 records the screen, F9 shows the HUD's figures.</summary>
