@@ -12,7 +12,7 @@ public class AchievementTests : GameTest
 	/// <summary>A game under way (the scene's AchievementsManager lists the achievements with their parts).</summary>
 	private static HostSession NewGame(bool demo = false)
 	{
-		return DayTests.NewGame(g =>
+		return GameTest.NewGame(g =>
 		{
 			g.main.GetComponent<AppInit>().buildDemo = demo;
 			// A second scenery, not yet visited, so the sceneries' achievements are not complete at the start.
@@ -69,8 +69,8 @@ public class AchievementTests : GameTest
 		Assert.False(Notification().gameObject.activeSelf);
 
 		// Back to the game from the pause menu.
-		DayTests.ClickOn(s, System.Array.Find(s.Scene.menu.GetComponentsInChildren<MenuEvents>(), b => b.name == "Continuar"));
-		DayTests.Until(s, () => NavegacionScript.navigation);
+		Click(s, System.Array.Find(s.Scene.menu.GetComponentsInChildren<MenuEvents>(), b => b.name == "Continuar"));
+		Until(s, () => NavegacionScript.navigation);
 		s.Frame();
 		Assert.True(Notification().gameObject.activeSelf);
 		Assert.Equal("LOGRO_TRANSPORTE", Notification().texto.text);

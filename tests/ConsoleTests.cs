@@ -19,10 +19,10 @@ public class ConsoleTests : GameTest
 	/// </summary>
 	private void StartGame()
 	{
-		s = DayTests.NewGame(g =>
+		s = NewGame(g =>
 		{
-			DayTests.SceneryObject(g, "Tinaja", 1f, 0.3f);
-			DayTests.SceneryObject(g, "Tintero", -1f, 0.3f);
+			SceneryObject(g, "Tinaja", 1f, 0.3f);
+			SceneryObject(g, "Tintero", -1f, 0.3f);
 			GameObject holder = new GameObject("Inventario");
 			holder.SetActive(false);
 			ObjetoScript cantimplora = GameScene.Add<ObjetoScript>(holder);

@@ -9,91 +9,6 @@ using Xunit;
 /// </summary>
 public class DayTests : GameTest
 {
-	// --- a game under way (shared with the travel, achievement and dynamic object tests) ---------------------
-
-	/// <summary>
-	/// A game under way as the player reaches it: the host's scene (with the job's objects added by build before
-	/// the scene loads), a profile typed in, "new game", the intro lines and the wake-up dialogues, until the
-	/// walker can walk.
-	/// </summary>
-	internal static HostSession NewGame(Action<GameScene> build = null)
-	{
-		HostSession s = new HostSession(TextWriter.Null, false);
-		if (build != null) build(s.Scene);
-		s.Scene.Activate();
-		s.RunSeconds(7f);
-		s.Type("Ana");
-		ClickOn(s, s.Scene.menu.GetComponentInChildren<CreateProfileButton>());
-		s.RunSeconds(3f);
-		ClickOn(s, Array.Find(s.Scene.menu.GetComponentsInChildren<MenuEvents>(), b => b.name == "NuevaPartida"));
-		s.RunSeconds(3f);
-		Until(s, () => NavegacionScript.navigation, true);
-		s.RunSeconds(1.5f);
-		return s;
-	}
-
-	/// <summary>Runs the loop until the condition holds; with talk, Return / Space go through menu lines and dialogues.</summary>
-	internal static void Until(HostSession s, Func<bool> condition, bool talk = false, float seconds = 60f)
-	{
-		for (float t = 0; t < seconds && !condition(); t += 0.5f)
-		{
-			if (talk) s.Key(Globals.menu.activeSelf ? KeyCode.Return : KeyCode.Space);
-			s.RunSeconds(0.5f);
-		}
-		Assert.True(condition());
-	}
-
-	/// <summary>A click with the pointer on a menu button's centre.</summary>
-	internal static void ClickOn(HostSession s, IMenuEvents button)
-	{
-		Rect r = button.GetRect();
-		ClickAt(s, new Vector3((r.xMin + r.xMax) / 2f, (r.yMin + r.yMax) / 2f, 0f));
-	}
-
-	/// <summary>The pointer to a world point and a left click there.</summary>
-	internal static void ClickAt(HostSession s, Vector3 world)
-	{
-		PointAt(s, world);
-		s.Click();
-	}
-
-	internal static void PointAt(HostSession s, Vector3 world)
-	{
-		Vector3 p = Globals.cam.WorldToScreenPoint(world);
-		s.Mouse(p.x, p.y);
-		s.Frame();
-	}
-
-	/// <summary>
-	/// A scenery object (of the first scenery unless another is given), as the scene holds one: its ObjetoScript, and the scenery form (blank
-	/// sprite, renderer, fades, a 0.2-unit collider, ObjetoEscenarioScript with its navigation point and the
-	/// observe script) at (x, y). Built before the scene loads, so the registry finds it.
-	/// </summary>
-	internal static ObjetoScript SceneryObject(GameScene g, string name, float x, float y, ConfiguracionEscenario scenery = null)
-	{
-		scenery = scenery ?? g.firstScenery;
-		GameObject root = g.Obj(name, scenery.baseObjetosActiva);
-		ObjetoScript os = GameScene.Add<ObjetoScript>(root);
-		os.objectName = name;
-		os.escenario = scenery.escenario;
-		os.escenarioTextoId = "ESCENARIO_LLANURA";
-		GameObject esc = g.Fading(name + "Escenario", root);
-		GameScene.At(esc, x, y);
-		GameScene.Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);
-		ObjetoEscenarioScript oe = GameScene.Add<ObjetoEscenarioScript>(esc);
-		oe.navigationPoint = g.Obj("PuntoNavegacion", esc);
-		GameScene.Add<ObjetoObservarScript>(esc);
-		os.objetoEscenario = esc;
-		return os;
-	}
-
-	/// <summary>The player's way to an object's one action: the pointer over it, then a click.</summary>
-	internal static void Act(HostSession s, ObjetoScript o)
-	{
-		PointAt(s, o.objetoEscenario.transform.position);
-		ClickAt(s, o.objetoEscenario.transform.position);
-	}
-
 	private static float Seconds(float hour) { return TimeScript.HourToGameSeconds(hour); }
 
 	// --- job 20: the day --------------------------------------------------------------------------------------
@@ -261,7 +176,7 @@ public class DayTests : GameTest
 		s.RunSeconds(15f);
 		Assert.False(NavegacionScript.navigation);
 		Assert.True(Globals.caminanteScript.sonadorNino.activeSelf);
-		Until(s, () => NavegacionScript.navigation, true);
+		Until(s, () => NavegacionScript.navigation, 60f, true);
 		Assert.True(Settings.memento);
 		s.RunSeconds(1f);
 		Assert.True(Settings.GetCurrentProfile().autosaved.memento);
@@ -285,7 +200,7 @@ public class DayTests : GameTest
 
 		s.Key(KeyCode.R);
 		Assert.False(NavegacionScript.navigation);
-		Until(s, () => NavegacionScript.navigation, true);
+		Until(s, () => NavegacionScript.navigation, 60f, true);
 
 		Assert.InRange(Settings.seconds, Seconds(TimeScript.inicioJuego), Seconds(TimeScript.inicioJuego) + 1f);
 		Assert.Equal(Globals.caminanteScript.posicionInicial.position, Globals.caminante.transform.position);
@@ -310,7 +225,7 @@ public class DayTests : GameTest
 		Settings.mementoMori = true;
 		Settings.seconds = Seconds(TimeScript.finJuego) + TimeScript.periodoGracia - 3f;
 		s.Key(KeyCode.R);
-		Until(s, () => NavegacionScript.navigation, true);
+		Until(s, () => NavegacionScript.navigation, 60f, true);
 		Assert.False(Globals.menu.activeSelf);
 		Assert.False(Globals.timeScript.nieblaFinal.activeSelf);
 		Assert.InRange(Settings.seconds, Seconds(TimeScript.inicioJuego), Seconds(TimeScript.inicioJuego) + 1f);
@@ -345,11 +260,11 @@ public class DayTests : GameTest
 		Settings.seconds = Seconds(1f);
 		s.Key(KeyCode.F);
 		Until(s, () => NavegacionScript.navigation && !TimeScript.doingFastForward);
+		s.RunSeconds(0.5f);
 		Assert.InRange(Settings.seconds, Seconds(TimeScript.finJuego), Seconds(TimeScript.finJuego) + 10f);
 		Assert.False(Globals.menu.activeSelf);
 
 		s.Key(KeyCode.F);
-		s.RunSeconds(3f);
 		Assert.False(TimeScript.doingFastForward);
 		Assert.True(NavegacionScript.navigation);
 	}

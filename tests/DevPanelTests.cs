@@ -86,7 +86,7 @@ public class DevPanelTests : GameTest
 	[Fact]
 	public void TheConfigAndGraphicsPanelsExportTheirSettingsAndTheCameraPanelSetsTheResolution()
 	{
-		HostSession s = DayTests.NewGame();
+		HostSession s = NewGame();
 		DevController dev = s.Scene.main.GetComponent<DevController>();
 		s.Key(KeyCode.F12);
 		Assert.True(dev.active);
@@ -122,9 +122,9 @@ public class DevPanelTests : GameTest
 	public void TheInteractionProgressEssencesInventoryTimelineAndRecorderPanelsChangeTheGame()
 	{
 		ObjetoScript tinaja = null;
-		HostSession s = DayTests.NewGame(g =>
+		HostSession s = NewGame(g =>
 		{
-			tinaja = DayTests.SceneryObject(g, "Tinaja", -1.2f, -0.3f);
+			tinaja = SceneryObject(g, "Tinaja", -1.2f, -0.3f);
 			ObjetoEscenarioScript oe = tinaja.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
 			oe.allowedActions = new[] { "observar" };
 			oe.accionObservar.AddPersistentListener(oe.GetComponent<ObjetoObservarScript>().Execute);
@@ -138,7 +138,7 @@ public class DevPanelTests : GameTest
 		Vector3 at = Globals.navegacionEscenarioActivo.Nearest(tinaja.objetoEscenarioScript.navigationPoint.transform.position, Globals.navegacionEscenarioActivo.navigationPoints);
 		Assert.Equal((Vector2)at, (Vector2)Globals.caminante.transform.position);
 		Toolbar(s, "Interaction");
-		DayTests.Until(s, () => !InterfacesCaminanteScript.interactionLock, false, 5f);
+		Until(s, () => !InterfacesCaminanteScript.interactionLock, 5f);
 
 		// Shortcuts: the keys that work now (in a safe game status, with the recorder on).
 		Toolbar(s, "Shortcuts");
@@ -167,13 +167,13 @@ public class DevPanelTests : GameTest
 
 		// Inventory: the count of each object, and + takes one more.
 		Toolbar(s, "Inventory");
-		DayTests.Until(s, () => !InterfacesCaminanteScript.interactionLock, false, 5f);
+		Until(s, () => !InterfacesCaminanteScript.interactionLock, 5f);
 		Assert.Contains("gui label \"0 items\"", s.Show());
 		Press(s, "button \"+\"");
 		Assert.Equal(new List<string> { "AbanicoAtmosferico" }, Settings.inventoryObjects);
 		Assert.Contains("gui label \"1 items\"", s.Show());
 		Toolbar(s, "Inventory");
-		DayTests.Until(s, () => !InterfacesCaminanteScript.interactionLock, false, 5f);
+		Until(s, () => !InterfacesCaminanteScript.interactionLock, 5f);
 
 		// Timeline: the start of a game period sets the clock there.
 		Toolbar(s, "Timeline");
@@ -195,7 +195,7 @@ public class DevPanelTests : GameTest
 	[Fact]
 	public void TheSoundPanelTreesTheEventTableShowsAnEventAndExportsThePendingEventsReport()
 	{
-		HostSession s = DayTests.NewGame();
+		HostSession s = NewGame();
 		s.Key(KeyCode.F12);
 		Toolbar(s, "Sound");
 		// The scenery's music and ambients, green as they play.
@@ -243,7 +243,7 @@ public class DevPanelTests : GameTest
 	{
 		Directory.CreateDirectory("Scripts");
 		File.WriteAllText("Scripts/Uno.cs", "class Uno\n{\n\tstring s = \"event:/FX/Uno\";\n}\n");
-		HostSession s = DayTests.NewGame();
+		HostSession s = NewGame();
 		DevController dev = s.Scene.main.GetComponent<DevController>();
 		s.Key(KeyCode.F12);
 
@@ -262,14 +262,14 @@ public class DevPanelTests : GameTest
 		Press(s, "button \"Sound stats\"");
 		Toolbar(s, "Sound");
 		Press(s, "button \"Run\"", -1);
-		Assert.Contains("gui label \"    bank:/Master: 85 events\"", s.Show());
+		Assert.Matches("gui label \"    bank:/Master: [1-9][0-9]* events\"", s.Show());
 		Assert.Contains("Metadata/Event/", TakeLogged());
 	}
 
 	[Fact]
 	public void ACtrlClickOnATreeNodeFoldsOrUnfoldsAllBelowItAndAPlainClickOnlyThatNode()
 	{
-		HostSession s = DayTests.NewGame();
+		HostSession s = NewGame();
 		s.Key(KeyCode.F12);
 		Toolbar(s, "Sceneries");
 

@@ -15,9 +15,9 @@ public class DynamicObjectTests : GameTest
 	/// <summary>A game under way whose first scenery holds the three objects, wired as the scene wires them.</summary>
 	private HostSession NewGame()
 	{
-		return DayTests.NewGame(g =>
+		return GameTest.NewGame(g =>
 		{
-			puerta = DayTests.SceneryObject(g, "PuertaMirador", 1f, 0.5f);
+			puerta = SceneryObject(g, "PuertaMirador", 1f, 0.5f);
 			puertaScript = GameScene.Add<PuertaMiradorScript>(puerta.gameObject);
 			puertaScript.puerta = puerta;
 			puertaScript.id = "Mirador";
@@ -26,7 +26,7 @@ public class DynamicObjectTests : GameTest
 			GameScene.Add<BoxCollider2D>(puerta.gameObject).size = new Vector2(0.1f, 0.1f);
 			puerta.objetoEscenario.GetComponent<ObjetoEscenarioScript>().accionCombinar.AddPersistentListener(puertaScript.AbrirPuerta);
 
-			adepto = DayTests.SceneryObject(g, "AdeptoPandillero", -1f, 0.3f);
+			adepto = SceneryObject(g, "AdeptoPandillero", -1f, 0.3f);
 			adepto.status = "DIALOGO1";
 			AdeptoPandilleroScript ap = GameScene.Add<AdeptoPandilleroScript>(adepto.gameObject);
 			GameScene.Add<SoundEventEmitter>(adepto.gameObject).eventPath = "event:/FX/Personajes/AdeptoPandillero_3D";
@@ -37,7 +37,7 @@ public class DynamicObjectTests : GameTest
 			ap.dialogo.textId = "text:/DADPABUR1";
 			ap.pandillero.accionUsar.AddPersistentListener(ap.Talk);
 
-			bulbo = DayTests.SceneryObject(g, "BulboSinaptico", 0.5f, -0.8f);
+			bulbo = SceneryObject(g, "BulboSinaptico", 0.5f, -0.8f);
 			bulboScript = GameScene.Add<BulboSinapticoScript>(bulbo.gameObject);
 			bulboScript.bulbo = bulbo;
 			bulboScript.anim = GameScene.Add<tk2dSpriteAnimator>(bulbo.objetoEscenario);
@@ -56,7 +56,7 @@ public class DynamicObjectTests : GameTest
 	private static void Combine(HostSession s, ObjetoScript o, string inventoryObject)
 	{
 		o.objetoEscenarioScript.DoAction("combinar", inventoryObject);
-		DayTests.Until(s, () => NavegacionScript.navigation && o.objetoEscenarioScript.ready, true);
+		Until(s, () => NavegacionScript.navigation && o.objetoEscenarioScript.ready, 60f, true);
 	}
 
 	private void AssertClosed()
@@ -110,12 +110,12 @@ public class DynamicObjectTests : GameTest
 		s.RunSeconds(1f);
 		Assert.True(Globals.interfazDialogos.activeSelf);
 		Assert.Equal("text:/DADPABUR1", Settings.characters["AdeptoPandillero"].textId);
-		DayTests.Until(s, () => NavegacionScript.navigation && oe.ready, true);
+		Until(s, () => NavegacionScript.navigation && oe.ready, 60f, true);
 		Assert.Equal("DIALOGO2A", Status("AdeptoPandillero"));
 		string saved = Settings.SaveGame();
 
 		oe.DoAction("usar");
-		DayTests.Until(s, () => NavegacionScript.navigation && oe.ready, true);
+		Until(s, () => NavegacionScript.navigation && oe.ready, 60f, true);
 		Assert.Equal("text:/DADPABUR2A", Settings.characters["AdeptoPandillero"].textId);
 		Assert.Equal("DIALOGO2B", Status("AdeptoPandillero"));
 
@@ -137,7 +137,7 @@ public class DynamicObjectTests : GameTest
 		// Memento mori takes them back to their first states.
 		Settings.memento = Settings.mementoMori = true;
 		s.Key(KeyCode.R);
-		DayTests.Until(s, () => NavegacionScript.navigation, true);
+		Until(s, () => NavegacionScript.navigation, 60f, true);
 		AssertClosed();
 
 		// The save made before brings the open door and the bloomed bulb back.

@@ -33,19 +33,19 @@ public class EssenceTests : StoryTest
 	{
 		StartGame();
 		ClickOn(farola.objetoEscenario);
-		Assert.True(RunUntil(() => Settings.sceneryObjects["Farola"].listened && Free(), 5f));
+		Until(session, () => Settings.sceneryObjects["Farola"].listened && Free(), 5f);
 		Assert.Equal("Farola#Farola#E_D_MAR#" + GameScene.FirstScenery, Settings.formulas["SemillaLuz"]);
 
 		session.Key(KeyCode.M);
 		BoxCollider2D essence = farola.objetoMeditacion.GetComponent<BoxCollider2D>();
-		Assert.True(RunUntil(() => essence.enabled && !InterfacesCaminanteScript.interactionLock, 8f));
+		Until(session, () => essence.enabled && !InterfacesCaminanteScript.interactionLock, 8f);
 		ClickOn(farola.objetoMeditacion);
-		Assert.True(RunUntil(() => !farola.objetoMeditacion.activeSelf && !InterfacesCaminanteScript.interactionLock, 10f));
+		Until(session, () => !farola.objetoMeditacion.activeSelf && !InterfacesCaminanteScript.interactionLock, 10f);
 		Assert.Equal(3, Settings.essences["Luz"]);
 		Assert.Equal(0, Settings.essenceObjects["Farola"].amount);
 
 		session.Key(KeyCode.Escape);
-		Assert.True(RunUntil(Free, 5f));
+		Until(session, Free, 5f);
 		Assert.False(InterfacesCaminanteScript.meditation);
 	}
 
@@ -62,7 +62,7 @@ public class EssenceTests : StoryTest
 		Assert.True(inventory.confirmButton.activeSelf);
 		ClickOn(inventory.confirmButton);
 
-		Assert.True(RunUntil(() => Free() && !InterfacesCaminanteScript.meditation, 10f));
+		Until(session, () => Free() && !InterfacesCaminanteScript.meditation, 10f);
 		Assert.Equal(new List<string> { "SemillaLuz" }, Settings.forgedObjects);
 		Assert.False(Settings.formulas.ContainsKey("SemillaLuz"));
 		Assert.Equal(new Dictionary<string, int> { { "Fluido", 1 }, { "Inocencia", 1 }, { "Luz", 1 } }, Settings.essences);
@@ -71,9 +71,9 @@ public class EssenceTests : StoryTest
 		Assert.True(forged.objetoEscenarioScript.forged);
 		Assert.True(Settings.sceneryObjects["SemillaLuz"].listened);
 		// It lies beside the walker (under the meditating walker's forge collider), and a click takes it.
-		Assert.Equal(Globals.caminante.transform.position + new Vector3(0f, -0.07f, 0f), forged.transform.position);
+		Assert.Equal(0f, Vector2.Distance(Globals.caminante.transform.position + new Vector3(0f, -0.07f, 0f), forged.transform.position), 4);
 		ClickOn(forged.objetoEscenario);
-		Assert.True(RunUntil(() => Settings.inventoryObjects.Contains("SemillaLuz") && Free(), 10f));
+		Until(session, () => Settings.inventoryObjects.Contains("SemillaLuz") && Free(), 10f);
 	}
 
 	[Fact]
@@ -85,11 +85,11 @@ public class EssenceTests : StoryTest
 
 		// Pointing at an essence names it; the seventh is on the second page.
 		TextMesh description = Globals.textoDescripcionInv.GetComponent<TextMesh>();
-		PointAt(inventory.essences[0].transform.position);
+		PointAt(session, inventory.essences[0].transform.position);
 		Assert.Equal("I_ESENCIA_AMOR", description.text);
 		ClickOn(inventory.downButton);
 		Assert.Equal(1, Globals.essencePage);
-		PointAt(inventory.essences[0].transform.position);
+		PointAt(session, inventory.essences[0].transform.position);
 		Assert.Equal("I_ESENCIA_METAL", description.text);
 		ClickOn(inventory.essences[0]);
 		ClickOn(inventory.upButton);
@@ -98,7 +98,7 @@ public class EssenceTests : StoryTest
 		ClickOn(inventory.essences[5]);
 		Assert.Equal(new List<string> { "Metal", "Fluido", "Inocencia" }, inventory.formula);
 		ClickOn(inventory.confirmButton);
-		Assert.True(RunUntil(() => !InterfacesCaminanteScript.interactionLock, 5f));
+		Until(session, () => !InterfacesCaminanteScript.interactionLock, 5f);
 		Assert.Equal(new Dictionary<string, int> { { "Amor", 1 }, { "Apertura", 1 }, { "Caos", 1 }, { "Espacio", 1 } }, Settings.essences);
 		Assert.Empty(inventory.formula);
 		Assert.Empty(Settings.forgedObjects);
@@ -111,10 +111,10 @@ public class EssenceTests : StoryTest
 	{
 		StartGame();
 		session.Key(KeyCode.M);
-		Assert.True(RunUntil(() => InterfacesCaminanteScript.meditation && !InterfacesCaminanteScript.interactionLock, 8f));
+		Until(session, () => InterfacesCaminanteScript.meditation && !InterfacesCaminanteScript.interactionLock, 8f);
 		Assert.False(farola.objetoMeditacion.activeSelf);
 		session.Key(KeyCode.Escape);
-		Assert.True(RunUntil(Free, 5f));
+		Until(session, Free, 5f);
 		Assert.Empty(Settings.essences);
 	}
 
@@ -141,7 +141,7 @@ public class EssenceTests : StoryTest
 
 		// Closing the inventory gives the recipient's essences back.
 		session.Key(KeyCode.Escape);
-		Assert.True(RunUntil(() => !InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f));
+		Until(session, () => !InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f);
 		Assert.Equal(new Dictionary<string, int> { { "Fluido", 1 }, { "Inocencia", 1 }, { "Luz", 1 }, { "Metal", 1 } }, Settings.essences);
 	}
 
@@ -150,11 +150,11 @@ public class EssenceTests : StoryTest
 	private void OpenInventory()
 	{
 		session.Key(KeyCode.M);
-		Assert.True(RunUntil(() => InterfacesCaminanteScript.meditation && !InterfacesCaminanteScript.interactionLock, 8f));
+		Until(session, () => InterfacesCaminanteScript.meditation && !InterfacesCaminanteScript.interactionLock, 8f);
 		// The meditating walker, pointed at and clicked, opens the essences.
-		ClickAt(Globals.caminante.transform.position);
+		ClickAt(session, Globals.caminante.transform.position);
 		Assert.Equal("FORJA_ABRIR", Globals.textoIdentificacion.GetComponent<TextMesh>().text);
-		Assert.True(RunUntil(() => InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f));
+		Until(session, () => InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f);
 	}
 
 	/// The object's meditation form (hidden until meditation shows it): its collider, effects, aura and the

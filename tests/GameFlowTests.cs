@@ -13,8 +13,8 @@ public class GameFlowTests : GameTest
 	[Fact]
 	public void NewGameWakesTheWalkerUp()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.NewGame(s);
+		HostSession s = WithProfile("ana");
+		NewGame(s);
 
 		Assert.Null(s.CurrentMenu());
 		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
@@ -28,8 +28,8 @@ public class GameFlowTests : GameTest
 	[Fact]
 	public void SaveFromTheMenuAndTheAutosave()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.NewGame(s);
+		HostSession s = WithProfile("ana");
+		NewGame(s);
 		s.Frame();
 		SerializableSettings.GameState auto = Settings.GetCurrentProfile().autosaved;
 		Assert.NotNull(auto);
@@ -37,34 +37,34 @@ public class GameFlowTests : GameTest
 		Assert.Equal(GameScene.FirstScenery, auto.scenery);
 		Assert.True(File.Exists(Gameshot("ANA")));
 
-		MenuPlay.Pause(s);
-		SaveGameButton save = MenuPlay.Get<SaveGameButton>(s, 1, "Guardar");
+		Pause(s);
+		SaveGameButton save = Get<SaveGameButton>(s, 1, "Guardar");
 		Assert.True(save.IsActive());
-		MenuPlay.Click(s, save);
+		Click(s, save);
 		string id = Settings.GetCurrentProfile().gameStore.Keys.Single();
 		Assert.True(File.Exists(Gameshot(id)));
 		Assert.Equal(auto.caminantePosition.ToUnityVector3(), Settings.GetCurrentProfile().gameStore[id].caminantePosition.ToUnityVector3());
 		// Saved once: the button is off until the game is resumed, and a second click saves nothing.
 		Assert.False(save.IsActive());
-		MenuPlay.Click(s, save);
+		Click(s, save);
 		Assert.Single(Settings.GetCurrentProfile().gameStore);
 	}
 
 	[Fact]
 	public void ContinueLoadsTheNewestSave()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.NewGame(s);
-		MenuPlay.WalkTo(s, -1f, -0.5f);
-		string id = MenuPlay.Save(s);
+		HostSession s = WithProfile("ana");
+		NewGame(s);
+		WalkTo(s, -1f, -0.5f);
+		string id = Save(s);
 
 		// A new start: Continue, then the line before loading.
 		s = new HostSession(TextWriter.Null);
-		MenuPlay.WaitMenu(s, 1);
+		WaitMenu(s, 1);
 		Assert.Null(Settings.scenery);
-		MenuPlay.Click(s, MenuPlay.Get<ContinueButton>(s, 1, "Continuar"));
-		MenuPlay.WaitMenu(s, 6);
-		MenuPlay.PlayUntilWalking(s);
+		Click(s, Get<ContinueButton>(s, 1, "Continuar"));
+		WaitMenu(s, 6);
+		Until(s, () => NavegacionScript.navigation, 120f, true);
 
 		Assert.Null(s.CurrentMenu());
 		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
@@ -78,11 +78,11 @@ public class GameFlowTests : GameTest
 	[Fact]
 	public void ContinueLoadsTheAutosaveWhenItIsNewest()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.NewGame(s);
-		MenuPlay.WalkTo(s, -1f, -0.5f);
-		MenuPlay.Save(s);
-		MenuPlay.WalkTo(s, 0.5f, -1f);
+		HostSession s = WithProfile("ana");
+		NewGame(s);
+		WalkTo(s, -1f, -0.5f);
+		Save(s);
+		WalkTo(s, 0.5f, -1f);
 		// What an achievement asks for: an autosave at the next free frame.
 		Settings.autosave = true;
 		s.Frame();
@@ -90,10 +90,10 @@ public class GameFlowTests : GameTest
 		Assert.NotEqual(Settings.GetCurrentProfile().gameStore.Values.Single().caminantePosition.ToUnityVector3(), auto);
 
 		s = new HostSession(TextWriter.Null);
-		MenuPlay.WaitMenu(s, 1);
-		MenuPlay.Click(s, MenuPlay.Get<ContinueButton>(s, 1, "Continuar"));
-		MenuPlay.WaitMenu(s, 6);
-		MenuPlay.PlayUntilWalking(s);
+		WaitMenu(s, 1);
+		Click(s, Get<ContinueButton>(s, 1, "Continuar"));
+		WaitMenu(s, 6);
+		Until(s, () => NavegacionScript.navigation, 120f, true);
 
 		Assert.Equal(auto, Globals.caminante.transform.position);
 	}
@@ -101,35 +101,35 @@ public class GameFlowTests : GameTest
 	[Fact]
 	public void PauseResumeAndQuit()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.NewGame(s);
+		HostSession s = WithProfile("ana");
+		NewGame(s);
 		Vector3 at = Globals.caminante.transform.position;
 
-		MenuPlay.Pause(s);
+		Pause(s);
 		Assert.False(NavegacionScript.navigation);
 		Assert.True(InterfacesCaminanteScript.interactionLock);
 		Assert.Equal("Sitting", Globals.caminanteAnimator.CurrentClip.name);
 
 		// Resume: the game goes on where it was.
-		MenuPlay.Click(s, MenuPlay.Get<ContinueButton>(s, 1, "Continuar"));
-		MenuPlay.Until(s, () => NavegacionScript.navigation && !s.Scene.menuScript.gameObject.activeSelf);
+		Click(s, Get<ContinueButton>(s, 1, "Continuar"));
+		Until(s, () => NavegacionScript.navigation && !s.Scene.menuScript.gameObject.activeSelf);
 		Assert.False(InterfacesCaminanteScript.interactionLock);
 		Assert.Equal(at, Globals.caminante.transform.position);
 
-		MenuPlay.Pause(s);
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "Salir"));
-		MenuPlay.Until(s, () => s.Quitting, 10f);
+		Pause(s);
+		Click(s, Get<MenuEvents>(s, 1, "Salir"));
+		Until(s, () => s.Quitting, 10f);
 	}
 
 	[Fact]
 	public void EscapeIsIgnoredWhileTheWalkerIsLocked()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "NuevaPartida"));
-		MenuPlay.WaitMenu(s, 4);
+		HostSession s = WithProfile("ana");
+		Click(s, Get<MenuEvents>(s, 1, "NuevaPartida"));
+		WaitMenu(s, 4);
 		s.Key(KeyCode.Return);
 		// The wake-up's walk to the cabin: navigation and interaction are still locked.
-		MenuPlay.Until(s, () =>
+		Until(s, () =>
 		{
 			if (Globals.interfazDialogos.activeSelf) s.Key(KeyCode.Space);
 			return Globals.caminanteScript.caminanteMovimientoInicio.enabled;
@@ -142,22 +142,22 @@ public class GameFlowTests : GameTest
 	[Fact]
 	public void NewGameWithAnAutosaveGoesToTheSavedGames()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.NewGame(s);
+		HostSession s = WithProfile("ana");
+		NewGame(s);
 		s.Frame();
-		MenuPlay.Pause(s);
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "NuevaPartida"));
-		MenuPlay.WaitMenu(s, 7);
+		Pause(s);
+		Click(s, Get<MenuEvents>(s, 1, "NuevaPartida"));
+		WaitMenu(s, 7);
 
 		// The running game's autosave is listed and chosen, with its date and scenery; it can be loaded, not deleted.
 		GamesManager games = s.Scene.menuScript.menus[7].menu.GetComponent<GamesManager>();
-		Text auto = MenuPlay.Get<Text>(s, 7, Settings.GetCurrentProfile().autosaved.id);
+		Text auto = Get<Text>(s, 7, Settings.GetCurrentProfile().autosaved.id);
 		Assert.EndsWith(" AUTO", auto.text);
 		Assert.Equal(auto.text, games.gameDate.text);
 		Assert.Equal("ESCENARIO_LLANURA", games.gameScenery.text);
 		Assert.True(games.image.enabled);
-		Assert.Equal(MenuPlay.Get<MenuEvents>(s, 7, "Cargar").GetComponent<ButtonNavigation>().index, MenuScript.currentButton);
+		Assert.Equal(Get<MenuEvents>(s, 7, "Cargar").GetComponent<ButtonNavigation>().index, MenuScript.currentButton);
 		Assert.True(Globals.gameStarted);
-		Assert.False(MenuPlay.Get<MenuEvents>(s, 7, "Borrar").IsActive());
+		Assert.False(Get<MenuEvents>(s, 7, "Borrar").IsActive());
 	}
 }

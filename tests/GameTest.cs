@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -53,6 +54,226 @@ public abstract class GameTest : IDisposable
 		s.Run("click");
 		s.Frame();
 	}
+
+	// --- the player at the menus -----------------------------------------------------------------------------
+
+	/// <summary>The host's scene built (build adds the objects of the job's scenery before it loads), then loaded, and a
+	/// profile typed in and created at the first menu, up to the game menu.</summary>
+	protected static HostSession WithProfile(string name = "Ana", Action<GameScene> build = null)
+	{
+		HostSession s = new HostSession(TextWriter.Null, false);
+		if (build != null) build(s.Scene);
+		return WithProfile(s, name);
+	}
+
+	/// <summary>The session's scene loaded, and a profile typed in and created, up to the game menu.</summary>
+	protected static HostSession WithProfile(HostSession s, string name)
+	{
+		s.Scene.Activate();
+		WaitMenu(s, 0);
+		s.Type(name);
+		Click(s, Get<CreateProfileButton>(s, 0, "Crear"));
+		WaitMenu(s, 1);
+		return s;
+	}
+
+	/// <summary>A game under way as the player reaches it: a profile (WithProfile), "new game" from the game menu, its intro
+	/// lines and the wake-up dialogues until the walker can walk, and a second and a half more.</summary>
+	protected static HostSession NewGame(Action<GameScene> build = null)
+	{
+		HostSession s = WithProfile("Ana", build);
+		NewGame(s);
+		s.RunSeconds(1.5f);
+		return s;
+	}
+
+	/// <summary>From the game menu: a new game, its intro lines (Return) and the wake-up dialogues (Space), until the
+	/// walker can be walked.</summary>
+	protected static void NewGame(HostSession s)
+	{
+		Click(s, Get<MenuEvents>(s, 1, "NuevaPartida"));
+		WaitMenu(s, 4);
+		Until(s, () => NavegacionScript.navigation, 120f, true);
+	}
+
+	/// <summary>Runs frames until the condition holds (fails after the given game time); with talk, it goes on through
+	/// menu lines (Return) and dialogues (Space) as they come.</summary>
+	protected static void Until(HostSession s, Func<bool> condition, float seconds = 30f, bool talk = false)
+	{
+		for (int i = 0; !condition(); i++)
+		{
+			Assert.True(i < seconds / HostSession.FrameTime, "timed out");
+			if (talk && MenuScript.interaction && s.Scene.menuScript.gameObject.activeInHierarchy) s.Key(KeyCode.Return);
+			else if (talk && Globals.interfazDialogos.activeSelf) s.Key(KeyCode.Space);
+			else s.Frame();
+		}
+	}
+
+	/// <summary>Frames until the menu of that MenuScript.menus index takes input, and one more (its focus settles).</summary>
+	protected static void WaitMenu(HostSession s, int index)
+	{
+		Until(s, () => MenuScript.interaction && s.Scene.menuScript.gameObject.activeInHierarchy && s.Scene.menuScript.menus[index].menu.gameObject.activeSelf);
+		s.Frame();
+	}
+
+	/// <summary>The control named so under the menu of that index (inactive ones too).</summary>
+	protected static T Get<T>(HostSession s, int menu, string name) where T : Component
+	{
+		return s.Scene.menuScript.menus[menu].menu.GetComponentsInChildren<T>(true).First(c => c.name == name);
+	}
+
+	/// <summary>A mouse click on the middle of a menu control.</summary>
+	protected static void Click(HostSession s, Component control)
+	{
+		Rect r = control.GetComponent<IMenuEvents>().GetRect();
+		ClickAt(s, new Vector3((r.xMin + r.xMax) / 2f, (r.yMin + r.yMax) / 2f, 0f));
+	}
+
+	/// <summary>A click on a walkable point of the scenery, then frames until the walker stands on the grid point
+	/// nearest to it.</summary>
+	protected static void WalkTo(HostSession s, float x, float y)
+	{
+		ClickAt(s, new Vector3(x, y, 0f));
+		Vector3 to = Globals.navegacionEscenarioActivo.Nearest(new Vector3(x, y, 0f), Globals.navegacionEscenarioActivo.navigationPoints);
+		Until(s, () => Vector2.Distance(Globals.caminante.transform.position, to) < 0.01f && Globals.IsIdle());
+	}
+
+	/// <summary>Esc during the game: frames until the game menu takes input.</summary>
+	protected static void Pause(HostSession s)
+	{
+		s.Key(KeyCode.Escape);
+		WaitMenu(s, 1);
+	}
+
+	/// <summary>Pauses, clicks the save button, and resumes; the id of the new save.</summary>
+	protected static string Save(HostSession s)
+	{
+		Pause(s);
+		var before = Settings.GetCurrentProfile().gameStore.Keys.ToList();
+		Click(s, Get<SaveGameButton>(s, 1, "Guardar"));
+		Click(s, Get<ContinueButton>(s, 1, "Continuar"));
+		Until(s, () => NavegacionScript.navigation && !Globals.menu.activeSelf);
+		return Settings.GetCurrentProfile().gameStore.Keys.Single(k => !before.Contains(k));
+	}
+
+	// --- the player in the scenery ------------------------------------------------------------------------
+
+	/// <summary>The pointer over a world point (two frames, as the host's `mouse` rests there).</summary>
+	protected static void PointAt(HostSession s, Vector3 world)
+	{
+		Vector3 p = Globals.cam.WorldToScreenPoint(world);
+		s.Mouse(p.x, p.y);
+		s.RunFrames(2);
+	}
+
+	/// <summary>The pointer to a world point and a left click there.</summary>
+	protected static void ClickAt(HostSession s, Vector3 world)
+	{
+		PointAt(s, world);
+		s.Click();
+	}
+
+	/// <summary>The player's way to an object's action: the pointer over it, then a click.</summary>
+	protected static void Act(HostSession s, ObjetoScript o) { ClickAt(s, o.objetoEscenario.transform.position); }
+
+	/// <summary>The walker may walk and act.</summary>
+	protected static bool Free() { return NavegacionScript.navigation && !InterfacesCaminanteScript.interactionLock; }
+
+	/// <summary>The description shown of what the pointer is over, or null.</summary>
+	protected static string Shown() { return Globals.interfazIdentificacion.activeSelf ? Globals.textoIdentificacion.GetComponent<TextMesh>().text : null; }
+
+	/// <summary>The pointer's clip.</summary>
+	protected static string PointerClip() { return Globals.puntero.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
+
+	// --- what the jobs' sceneries hold (blank art), added to the host's scene before it loads -----------------
+
+	/// <summary>A text of the texts resource (the same in both languages): rows "text" or "text|rules".</summary>
+	protected static void AddText(string id, params string[] rows)
+	{
+		string[,] t = new string[rows.Length, 2];
+		for (int i = 0; i < rows.Length; i++)
+		{
+			string[] p = rows[i].Split('|');
+			t[i, 0] = p[0];
+			t[i, 1] = p.Length > 1 ? p[1] : null;
+		}
+		Globals.texts[id] = new Dictionary<string, string[,]> { { "en", t }, { "es", (string[,])t.Clone() } };
+	}
+
+	/// <summary>
+	/// A scenery object among the scenery's objects (the first scenery's unless given): its ObjetoScript and its scenery
+	/// form at (x, y): blank sprite with fades, a 0.2-unit collider, ObjetoEscenarioScript with the actions it allows,
+	/// its navigation point, effects and aura, and the observe script.
+	/// </summary>
+	protected static ObjetoScript SceneryObject(GameScene g, string name, float x, float y, string textId = "ESCENARIO_LLANURA", string[] actions = null, ConfiguracionEscenario scenery = null)
+	{
+		scenery = scenery ?? g.firstScenery;
+		GameObject root = g.Obj(name, scenery.baseObjetosActiva);
+		ObjetoScript os = GameScene.Add<ObjetoScript>(root);
+		os.objectName = name;
+		os.escenario = scenery.escenario;
+		os.escenarioTextoId = textId;
+		os.objetoEscenario = g.Fading(name + "Escenario", root);
+		GameScene.At(os.objetoEscenario, x, y);
+		GameScene.Add<BoxCollider2D>(os.objetoEscenario).size = new Vector2(0.2f, 0.2f);
+		ObjetoEscenarioScript oe = GameScene.Add<ObjetoEscenarioScript>(os.objetoEscenario);
+		oe.allowedActions = actions ?? new string[0];
+		oe.navigationPoint = g.Obj("PuntoNavegacion", os.objetoEscenario);
+		oe.efectos = g.Fading("Efectos", os.objetoEscenario, false);
+		GameScene.Add<tk2dSpriteAnimator>(oe.efectos);
+		oe.aura = g.Fading("Aura", os.objetoEscenario, false);
+		GameScene.Add<ObjetoObservarScript>(os.objetoEscenario);
+		return os;
+	}
+
+	/// <summary>The holder of prefabs: inactive, so the prefabs (active themselves) only live as clones.</summary>
+	protected static GameObject Prefabs()
+	{
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		return prefabs;
+	}
+
+	/// <summary>
+	/// An inventory object's prefab (ObjetosScript.inventoryObjects): its inventory form, and its scenery form to
+	/// pick it up again (aura and effects, the take script on "coger").
+	/// </summary>
+	protected static ObjetoScript Item(GameScene g, GameObject prefabs, string name, string textId, bool selfUsable = false)
+	{
+		GameObject root = new GameObject(name);
+		root.transform.SetParent(prefabs.transform, false);
+		ObjetoScript os = GameScene.Add<ObjetoScript>(root);
+		os.objectName = name;
+		os.prefab = root.transform;
+		os.spriteInventario = "I" + name;
+		os.inventarioTextoId = textId;
+		os.escenarioTextoId = textId;
+		os.objetoInventario = g.Obj("Inventario", root, false);
+		GameScene.Add<ObjetoInventarioScript>(os.objetoInventario).selfUsable = selfUsable;
+		os.objetoEscenario = g.Fading("Escenario", root, false);
+		Takeable(g, os);
+		return os;
+	}
+
+	/// <summary>What taking an object needs on its scenery form: the collider, aura, effects and the take script.</summary>
+	protected static ObjetoCogerScript Takeable(GameScene g, ObjetoScript os)
+	{
+		GameObject esc = os.objetoEscenario;
+		if (esc.GetComponent<BoxCollider2D>() == null) GameScene.Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);
+		ObjetoEscenarioScript oe = esc.GetComponent<ObjetoEscenarioScript>() ?? GameScene.Add<ObjetoEscenarioScript>(esc);
+		if (oe.navigationPoint == null) oe.navigationPoint = g.Obj("PuntoNavegacion", esc);
+		if (esc.GetComponent<ObjetoObservarScript>() == null) GameScene.Add<ObjetoObservarScript>(esc);
+		oe.allowedActions = new[] { "coger" };
+		oe.maxDistance = 0.3f;
+		oe.efectos = g.Fading("Efectos", esc, false);
+		GameScene.Add<tk2dSpriteAnimator>(oe.efectos);
+		oe.aura = g.Fading("Aura", esc, false);
+		ObjetoCogerScript take = GameScene.Add<ObjetoCogerScript>(esc);
+		oe.accionCoger.AddPersistentListener(take.Execute);
+		return take;
+	}
+
+	// --- the developer tools' IMGUI ----------------------------------------------------------------------------
 
 	/// <summary>The errors and exceptions the game has logged so far, which then no longer fail the test.</summary>
 	protected string TakeLogged()

@@ -21,26 +21,26 @@ public class InventoryTests : GameTest
 	/// </summary>
 	private HostSession NewGame()
 	{
-		return DayTests.NewGame(g =>
+		return GameTest.NewGame(g =>
 		{
-			Props.Text("O_LLAVE", "LLAVE_1");
-			Props.Text("O_CUERDA", "CUERDA_1");
-			Props.Text("O_LAMPARA", "LAMPARA_1");
-			GameObject prefabs = Props.Prefabs();
+			AddText("O_LLAVE", "LLAVE_1");
+			AddText("O_CUERDA", "CUERDA_1");
+			AddText("O_LAMPARA", "LAMPARA_1");
+			GameObject prefabs = Prefabs();
 			g.objetos.GetComponent<ObjetosScript>().inventoryObjects = new[]
 			{
-				Props.Item(g, prefabs, "Llave", "O_LLAVE"),
-				Props.Item(g, prefabs, "Cuerda", "O_CUERDA"),
-				Props.Item(g, prefabs, "LamparaNocturna", "O_LAMPARA", true),
+				Item(g, prefabs, "Llave", "O_LLAVE"),
+				Item(g, prefabs, "Cuerda", "O_CUERDA"),
+				Item(g, prefabs, "LamparaNocturna", "O_LAMPARA", true),
 			};
 
-			llave = Props.Thing(g, "Llave", 1.6f, -0.2f, "O_LLAVE", new string[0]);
-			Props.Takeable(g, llave);
+			llave = SceneryObject(g, "Llave", 1.6f, -0.2f, "O_LLAVE", new string[0]);
+			Takeable(g, llave);
 
-			ObjetoScript flask = Props.Thing(g, "CantimploraJadeZonaQue", -2.5f, -1.5f, "O_LLAVE", new[] { "coger" });
+			ObjetoScript flask = SceneryObject(g, "CantimploraJadeZonaQue", -2.5f, -1.5f, "O_LLAVE", new[] { "coger" });
 			GameScene.Add<CantimploraJadeScript>(flask.gameObject).cantimplora = flask;
 
-			arcon = Props.Thing(g, "ArconLongevo", 0.6f, 0.6f, "O_CUERDA", new[] { "usar" });
+			arcon = SceneryObject(g, "ArconLongevo", 0.6f, 0.6f, "O_CUERDA", new[] { "usar" });
 			ArconLongevo al = GameScene.Add<ArconLongevo>(arcon.objetoEscenario);
 			al.anim = GameScene.Add<tk2dSpriteAnimator>(arcon.objetoEscenario);
 			al.arcon = arcon.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
@@ -48,16 +48,6 @@ public class InventoryTests : GameTest
 			chest = g.gameInit.interfazArcon.GetComponent<InterfazArconScript>();
 		});
 	}
-
-	private void Until(HostSession s, Func<bool> condition, float seconds = 20f)
-	{
-		for (float t = 0; t < seconds && !condition(); t += HostSession.FrameTime) s.Frame();
-		Assert.True(condition());
-	}
-
-	private static bool Free() { return NavegacionScript.navigation && !InterfacesCaminanteScript.interactionLock; }
-
-	private static string Shown() { return Globals.interfazIdentificacion.activeSelf ? Globals.textoIdentificacion.GetComponent<TextMesh>().text : null; }
 
 	private static List<ObjetoScript> Dropped()
 	{
@@ -77,7 +67,7 @@ public class InventoryTests : GameTest
 	/// <summary>The pointer over a slot or button of the bar (a frame for the bar to answer), then maybe a click.</summary>
 	private static void Press(HostSession s, GameObject go, bool click = true)
 	{
-		DayTests.PointAt(s, go.transform.position);
+		PointAt(s, go.transform.position);
 		s.Frame();
 		if (click) s.Click();
 	}
@@ -88,7 +78,7 @@ public class InventoryTests : GameTest
 	public void ATakenObjectGoesIntoTheInventoryAndADroppedOneLiesAtTheWalkersFeet()
 	{
 		HostSession s = NewGame();
-		DayTests.Act(s, llave);
+		Act(s, llave);
 		Until(s, () => Settings.inventoryObjects.Contains("Llave") && Free());
 		Assert.False(llave.IsVisibleOnScenery());
 		Assert.False(llave.IsInteractiveOnScenery());
@@ -121,7 +111,7 @@ public class InventoryTests : GameTest
 	{
 		HostSession s = NewGame();
 		for (int i = 0; i < Globals.inventoryMax; i++) Settings.inventoryObjects.Add("Cuerda");
-		DayTests.Act(s, llave);
+		Act(s, llave);
 		Until(s, () => Shown() == "INVENTARIO_LLENO", 5f);
 		Until(s, Free, 4f);
 		Assert.Equal(Globals.inventoryMax, Settings.inventoryObjects.Count);
@@ -171,7 +161,7 @@ public class InventoryTests : GameTest
 		OpenBar(s);
 		Press(s, Button(BarraSuperiorScript.BUTTONS.MEMENTO_MORI));
 		Until(s, () => TimeScript.doingMemento, 5f);
-		DayTests.Until(s, () => NavegacionScript.navigation, true);
+		Until(s, () => NavegacionScript.navigation, 60f, true);
 		Assert.Contains("LOGRO_RESETEAR", Settings.achievements);
 
 		OpenBar(s);
@@ -185,7 +175,7 @@ public class InventoryTests : GameTest
 		HostSession s = NewGame();
 		Settings.inventoryObjects.Add("Llave");
 		Settings.vaultObjects.Add("Cuerda", 2);
-		DayTests.Act(s, arcon);
+		Act(s, arcon);
 		Until(s, () => InterfazArconScript.opened, 6f);
 		Assert.Equal(8 + 102, chest.slots.Count);
 		Assert.Equal("Llave", chest.slots[0].objectName);
@@ -193,24 +183,24 @@ public class InventoryTests : GameTest
 		Assert.Equal("2", chest.slots[8].amount.text);
 
 		// Into the chest: the key's slot, then the drop button.
-		DayTests.PointAt(s, chest.slots[0].transform.position);
+		PointAt(s, chest.slots[0].transform.position);
 		Assert.Equal("LLAVE_1", Globals.textoDescripcionInv.GetComponent<TextMesh>().text);
-		DayTests.ClickAt(s, chest.slots[0].transform.position);
+		ClickAt(s, chest.slots[0].transform.position);
 		Assert.Equal(0, chest.selectedIndex);
-		DayTests.ClickAt(s, chest.botonDejar.transform.position);
+		ClickAt(s, chest.botonDejar.transform.position);
 		Assert.Empty(Settings.inventoryObjects);
 		Assert.Equal(1, Settings.vaultObjects["Llave"]);
 		Assert.Equal(9, chest.selectedIndex);
 
 		// Out of it: one of the two ropes.
-		DayTests.ClickAt(s, chest.slots[8].transform.position);
-		DayTests.ClickAt(s, chest.botonCoger.transform.position);
+		ClickAt(s, chest.slots[8].transform.position);
+		ClickAt(s, chest.botonCoger.transform.position);
 		Assert.Equal(new List<string> { "Cuerda" }, Settings.inventoryObjects);
 		Assert.Equal(1, Settings.vaultObjects["Cuerda"]);
 		Assert.Equal("", chest.slots[8].amount.text);
 		// The take button has nothing to take while an inventory slot is selected.
-		DayTests.ClickAt(s, chest.slots[0].transform.position);
-		DayTests.ClickAt(s, chest.botonCoger.transform.position);
+		ClickAt(s, chest.slots[0].transform.position);
+		ClickAt(s, chest.botonCoger.transform.position);
 		Assert.Equal(new List<string> { "Cuerda" }, Settings.inventoryObjects);
 
 		s.Key(KeyCode.Escape);

@@ -20,7 +20,7 @@ public class NotebookTests : GameTest
 	/// </summary>
 	private void StartGame()
 	{
-		s = DayTests.NewGame(g =>
+		s = NewGame(g =>
 		{
 			InterfazTextosLogrosScript itl = g.interfaces.GetComponentInChildren<InterfazTextosLogrosScript>(true);
 			lakeMap = g.Obj("SendaEspejoLago", itl.paginas[0]);
@@ -83,7 +83,7 @@ public class NotebookTests : GameTest
 		Assert.False(lakeMap.activeSelf);
 		// The first scenery's button: its name as the map's title under the pointer, lit by a click.
 		BotonMapa llanura = notebook.paginas[0].GetComponentInChildren<BotonMapa>();
-		DayTests.ClickAt(s, llanura.transform.position);
+		ClickAt(s, llanura.transform.position);
 		Assert.Equal("ESCENARIO_LLANURA", notebook.tituloMapa.text);
 		Assert.Equal(Color.white, llanura.icon.color);
 		Press(KeyCode.Alpha1);
@@ -108,11 +108,11 @@ public class NotebookTests : GameTest
 		Assert.Equal("Textos", notebook.tab);
 		Assert.Equal("1/" + pages, notebook.pagina.text);
 		// A click on a tab's header shows it; one beside the notebook closes it.
-		DayTests.ClickAt(s, notebook.pestanas[2].transform.position);
+		ClickAt(s, notebook.pestanas[2].transform.position);
 		Assert.Equal("Logros", notebook.tab);
 		Assert.True(notebook.opened);
 
-		DayTests.ClickAt(s, notebook.fondo.transform.position + new Vector3(2.5f, 1f, 0f));
+		ClickAt(s, notebook.fondo.transform.position + new Vector3(2.5f, 1f, 0f));
 		s.RunSeconds(0.7f);
 		Assert.False(Globals.interfazTextosLogros.activeSelf);
 		Assert.True(NavegacionScript.navigation && !InterfacesCaminanteScript.interactionLock);
@@ -126,9 +126,9 @@ public class NotebookTests : GameTest
 	public void TheGreatGrandmothersNinthDialogueHoldsTheSealWhileSheSpeaks()
 	{
 		BisabuelaScript dorotea = null;
-		s = DayTests.NewGame(g =>
+		s = NewGame(g =>
 		{
-			ObjetoScript os = DayTests.SceneryObject(g, "Bisabuela", 1f, 0.3f);
+			ObjetoScript os = SceneryObject(g, "Bisabuela", 1f, 0.3f);
 			PersonajeScript personaje = GameScene.Add<PersonajeScript>(os.gameObject);
 			personaje.characterName = "Bisabuela";
 			personaje.textId = "text:/DDORVMAR1";
@@ -148,7 +148,7 @@ public class NotebookTests : GameTest
 		Assert.Equal("BisabuelaViejaHabla", dorotea.anim.CurrentClip.name);
 		Assert.True(dorotea.dialogo9Sub);
 
-		DayTests.Until(s, () => !dorotea.dialogo9Sub, true, 10f);
+		Until(s, () => !dorotea.dialogo9Sub, 10f, true);
 		Assert.False(Globals.interfazDialogos.activeSelf);
 		Assert.Equal("BisabuelaViejaEspera", dorotea.anim.CurrentClip.name);
 		Assert.Equal("DIALOGO8_DEF", Settings.sceneryObjects["Bisabuela"].Status);

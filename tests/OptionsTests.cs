@@ -19,11 +19,11 @@ public class OptionsTests : GameTest
 	[Fact]
 	public void OptionsAreSavedToTheProfile()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "Opciones"));
-		MenuPlay.WaitMenu(s, 2);
-		MenuEvents es = MenuPlay.Get<MenuEvents>(s, 2, "Espanol");
-		MenuPlay.Click(s, es);
+		HostSession s = WithProfile("ana");
+		Click(s, Get<MenuEvents>(s, 1, "Opciones"));
+		WaitMenu(s, 2);
+		MenuEvents es = Get<MenuEvents>(s, 2, "Espanol");
+		Click(s, es);
 		Assert.Equal("es", Settings.GetCurrentProfile().lang);
 		Assert.Equal(Chosen.g, es.GetComponent<Text>().color.g, 4);
 
@@ -37,12 +37,12 @@ public class OptionsTests : GameTest
 		Press(s, KeyCode.LeftArrow, 2);
 		Assert.Equal("80", ms.textFX.text);
 		Assert.Equal(0.78f, ms.imageDarkness.color.a, 4);
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 2, "Volver"));
-		MenuPlay.WaitMenu(s, 1);
+		Click(s, Get<MenuEvents>(s, 2, "Volver"));
+		WaitMenu(s, 1);
 
 		// A new start reads them back into the profile and the sliders.
 		s = new HostSession(TextWriter.Null);
-		MenuPlay.WaitMenu(s, 1);
+		WaitMenu(s, 1);
 		SerializableSettings.Profile p = Settings.GetCurrentProfile();
 		Assert.Equal("es", p.lang);
 		Assert.Equal(0.8f, p.volFX, 4);
@@ -56,9 +56,9 @@ public class OptionsTests : GameTest
 	[Fact]
 	public void RestoreVolumesAndDarkness()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "Opciones"));
-		MenuPlay.WaitMenu(s, 2);
+		HostSession s = WithProfile("ana");
+		Click(s, Get<MenuEvents>(s, 1, "Opciones"));
+		WaitMenu(s, 2);
 		Press(s, KeyCode.UpArrow, 3);
 		Press(s, KeyCode.LeftArrow, 5);
 		Press(s, KeyCode.UpArrow);
@@ -66,8 +66,8 @@ public class OptionsTests : GameTest
 		Assert.Equal(0.7f, Settings.GetCurrentProfile().darkness, 4);
 		Assert.Equal(0.5f, Settings.GetCurrentProfile().volMusic, 4);
 
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 2, "RestaurarVolumen"));
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 2, "RestaurarOscuridad"));
+		Click(s, Get<MenuEvents>(s, 2, "RestaurarVolumen"));
+		Click(s, Get<MenuEvents>(s, 2, "RestaurarOscuridad"));
 		Assert.Equal(1f, Settings.GetCurrentProfile().volMusic, 4);
 		Assert.Equal(0.8f, Settings.GetCurrentProfile().darkness, 4);
 		Assert.Equal("100", s.Scene.menuScript.textDarkness.text);
@@ -82,21 +82,21 @@ public class OptionsTests : GameTest
 
 	private static ControlsPanel Controls(HostSession s)
 	{
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 1, "Controles"));
-		MenuPlay.WaitMenu(s, 3);
+		Click(s, Get<MenuEvents>(s, 1, "Controles"));
+		WaitMenu(s, 3);
 		return s.Scene.menuScript.menus[3].menu.GetComponent<ControlsPanel>();
 	}
 
 	private static void ChooseController(HostSession s, string name)
 	{
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 3, "Cambiar"));
-		MenuPlay.Click(s, MenuPlay.Get<MenuEvents>(s, 3, name));
+		Click(s, Get<MenuEvents>(s, 3, "Cambiar"));
+		Click(s, Get<MenuEvents>(s, 3, name));
 	}
 
 	[Fact]
 	public void ControllerChangesTheKeyNames()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
+		HostSession s = WithProfile("ana");
 		KeyText();
 		Assert.Equal("PRESS ESC", Globals.GetTexts("text:/T_TECLA")[0, 0]);
 		ControlsPanel cp = Controls(s);
@@ -117,7 +117,7 @@ public class OptionsTests : GameTest
 	[Fact]
 	public void KeyRulesWithSeveralKeys()
 	{
-		MenuPlay.WithProfile("ana");
+		WithProfile("ana");
 		string[,] t = { { "%KEY1% OR %KEY2%", "key:1:X:Y\nkey:0:Q:E" }, { "NO %KEY%", null } };
 		Globals.texts.Add("T_TECLAS", new Dictionary<string, string[,]> { { "en", t } });
 		string[,] got = Globals.GetTexts("text:/T_TECLAS");
@@ -130,7 +130,7 @@ public class OptionsTests : GameTest
 	[Fact]
 	public void TestModeHighlightsThePressedControl()
 	{
-		HostSession s = MenuPlay.WithProfile("ana");
+		HostSession s = WithProfile("ana");
 		ControlsPanel cp = Controls(s);
 		KeyboardMouseController keyboard = cp.controllers[0].GetComponent<KeyboardMouseController>();
 
@@ -147,7 +147,7 @@ public class OptionsTests : GameTest
 
 		// Its button stays, relabelled, and leaves test mode.
 		Assert.Equal("CONTROL_MODO_TEST_OFF", cp.testModeButton.text);
-		MenuPlay.Click(s, cp.testModeButton.GetComponent<MenuEvents>());
+		Click(s, cp.testModeButton.GetComponent<MenuEvents>());
 		Assert.False(ControlsPanel.testMode);
 		Assert.Equal("CONTROL_TECLADO_INFO", cp.infoText.text);
 		Assert.True(cp.disableButtons[1].activeSelf);

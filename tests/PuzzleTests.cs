@@ -59,18 +59,18 @@ public class PuzzleTests : StoryTest
 		foreach (string e in MonolithEssences) Settings.AddEssence(e, 1);
 
 		ClickOn(monolith.monolito.objetoEscenario);
-		Assert.True(RunUntil(() => InterfazMonolitoScript.opened, 5f));
+		Until(session, () => InterfazMonolitoScript.opened, 5f);
 		InterfazMonolitoScript panel = InterfazMonolitoScript.instance;
 		for (int i = 0; i < MonolithEssences.Length; i++) ClickOn(panel.botonesInventario[i]);
 		Assert.Equal("111111111", Settings.sceneryObjects["Monolito"].Status);
 		Assert.All(MonolithEssences, e => Assert.Equal(0, Settings.essences[e]));
 
 		ClickOn(panel.botonConfirmar);
-		Assert.True(RunUntil(() => Settings.sceneryObjects["Monolito"].Status == "ACTIVADO", 5f));
+		Until(session, () => Settings.sceneryObjects["Monolito"].Status == "ACTIVADO", 5f);
 		// The dreamer child comes to talk once; its line is read to the end.
-		Assert.True(RunUntil(() => Globals.interfazDialogos.activeSelf, 10f));
+		Until(session, () => Globals.interfazDialogos.activeSelf, 10f);
 		while (Globals.interfazDialogos.activeSelf && Time.time < 60f) session.Key(KeyCode.Space);
-		Assert.True(RunUntil(Free, 5f));
+		Until(session, Free, 5f);
 		Assert.Contains("PiedraAstral", Settings.inventoryObjects);
 		Assert.False(Globals.interfazMonolito.activeSelf);
 		Assert.False(System.Array.Exists(monolith.monolito.objetoEscenarioScript.allowedActions, a => a == "usar"));
@@ -83,7 +83,7 @@ public class PuzzleTests : StoryTest
 		StartGame();
 		Settings.AddEssence("Luz", 1);
 		ClickOn(monolith.monolito.objetoEscenario);
-		Assert.True(RunUntil(() => InterfazMonolitoScript.opened, 5f));
+		Until(session, () => InterfazMonolitoScript.opened, 5f);
 		InterfazMonolitoScript panel = InterfazMonolitoScript.instance;
 
 		ClickOn(panel.botonesInventario[0]);
@@ -99,7 +99,7 @@ public class PuzzleTests : StoryTest
 		Assert.Equal("000000000", Settings.sceneryObjects["Monolito"].Status);
 		Assert.Equal(1, Settings.essences["Luz"]);
 		session.Key(KeyCode.Escape);
-		Assert.True(RunUntil(Free, 5f));
+		Until(session, Free, 5f);
 	}
 
 	// --- the oasis monolith's figures -------------------------------------------------------------------
@@ -178,7 +178,7 @@ public class PuzzleTests : StoryTest
 		p.Activar();
 		Assert.Equal("ACTIVADO", Settings.sceneryObjects["PuzzleMonolitoOasis"].Status);
 		ClickOn(p.puzzle.objetoEscenario);
-		Assert.True(RunUntil(() => p.figuras.activeSelf && BasicButtonEvents.interaction, 6f));
+		Until(session, () => p.figuras.activeSelf && BasicButtonEvents.interaction, 6f);
 		return p;
 	}
 
@@ -203,7 +203,7 @@ public class PuzzleTests : StoryTest
 		}
 		Assert.Equal("RESUELTO", Settings.sceneryObjects["PuzzleMonolitoOasis"].Status);
 		// The camera pans up to the monolith rising and back (speed 1: over 6 s).
-		Assert.True(RunUntil(Free, 15f));
+		Until(session, Free, 15f);
 		Assert.True(p.monolito.IsInteractiveAndVisibleOnScenery());
 		Assert.False(p.interfaz.activeSelf);
 		Assert.Equal("RESUELTO", Settings.sceneryObjects["PUZZLE_MONOLITO_OASIS_ESTADO"].Status);
@@ -225,7 +225,7 @@ public class PuzzleTests : StoryTest
 		Assert.Equal("ACTIVADO", Settings.sceneryObjects["PuzzleMonolitoOasis"].Status);
 
 		session.Key(KeyCode.Escape);
-		Assert.True(RunUntil(Free, 5f));
+		Until(session, Free, 5f);
 		Assert.Equal("ACTIVADO", Settings.sceneryObjects["PuzzleMonolitoOasis"].Status);
 	}
 
@@ -283,7 +283,7 @@ public class PuzzleTests : StoryTest
 		r.Refresh();
 
 		ClickOn(r.puzzle.objetoEscenario);
-		Assert.True(RunUntil(() => r.interfaz.activeSelf && r.fondo.color.a >= r.fondoAlpha, 5f));
+		Until(session, () => r.interfaz.activeSelf && r.fondo.color.a >= r.fondoAlpha, 5f);
 		Assert.Equal("J", r.imagenes[0].CurrentSprite.name);
 		ClickOn(r.imagenes[11].gameObject);
 		Assert.Equal("JIACBDGFEHKL", Settings.sceneryObjects["PuzzleLaberinto"].Status);
@@ -301,12 +301,12 @@ public class PuzzleTests : StoryTest
 		Assert.Equal("ABCDEFGHIJKL", Settings.sceneryObjects["PuzzleLaberinto"].Status);
 		Assert.Equal("A", r.reflejos[0].CurrentSprite.name);
 
-		Assert.True(RunUntil(() => Globals.interfazDialogos.activeSelf, 10f));
+		Until(session, () => Globals.interfazDialogos.activeSelf, 10f);
 		Assert.True(Settings.sceneryObjects["PrismaLaberinto"].listened);
 		Assert.Equal("abierta", r.prisma.objetoMeditacionScript.tipoEsencia);
 		while (Globals.interfazDialogos.activeSelf && Time.time < 60f) session.Key(KeyCode.Space);
 		Assert.Contains(Settings.dialogs, d => d.textId == "DSONNQUE4");
-		Assert.True(RunUntil(Free, 5f));
+		Until(session, Free, 5f);
 		Assert.False(r.interfaz.activeSelf);
 	}
 

@@ -106,7 +106,7 @@ public class ToolTests : GameTest
 	[Fact]
 	public void F3RecordsTheScreenUnderTheRecordingsFolderAndF9ShowsTheHUDsFigures()
 	{
-		HostSession s = DayTests.NewGame();
+		HostSession s = NewGame();
 		s.Key(KeyCode.F3);
 		s.Key(KeyCode.F3);
 		string take = Assert.Single(Directory.GetDirectories(Path.Combine(workDirectory, "gamedata", "recordings")));

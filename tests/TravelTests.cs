@@ -47,7 +47,7 @@ public class TravelTests : GameTest
 	/// </summary>
 	private HostSession NewGameWithPlatform(bool demo = false)
 	{
-		return DayTests.NewGame(g =>
+		return NewGame(g =>
 		{
 			g.main.GetComponent<AppInit>().buildDemo = demo;
 			ConfiguracionEscenario palacio = Scenery(g, Palacio, "ESCENARIO_PALACIO", "Antano/Palacio/Exterior", "Antano/Palacio/Musica");
@@ -62,7 +62,7 @@ public class TravelTests : GameTest
 			botonFaro.textId = "ESCENARIO_FARO";
 			botonFaro.areaId = "ESCENARIO_LLANURA";
 
-			plataforma = DayTests.SceneryObject(g, "TeletransportePublico", 1.2f, -0.6f);
+			plataforma = SceneryObject(g, "TeletransportePublico", 1.2f, -0.6f);
 			PlataformaSendaScript p = plataformaScript = GameScene.Add<PlataformaSendaScript>(plataforma.gameObject);
 			p.objetoEscenario = plataforma.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
 			p.objetoEscenario.accionUsar.AddPersistentListener(p.Usar);
@@ -107,8 +107,8 @@ public class TravelTests : GameTest
 	{
 		Settings.memento = Settings.mementoMori = true;
 		s.RunSeconds(0.5f);
-		DayTests.Act(s, plataforma);
-		DayTests.Until(s, () => BotonTransporte.interaction);
+		Act(s, plataforma);
+		Until(s, () => BotonTransporte.interaction);
 	}
 
 	[Fact]
@@ -120,11 +120,11 @@ public class TravelTests : GameTest
 		Assert.True(Globals.interfazTransportes.activeSelf);
 		Assert.Equal(Color.white, plataformaScript.destinos[0].color);
 
-		DayTests.PointAt(s, botonPalacio.transform.position);
+		PointAt(s, botonPalacio.transform.position);
 		Assert.Equal("ESCENARIO_LLANURA\nESCENARIO_LLANURA - ESCENARIO_PALACIO", Globals.interfazTransportes.GetComponentInChildren<TextMesh>().text);
-		DayTests.ClickAt(s, botonPalacio.transform.position);
+		ClickAt(s, botonPalacio.transform.position);
 		Assert.False(BotonTransporte.interaction);
-		DayTests.Until(s, () => NavegacionScript.navigation);
+		Until(s, () => NavegacionScript.navigation);
 
 		Assert.Equal(Palacio, Settings.scenery);
 		Assert.Equal(llegadaPalacio.position, Globals.caminante.transform.position);
@@ -140,11 +140,11 @@ public class TravelTests : GameTest
 	{
 		HostSession s = NewGameWithPlatform();
 		OpenPlatformMap(s);
-		DayTests.PointAt(s, botonPalacio.transform.position);
-		DayTests.ClickAt(s, botonPalacio.transform.position);
-		DayTests.Until(s, () => Globals.teletransporteEscenario);
+		PointAt(s, botonPalacio.transform.position);
+		ClickAt(s, botonPalacio.transform.position);
+		Until(s, () => Globals.teletransporteEscenario);
 		s.Key(KeyCode.Escape);
-		DayTests.Until(s, () => NavegacionScript.navigation);
+		Until(s, () => NavegacionScript.navigation);
 		Assert.Equal(Palacio, Settings.scenery);
 		Assert.Equal(llegadaPalacio.position, Globals.caminante.transform.position);
 	}
@@ -162,8 +162,8 @@ public class TravelTests : GameTest
 
 		Settings.seconds = TimeScript.HourToGameSeconds(9f);
 		OpenPlatformMap(s);
-		DayTests.ClickAt(s, new Vector3(3f, 1.7f, 0f));
-		DayTests.Until(s, () => NavegacionScript.navigation);
+		ClickAt(s, new Vector3(3f, 1.7f, 0f));
+		Until(s, () => NavegacionScript.navigation);
 		Assert.False(Globals.interfazTransportes.activeSelf);
 		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
 		Assert.True(plataforma.objetoEscenarioScript.ready);
@@ -176,16 +176,16 @@ public class TravelTests : GameTest
 	{
 		HostSession s = NewGameWithPlatform(true);
 		OpenPlatformMap(s);
-		DayTests.PointAt(s, botonFaro.transform.position);
+		PointAt(s, botonFaro.transform.position);
 		Assert.EndsWith("ESCENARIO_FARO ESCENARIO_NODISPONIBLE", Globals.interfazTransportes.GetComponentInChildren<TextMesh>().text);
-		DayTests.ClickAt(s, botonFaro.transform.position);
+		ClickAt(s, botonFaro.transform.position);
 		s.RunSeconds(2f);
 		Assert.True(BotonTransporte.interaction);
 		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
 
-		DayTests.PointAt(s, botonPalacio.transform.position);
-		DayTests.ClickAt(s, botonPalacio.transform.position);
-		DayTests.Until(s, () => NavegacionScript.navigation);
+		PointAt(s, botonPalacio.transform.position);
+		ClickAt(s, botonPalacio.transform.position);
+		Until(s, () => NavegacionScript.navigation);
 		Assert.Equal(Palacio, Settings.scenery);
 	}
 
@@ -199,7 +199,7 @@ public class TravelTests : GameTest
 	/// <summary>A mirror path (SendaEspejoScript on its scenery object) with its floating reflection.</summary>
 	private static SendaEspejoScript MirrorPath(GameScene g, ConfiguracionEscenario scenery, string name, string transportId, bool lago)
 	{
-		ObjetoScript espejo = DayTests.SceneryObject(g, name, -1.2f, -0.4f, scenery);
+		ObjetoScript espejo = SceneryObject(g, name, -1.2f, -0.4f, scenery: scenery);
 		GameScene.Add<SoundEventEmitter>(espejo.gameObject).eventPath = "event:/FX/Escenarios/LagoEspejado/Espejo_3D";
 		GameScene.Off(GameScene.Add<FadeBetweenColors>(espejo.objetoEscenario)).colors = new[] { Color.white, Color.cyan };
 		SendaEspejoScript senda = GameScene.Add<SendaEspejoScript>(espejo.gameObject);
@@ -216,7 +216,7 @@ public class TravelTests : GameTest
 
 	private HostSession NewGameWithMirror()
 	{
-		return DayTests.NewGame(g =>
+		return NewGame(g =>
 		{
 			ConfiguracionEscenario lago = Scenery(g, Lago, "ESCENARIO_LAGO_ESPEJADO", "LagoEspejado/Interior", "LagoEspejado/Musica");
 			sendaLlanura = MirrorPath(g, g.firstScenery, "EspejoLlanura", "REFLEJO_ESCENARIO_LLANURA", false);
@@ -244,17 +244,17 @@ public class TravelTests : GameTest
 		Settings.inventoryObjects.Add("EspejoFractal");
 		Settings.sceneryObjects.Add("REFLEJO_ESCENARIO_PALACIO", new ObjetoEstado("ON", true));
 
-		DayTests.Act(s, sendaLlanura.espejo);
-		DayTests.Until(s, () => BotonEspejo.interaction);
+		Act(s, sendaLlanura.espejo);
+		Until(s, () => BotonEspejo.interaction);
 		Assert.True(Settings.sceneryObjects.ContainsKey("REFLEJO_ESCENARIO_LLANURA"));
 		Assert.True(botonLago.active);
 		Assert.False(botonFaroEspejo.active);
 		Assert.False(botonOculto.active);
 
-		DayTests.PointAt(s, botonLago.transform.position);
+		PointAt(s, botonLago.transform.position);
 		Assert.Equal("E_SENDA_ESPEJO_2\nESCENARIO_LAGO_ESPEJADO", Globals.interfazEspejos.GetComponentInChildren<TextMesh>().text);
-		DayTests.ClickAt(s, botonLago.transform.position);
-		DayTests.Until(s, () => NavegacionScript.navigation);
+		ClickAt(s, botonLago.transform.position);
+		Until(s, () => NavegacionScript.navigation);
 
 		Assert.Equal(Lago, Settings.scenery);
 		Assert.False(Globals.teletransporteEscenario);
@@ -272,16 +272,16 @@ public class TravelTests : GameTest
 	{
 		HostSession s = NewGameWithMirror();
 		Settings.inventoryObjects.Add("EspejoFractal");
-		DayTests.Act(s, sendaLlanura.espejo);
-		DayTests.Until(s, () => BotonEspejo.interaction);
+		Act(s, sendaLlanura.espejo);
+		Until(s, () => BotonEspejo.interaction);
 
-		DayTests.PointAt(s, botonFaroEspejo.transform.position);
-		DayTests.ClickAt(s, botonFaroEspejo.transform.position);
+		PointAt(s, botonFaroEspejo.transform.position);
+		ClickAt(s, botonFaroEspejo.transform.position);
 		s.RunSeconds(1f);
 		Assert.True(BotonEspejo.interaction);
 
 		s.Key(KeyCode.Escape);
-		DayTests.Until(s, () => NavegacionScript.navigation);
+		Until(s, () => NavegacionScript.navigation);
 		Assert.False(Globals.interfazEspejos.activeSelf);
 		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
 		Assert.True(sendaLlanura.espejo.objetoEscenarioScript.ready);
@@ -298,8 +298,8 @@ public class TravelTests : GameTest
 	/// <summary>A dark path (SendaOscuraScript on its scenery object) with its centipede, eyes and the walk into it.</summary>
 	private static SendaOscuraScript Tunnel(GameScene g, ConfiguracionEscenario scenery, string name, string transportId)
 	{
-		ObjetoScript tunel = DayTests.SceneryObject(g, name, -1.5f, 0.4f, scenery);
-		ObjetoScript ciempies = DayTests.SceneryObject(g, name + "Ciempies", -1.6f, 0.6f, scenery);
+		ObjetoScript tunel = SceneryObject(g, name, -1.5f, 0.4f, scenery: scenery);
+		ObjetoScript ciempies = SceneryObject(g, name + "Ciempies", -1.6f, 0.6f, scenery: scenery);
 		PersonajeMovimientoScript mov = GameScene.Off(GameScene.Add<PersonajeMovimientoScript>(tunel.gameObject));
 		mov.personaje = g.caminante.transform;
 		mov.sprite = g.caminante.GetComponentInChildren<tk2dClippedSprite>(true);
@@ -324,7 +324,7 @@ public class TravelTests : GameTest
 
 	private HostSession NewGameWithTunnels()
 	{
-		return DayTests.NewGame(g =>
+		return NewGame(g =>
 		{
 			ConfiguracionEscenario faro = Scenery(g, FaroInterior, "ESCENARIO_FARO", "Rocosa/Faro/Interior", "Rocosa/Faro/Musica");
 			tunelLlanura = Tunnel(g, g.firstScenery, "TunelLlanura", "TUNEL_ESCENARIO_LLANURA");
@@ -353,16 +353,16 @@ public class TravelTests : GameTest
 
 		// "Use" picked in the tunnel's action menu.
 		tunelLlanura.objScript.objetoEscenarioScript.DoAction("usar");
-		DayTests.Until(s, () => BotonTunel.interaction);
+		Until(s, () => BotonTunel.interaction);
 		Assert.True(Settings.sceneryObjects.ContainsKey("TUNEL_ESCENARIO_LLANURA"));
 		Assert.True(botonTunelFaro.active);
 		// The tunnel of the scenery the walker is in is not a destination.
 		Assert.False(botonTunelGuarida.active);
 
-		DayTests.PointAt(s, botonTunelFaro.transform.position);
+		PointAt(s, botonTunelFaro.transform.position);
 		Assert.Equal("IMAPASUB\nESCENARIO_FARO", Globals.interfazTuneles.GetComponentInChildren<TextMesh>().text);
-		DayTests.ClickAt(s, botonTunelFaro.transform.position);
-		DayTests.Until(s, () => NavegacionScript.navigation);
+		ClickAt(s, botonTunelFaro.transform.position);
+		Until(s, () => NavegacionScript.navigation);
 
 		Assert.Equal(FaroInterior, Settings.scenery);
 		Assert.Equal(posicionFaro.position, Globals.caminante.transform.position);

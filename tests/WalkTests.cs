@@ -14,7 +14,7 @@ public class WalkTests : GameTest
 
 	private HostSession NewGame(Action<GameScene> more = null)
 	{
-		return DayTests.NewGame(g =>
+		return GameTest.NewGame(g =>
 		{
 			if (more != null) more(g);
 			Texture2D mask = g.firstNavigation.caminos.sprite.texture;
@@ -26,13 +26,6 @@ public class WalkTests : GameTest
 
 	private static bool InWall(Vector3 p) { return p.x > -0.6f && p.x < -0.4f && p.y < 0.6f; }
 
-	private static void PointAt(HostSession s, float x, float y)
-	{
-		Vector3 p = Globals.cam.WorldToScreenPoint(new Vector3(x, y, 0f));
-		s.Mouse(p.x, p.y);
-		s.Frame();
-	}
-
 	/// <summary>
 	/// Waits (in real time, no frames) for the A* search a click started on its own thread: the click locks
 	/// interaction and the search unlocks it when the path is there.
@@ -43,14 +36,12 @@ public class WalkTests : GameTest
 		Assert.False(InterfacesCaminanteScript.interactionLock, "the path search did not end");
 	}
 
-	private static string PointerClip() { return Globals.puntero.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
-
 	[Fact]
 	public void AClickOnTheFarSideOfAWallWalksAroundItToThere()
 	{
 		HostSession s = NewGame();
 		Vector3 goal = Globals.navegacionEscenarioActivo.Nearest(new Vector3(-1.2f, -0.5f, 0f), Globals.navegacionEscenarioActivo.navigationPoints);
-		PointAt(s, -1.2f, -0.5f);
+		PointAt(s, new Vector3(-1.2f, -0.5f, 0f));
 		Assert.Equal("Puntero", PointerClip());
 		s.Click();
 		Planned();
@@ -77,7 +68,7 @@ public class WalkTests : GameTest
 	{
 		HostSession s = NewGame();
 		Vector3 start = Globals.caminante.transform.position;
-		PointAt(s, -0.5f, -1f);
+		PointAt(s, new Vector3(-0.5f, -1f, 0f));
 		Assert.Equal("Puntero-error", PointerClip());
 		s.Click();
 		s.RunSeconds(2f);
@@ -92,7 +83,7 @@ public class WalkTests : GameTest
 		float Walked(bool twice)
 		{
 			Vector3 from = Globals.caminante.transform.position;
-			PointAt(s, from.x > 1.5f ? 0.5f : 2.5f, -1.2f);
+			PointAt(s, new Vector3(from.x > 1.5f ? 0.5f : 2.5f, -1.2f, 0f));
 			s.Click();
 			if (twice) s.Click();
 			Planned();
@@ -193,7 +184,7 @@ public class WalkTests : GameTest
 		nav.objetos = GameScene.Mask(g.Obj("Objetos", cupula.navegacionActiva), 640, 360);
 		cupula.caminoActivo = g.Obj("Camino", root, false);
 		cupula.baseObjetosActiva = g.Obj("Objetos", root, false);
-		lampara = Props.Thing(g, "Lampara", 2f, 0.5f, "ESCENARIO_LLANURA", new[] { "observar" }, cupula);
+		lampara = SceneryObject(g, "Lampara", 2f, 0.5f, "ESCENARIO_LLANURA", new[] { "observar" }, cupula);
 		entrada = Doorway(g, g.firstScenery, cupula, 2.5f, 1f);
 		salida = Doorway(g, cupula, g.firstScenery, 2.5f, -1f);
 		entrada.activarTransiciones = new[] { salida };
@@ -224,15 +215,9 @@ public class WalkTests : GameTest
 
 	private static void WalkTo(HostSession s, float x, float y)
 	{
-		PointAt(s, x, y);
+		PointAt(s, new Vector3(x, y, 0f));
 		s.Click();
 		Planned();
-	}
-
-	private static void Until(HostSession s, Func<bool> condition, float seconds = 20f)
-	{
-		for (float t = 0; t < seconds && !condition(); t += HostSession.FrameTime) s.Frame();
-		Assert.True(condition());
 	}
 
 	[Fact]
@@ -274,8 +259,8 @@ public class WalkTests : GameTest
 		HostSession s = NewGame(g =>
 		{
 			Cupula(g);
-			prefabs = Props.Prefabs();
-			item = Props.Item(g, prefabs, "Llave", "ESCENARIO_LLANURA");
+			prefabs = Prefabs();
+			item = Item(g, prefabs, "Llave", "ESCENARIO_LLANURA");
 			g.objetos.GetComponent<ObjetosScript>().inventoryObjects = new[] { item };
 		});
 		ObjetoScript Dropped(string scenery, float x)
