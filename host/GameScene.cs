@@ -806,8 +806,7 @@ public class GameScene
 		oe.aura = Fading("Aura", esc, false);
 		Add<ObjetoObservarScript>(esc);
 		Off(Add<ObjetoLevitacionScript>(esc));
-		Add<ObjetoCogerScript>(esc);
-		Add<HostTakeListener>(esc);
+		oe.accionCoger.AddPersistentListener(Add<ObjetoCogerScript>(esc).Execute);
 		GameObject med = os.objetoMeditacion = Fading("Meditacion", root, false);
 		Add<BoxCollider2D>(med).size = new Vector2(0.2f, 0.2f);
 		ObjetoMeditacionScript m = Add<ObjetoMeditacionScript>(med);
@@ -1182,13 +1181,6 @@ public class HostListener : MonoBehaviour
 	public UnityAction<GameObject> action;
 
 	void Awake() { GetComponent<IMenuEvents>().GetOnClick().AddListener(() => action(gameObject)); }
-}
-
-/// The inspector listener of an inventory object's prefab: its take action (ObjetoEscenarioScript.accionCoger)
-/// calls ObjetoCogerScript.Execute of the same copy, so each copy the forge or a drop makes takes itself.
-public class HostTakeListener : MonoBehaviour
-{
-	void Awake() { GetComponent<ObjetoEscenarioScript>().accionCoger.AddListener(GetComponent<ObjetoCogerScript>().Execute); }
 }
 
 /// A scene's event trigger on a collider: the pointer entering it, staying over it (each frame), leaving it and

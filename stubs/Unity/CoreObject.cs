@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Object (see README): name, instance id, Destroy (at the end of the current
 // phase of the frame, see Engine), a destroyed object compares equal to null, and Instantiate cloning a
 // GameObject hierarchy with its components and their field values (game scripts keep their serialized
-// fields; references inside the cloned hierarchy point at the clones).
+// fields; references inside the cloned hierarchy, listeners too, point at the clones).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -143,6 +143,8 @@ namespace UnityEngine
 			if (v == null) return null;
 			Type t = v.GetType();
 			if (v is Object) return map.TryGetValue(v, out object m) ? m : v;
+			// A listener of an object inside the cloned hierarchy (an inspector wiring) calls the clone's.
+			if (v is Delegate call && call.Target is Object target && map.TryGetValue(target, out object clone)) return Delegate.CreateDelegate(t, clone, call.Method);
 			if (t.IsValueType || v is string || v is Delegate || v is Type) return v;
 			if (map.TryGetValue(v, out object done)) return done;
 			if (v is Array a)
