@@ -1377,10 +1377,12 @@ public class NavegacionScript : MonoBehaviour
     /// <summary>
     /// Builds the path from the goal back to the start, then reverses it. With accuracy set,
     /// objectPos is added first, so after the reverse it becomes the final waypoint past the grid
-    /// goal. The flag is then cleared.
+    /// goal. The flag is then cleared. The route is built apart and handed over whole, because the
+    /// main thread clears the static path (SetAuto(false)) while this thread runs.
     /// </summary>
     private void ReconstructPath(Vector3 goal, Hashtable cameFrom, Vector3 caminante)
     {
+        List<Vector3> path = new List<Vector3>();
         if (accuracy)
         {
             path.Add(new Vector3(objectPos.x, objectPos.y, 0));
@@ -1409,6 +1411,7 @@ public class NavegacionScript : MonoBehaviour
                 path.RemoveAt(0);
             }
         }
+        NavegacionScript.path = path;
     }
 
     public class Steps

@@ -168,6 +168,43 @@ public class WalkTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	/// <summary>
+	/// Issue 16: ground clicks whose path searches run while the walk is stopped and the route cleared again and
+	/// again, as each frame does while the pointer is over the developer tools. Walls across the ground make the
+	/// routes wind. The route seen is only ever none or a whole one, to the clicked point; a search thread that
+	/// dies on a cleared route ends the process.
+	/// </summary>
+	[Fact]
+	public void PathSearchesWhileTheWalkIsStoppedHandOverWholeRoutes()
+	{
+		HostSession s = NewGame(g =>
+		{
+			Texture2D mask = g.firstNavigation.caminos.sprite.texture;
+			foreach (int wall in new[] { 120, 190, 330, 450, 530 })
+				for (int x = wall; x < wall + 10; x++)
+					for (int y = 0; y < 300; y++)
+						mask.SetPixel(x, wall == 190 || wall == 450 ? y : y + 60, Color.white);
+		});
+		NavegacionScript nav = Globals.navegacionEscenarioActivo;
+		for (int i = 0; i < 20; i++)
+		{
+			PointAt(s, i % 2 == 0 ? -3f : 3f, -1.5f);
+			Vector3 goal = nav.Nearest(Globals.GetMousePosition(), nav.navigationPoints);
+			Input.SetMouseButton(0, true);
+			Input.SetMouseButton(0, false);
+			s.Frame();
+			while (InterfacesCaminanteScript.interactionLock)
+			{
+				NavegacionScript.SetAuto(false);
+				List<Vector3> path = NavegacionScript.path;
+				int n = path.Count;
+				Assert.True(n == 0 || path[n - 1] == goal, "a route in the making");
+			}
+			s.RunSeconds(0.5f);
+		}
+		Assert.Empty(errors);
+	}
+
 	// --- job 11: into another scenery -------------------------------------------------------------------------
 
 	private const string Inside = "Antano/Llanura/CupulaInterior";
