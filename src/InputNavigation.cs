@@ -233,7 +233,7 @@ public class InputNavigation : ButtonNavigation
 
   private void RefreshOkButton()
   {
-    if (text.text.Length > 0)
+    if (text.text.Trim().Length > 0)
     {
       foreach (string p in Settings.serializableSettings.profiles.Keys)
       {

@@ -182,6 +182,11 @@ public class ProfileTests : GameTest
 		Assert.False(create.IsActive());
 		Assert.False(error.activeSelf);
 
+		// Spaces alone are no name (issue 16).
+		s.Type("   ");
+		Assert.False(create.IsActive());
+		for (int i = 0; i < 3; i++) s.Key(KeyCode.Backspace);
+
 		// At most 16 characters.
 		s.Type("bob12345678901234567");
 		Assert.Equal("BOB1234567890123", Typed(s));
