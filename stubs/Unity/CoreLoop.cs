@@ -158,16 +158,17 @@ namespace UnityEngine
 			if (mb.m_Enabled && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) Send(mb, "OnEnable");
 		}
 
-		// The object has become active in the hierarchy: Awake (first time) and OnEnable down the active branch.
+		// The object has become active in the hierarchy: Awake (first time) and OnEnable through the active branch,
+		// each object's children before its own components (Unity queues the branch so as it activates it).
 		internal static void Activate(GameObject go)
 		{
+			foreach (Transform child in go.m_Transform.m_Children.ToArray())
+				if (child.m_GameObject.m_ActiveSelf && go.activeInHierarchy) Activate(child.m_GameObject);
 			foreach (Component c in go.m_Components.ToArray())
 			{
 				if (!go.activeInHierarchy) return;
 				AwakeAndEnable(c);
 			}
-			foreach (Transform child in go.m_Transform.m_Children.ToArray())
-				if (child.m_GameObject.m_ActiveSelf && go.activeInHierarchy) Activate(child.m_GameObject);
 		}
 
 		// The object has become inactive: OnDisable down the branch that was active, and its coroutines end.
