@@ -350,7 +350,7 @@ public partial class DevController : MonoBehaviour
             keys.RemoveAll(s => !s.StartsWith(parameters[2], StringComparison.CurrentCultureIgnoreCase));
         if (keys.Count == 0)
         {
-            Log(FColor.purple, "Any identifier starts with '" + parameters[2] + "'");
+            Log(FColor.purple, parameters.Count == 3 ? "Any identifier starts with '" + parameters[2] + "'" : "There are no " + parameters[1]);
             return;
         }
         keys.Sort();
@@ -610,15 +610,17 @@ public partial class DevController : MonoBehaviour
     {
         if (!CheckCount(parameters, 2, int.MaxValue, SculptHelp)) return;
         List<string> names = parameters.GetRange(1, parameters.Count - 1);
+        // With no crypt (TaraumaScript) in the scenery, no statue exists.
+        TaraumaScript tarauma = TaraumaScript.GetInstance();
         foreach (string name in names)
         {
-            if (!Array.Exists(TaraumaScript.GetInstance().estatuas, s => s.name.Equals(name)))
+            if (tarauma == null || !Array.Exists(tarauma.estatuas, s => s.name.Equals(name)))
             {
                 Log(FColor.purple, "Statue '" + name + "' does not exist");
                 return;
             }
         }
-        TaraumaScript.GetInstance().SculptStatue(names, null);
+        tarauma.SculptStatue(names, null);
     }
     private void SculptHelp()
     {
