@@ -73,7 +73,7 @@ public class ArmarioMortuorioScript : MonoBehaviour, IObjetoDinamico, IEsenciaDi
 			ObjetoScript[] array = objetosArmario;
 			foreach (ObjetoScript objetoScript in array)
 			{
-				objetoScript.SetInteractiveAndVisibleOnScenery(false);
+				objetoScript.SetInteractiveAndVisibleOnScenery(newInteractive: false);
 			}
 		}
 		else if (Settings.sceneryObjects["ArmarioMortuorio"].Status.Equals("ABIERTO"))
@@ -90,11 +90,11 @@ public class ArmarioMortuorioScript : MonoBehaviour, IObjetoDinamico, IEsenciaDi
 				// Only items not yet collected are made interactive again after a reload.
 				if ("RECOGIDO".Equals(Settings.sceneryObjects[objetoScript2.objectName].Status))
 				{
-					objetoScript2.SetInteractiveAndVisibleOnScenery(false);
+					objetoScript2.SetInteractiveAndVisibleOnScenery(newInteractive: false);
 				}
 				else
 				{
-					objetoScript2.SetInteractiveAndVisibleOnScenery(true);
+					objetoScript2.SetInteractiveAndVisibleOnScenery(newInteractive: true);
 				}
 			}
 		}
@@ -167,7 +167,7 @@ public class ArmarioMortuorioScript : MonoBehaviour, IObjetoDinamico, IEsenciaDi
 		{
 			// Same snap-then-fade sequence for every contained item.
 			objetoScript.objetoEscenario.GetComponent<FadeOutScript>().SetInmediate();
-			objetoScript.SetInteractiveAndVisibleOnScenery(true);
+			objetoScript.SetInteractiveAndVisibleOnScenery(newInteractive: true);
 			objetoScript.objetoEscenario.GetComponent<FadeInScript>().enabled = true;
 		}
 		yield return new WaitForSeconds(0.6f);

@@ -156,9 +156,9 @@ public class ObjetoScript : MonoBehaviour, ITexto {
 		}
 	}
 
-	public void SetInteractiveAndVisibleOnScenery(bool visible) {
-		objetoEscenario.GetComponent<MeshRenderer>().enabled = visible;
-		objetoEscenario.GetComponent<Collider2D>().enabled = visible;
+	public void SetInteractiveAndVisibleOnScenery(bool newInteractive) {
+		objetoEscenario.GetComponent<MeshRenderer>().enabled = newInteractive;
+		objetoEscenario.GetComponent<Collider2D>().enabled = newInteractive;
 	}
 
 	public void SetInteractiveOnScenery(bool interactive) {
