@@ -115,25 +115,25 @@ public class ConsoleTests : GameTest
 			"setobj Tinaja estado X",
 			"inventory add Nada",
 			"inventory take Cantimplora",
+			"list essences",
+			"sculpt Nada",
 			"invessences remove Luz",
 			"invessences add Luz muchas",
 			"time mediodia",
 			"locate a 0",
 			"locate 1",
-			"list essences",
-			"sculpt Nada",
 			"frobnicate"));
 		Assert.Contains("> getobj Nada</color>\n<color=#" + FColor.purple + ">Object 'Nada' does not exist", Log);
 		Assert.Contains("> setobj Nada status X</color>\n<color=#" + FColor.purple + ">Object 'Nada' does not exist", Log);
 		Assert.Contains("Bad syntax: unknown parameter 'estado'</color>\n<color=#" + FColor.yellow + ">Usage: setobj", Log);
 		Assert.Contains("Bad syntax: unknown parameter 'take'</color>\n<color=#" + FColor.yellow + ">Usage: inventory", Log);
+		Assert.Contains("> list essences</color>\n<color=#" + FColor.purple + ">There are no essences", Log);
+		Assert.Contains("> sculpt Nada</color>\n<color=#" + FColor.purple + ">Statue 'Nada' does not exist", Log);
 		Assert.Contains("Essence 'Luz' is not in the inventory", Log);
 		Assert.Contains("Bad syntax: incorrect value 'muchas'. Use an integer</color>\n<color=#" + FColor.yellow + ">Usage: invessences", Log);
 		Assert.Contains("Moment 'mediodia' does not exist", Log);
 		Assert.Contains("Bad syntax: incorrect value 'a'. Use a float", Log);
 		Assert.Contains("Bad syntax: missing parameters</color>\n<color=#" + FColor.yellow + ">Usage: locate", Log);
-		Assert.Contains("> list essences</color>\n<color=#" + FColor.purple + ">There are no essences", Log);
-		Assert.Contains("> sculpt Nada</color>\n<color=#" + FColor.purple + ">Statue 'Nada' does not exist", Log);
 		Assert.EndsWith("<color=#" + FColor.red + ">Command not found</color>", Log);
 		Assert.Equal("", Settings.sceneryObjects["Tinaja"].Status);
 		Assert.Empty(Settings.inventoryObjects);
