@@ -127,6 +127,8 @@ public class ConsoleTests : GameTest
 			"setobj Tinaja estado X",
 			"inventory add Nada",
 			"inventory take Cantimplora",
+			"list essences",
+			"sculpt Nada",
 			"invessences remove Luz",
 			"invessences add Luz muchas",
 			"time mediodia",
@@ -138,6 +140,8 @@ public class ConsoleTests : GameTest
 		Assert.Contains("> setobj Nada status X</color>\n<color=#" + FColor.purple + ">Object 'Nada' does not exist", Log);
 		Assert.Contains("Bad syntax: unknown parameter 'estado'</color>\n<color=#" + FColor.yellow + ">Usage: setobj", Log);
 		Assert.Contains("Bad syntax: unknown parameter 'take'</color>\n<color=#" + FColor.yellow + ">Usage: inventory", Log);
+		Assert.Contains("> list essences</color>\n<color=#" + FColor.purple + ">There are no essences", Log);
+		Assert.Contains("> sculpt Nada</color>\n<color=#" + FColor.purple + ">Statue 'Nada' does not exist", Log);
 		Assert.Contains("Essence 'Luz' is not in the inventory", Log);
 		Assert.Contains("Bad syntax: incorrect value 'muchas'. Use an integer</color>\n<color=#" + FColor.yellow + ">Usage: invessences", Log);
 		Assert.Contains("Moment 'mediodia' does not exist", Log);
