@@ -116,8 +116,8 @@ public class ProfileTests : GameTest
 		Games(s);
 		Assert.Equal("BOB", Settings.serializableSettings.currentProfile);
 		// BOB has no games: nothing to delete or load (issue 16).
-		Assert.False(MenuPlay.Get<MenuEvents>(s, 7, "Borrar").IsActive());
-		Assert.False(MenuPlay.Get<MenuEvents>(s, 7, "Cargar").IsActive());
+		Assert.False(Get<MenuEvents>(s, 7, "Borrar").IsActive());
+		Assert.False(Get<MenuEvents>(s, 7, "Cargar").IsActive());
 		Assert.Null(s.Scene.menuScript.menus[7].menu.GetComponentsInChildren<ListOptionEvents>().FirstOrDefault(e => e.GetComponent<Text>().text.EndsWith("AUTO")));
 		// Back to the profile whose game runs: its saves are listed and the running game can be continued.
 		Click(s, Entry(s, "ANA"));

@@ -173,7 +173,7 @@ public class WalkTests : GameTest
 		NavegacionScript nav = Globals.navegacionEscenarioActivo;
 		for (int i = 0; i < 20; i++)
 		{
-			PointAt(s, i % 2 == 0 ? -3f : 3f, -1.5f);
+			PointAt(s, new Vector3(i % 2 == 0 ? -3f : 3f, -1.5f, 0f));
 			Vector3 goal = nav.Nearest(Globals.GetMousePosition(), nav.navigationPoints);
 			Input.SetMouseButton(0, true);
 			Input.SetMouseButton(0, false);
