@@ -124,9 +124,8 @@ public class DevPanelTests : GameTest
 		ObjetoScript tinaja = null;
 		HostSession s = NewGame(g =>
 		{
-			tinaja = SceneryObject(g, "Tinaja", -1.2f, -0.3f);
+			tinaja = SceneryObject(g, "Tinaja", -1.2f, -0.3f, actions: new[] { "observar" });
 			ObjetoEscenarioScript oe = tinaja.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
-			oe.allowedActions = new[] { "observar" };
 			oe.accionObservar.AddPersistentListener(oe.GetComponent<ObjetoObservarScript>().Execute);
 		});
 		s.Key(KeyCode.F12);
@@ -208,10 +207,13 @@ public class DevPanelTests : GameTest
 		string shown = s.Show();
 		Assert.Equal(new[] { "Pending events", "Musica", "Ambientes", "FMOD events", "FX" }, Regex.Matches(shown, "gui box \"([^\"]*)\"").Select(m => m.Groups[1].Value));
 
-		// An event opens its panels: its path, and its description.
+		// An event opens its panels: its path with the tree of its calls, and its path with its description.
 		Press(s, "button \"+\"");
 		Press(s, "button \"Llanura\"");
-		Assert.Contains("gui area \"<color=#ff99e6>Musica</color> / <color=#ff99e6>  Llanura</color> /  / <color=#cc88ff>2D Event</color>", s.Show());
+		shown = s.Show();
+		Assert.Contains("gui area \"<color=#ff99e6>Musica</color> / <color=#ff99e6>  Llanura</color>\" @", shown);
+		Assert.Contains("gui box \"Event calls\"", shown);
+		Assert.Contains("gui area \"<color=#ff99e6>Musica</color> / <color=#ff99e6>  Llanura</color> /  / <color=#cc88ff>2D Event</color>", shown);
 
 		Press(s, "button \"Export to file\"");
 		string report = Saved("fmod_pending_events.txt");

@@ -40,21 +40,6 @@ public abstract class GameTest : IDisposable
 		for (float t = 0; t < seconds; t += frame) Engine.RunFrame(frame);
 	}
 
-	/// <summary>
-	/// A click where `show` puts a control (kind and text, e.g. <c>button "Save"</c>): on its first match, or with
-	/// nth on another (counted from the end when negative; the developer tools' toolbar comes last); then a frame, which
-	/// draws what the click opened.
-	/// </summary>
-	protected static void Press(HostSession s, string control, int nth = 0)
-	{
-		MatchCollection found = Regex.Matches(s.Show(), "gui " + Regex.Escape(control) + " @(\\d+) (\\d+)");
-		Assert.True(found.Count > 0, control + " is not on screen");
-		Match at = found[nth < 0 ? found.Count + nth : nth];
-		s.Run("mouse " + at.Groups[1].Value + " " + at.Groups[2].Value);
-		s.Run("click");
-		s.Frame();
-	}
-
 	// --- the player at the menus -----------------------------------------------------------------------------
 
 	/// <summary>The host's scene built (build adds the objects of the job's scenery before it loads), then loaded, and a
@@ -274,6 +259,21 @@ public abstract class GameTest : IDisposable
 	}
 
 	// --- the developer tools' IMGUI ----------------------------------------------------------------------------
+
+	/// <summary>
+	/// A click where `show` puts a control (kind and text, e.g. <c>button "Save"</c>): on its first match, or with
+	/// nth on another (counted from the end when negative; the developer tools' toolbar comes last); then a frame, which
+	/// draws what the click opened.
+	/// </summary>
+	protected static void Press(HostSession s, string control, int nth = 0)
+	{
+		MatchCollection found = Regex.Matches(s.Show(), "gui " + Regex.Escape(control) + " @(\\d+) (\\d+)");
+		Assert.True(found.Count > 0, control + " is not on screen");
+		Match at = found[nth < 0 ? found.Count + nth : nth];
+		s.Run("mouse " + at.Groups[1].Value + " " + at.Groups[2].Value);
+		s.Run("click");
+		s.Frame();
+	}
 
 	/// <summary>The errors and exceptions the game has logged so far, which then no longer fail the test.</summary>
 	protected string TakeLogged()
