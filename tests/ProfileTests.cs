@@ -27,6 +27,17 @@ public class ProfileTests : GameTest
 		return s.Scene.menuScript.menus[7].menu.GetComponent<GamesManager>();
 	}
 
+	/// From the game menu: a new game, then through the pause menu's games screen to the first menu, for a new profile.
+	private static void NewProfileDuringAGame(HostSession s)
+	{
+		NewGame(s);
+		s.Frame();
+		Pause(s);
+		Games(s);
+		Click(s, Get<MenuEvents>(s, 7, "NuevoPerfil"));
+		WaitMenu(s, 0);
+	}
+
 	[Fact]
 	public void CreateProfile()
 	{
@@ -62,12 +73,7 @@ public class ProfileTests : GameTest
 		Click(s, Get<MenuEvents>(s, 3, "Mando"));
 		Click(s, Get<MenuEvents>(s, 3, "Volver"));
 		WaitMenu(s, 1);
-		NewGame(s);
-		s.Frame();
-		Pause(s);
-		Games(s);
-		Click(s, Get<MenuEvents>(s, 7, "NuevoPerfil"));
-		WaitMenu(s, 0);
+		NewProfileDuringAGame(s);
 		CreateProfileButton create = Get<CreateProfileButton>(s, 0, "Crear");
 		GameObject error = s.Scene.menuScript.menus[0].menu.GetComponentInChildren<InputNavigation>().error;
 
@@ -102,12 +108,7 @@ public class ProfileTests : GameTest
 	public void SwitchProfile()
 	{
 		HostSession s = WithProfile("ana");
-		NewGame(s);
-		s.Frame();
-		Pause(s);
-		Games(s);
-		Click(s, Get<MenuEvents>(s, 7, "NuevoPerfil"));
-		WaitMenu(s, 0);
+		NewProfileDuringAGame(s);
 		s.Type("bob");
 		Click(s, Get<CreateProfileButton>(s, 0, "Crear"));
 		WaitMenu(s, 1);
