@@ -174,8 +174,12 @@ public class DevPanelTests : GameTest
 		Toolbar(s, "Inventory");
 		Until(s, () => !InterfacesCaminanteScript.interactionLock, 5f);
 
-		// Timeline: the start of a game period sets the clock there.
+		// Timeline: an hour button (placed in the panel's scroll view) and the start of a game period set the clock there.
 		Toolbar(s, "Timeline");
+		Vector3 walker = Globals.caminante.transform.position;
+		Press(s, "button \"12\"");
+		Assert.Equal(TimeScript.HourToGameSeconds(12f), Settings.seconds, 0);
+		Assert.Equal(walker, Globals.caminante.transform.position);
 		Press(s, "button \"Dusk\"");
 		Assert.Equal(TimeScript.HourToGameSeconds(TimeScript.timePeriods["GameDusk"].inStart), Settings.seconds, 0);
 		Toolbar(s, "Timeline");

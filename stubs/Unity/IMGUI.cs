@@ -134,8 +134,11 @@ namespace UnityEngine
 		public static bool enabled = true;
 		public static bool changed;
 
+		/// The rect is in the innermost area's or scroll view's space, as Unity's clip spaces have it.
 		public static bool Button(Rect position, string text)
 		{
+			Vector2 o = GUILayoutUtility.Origin();
+			position = new Rect(position.x + o.x, position.y + o.y, position.width, position.height);
 			GUILayoutUtility.List("button", text, position);
 			return Clicked(position);
 		}
@@ -218,7 +221,7 @@ namespace UnityEngine
 	{
 		private class Group
 		{
-			public bool horizontal, area;
+			public bool horizontal, area, clip;               // clip: a scroll view, a space of its own for GUI's rects
 			public float x0, y0, cx, cy, maxW, maxH;
 			public RectOffset pad;
 			public GUILayoutOption[] options;
@@ -238,6 +241,20 @@ namespace UnityEngine
 		public static readonly List<KeyValuePair<string, Rect>> LastPassControls = new List<KeyValuePair<string, Rect>>();
 
 		public static Rect GetLastRect() { return last; }
+
+		/// Where the innermost area or scroll view begins, on the screen.
+		internal static Vector2 Origin()
+		{
+			for (int i = stack.Count - 1; i >= 0; i--)
+				if (stack[i].area || stack[i].clip) return new Vector2(stack[i].x0, stack[i].y0);
+			return Vector2.zero;
+		}
+
+		internal static void BeginClip(GUIStyle style, GUILayoutOption[] options)
+		{
+			Begin(false, style, options);
+			Top.clip = true;
+		}
 
 		/// Engine starts each OnGUI sweep here with its event (a Layout pass, then the frame's event): the layout
 		/// starts again from a root group the size of the screen, with the groups measured in the pass before.
@@ -454,7 +471,7 @@ namespace UnityEngine
 		/// The scroll position is handed back as given: nothing is scrolled.
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
 		{
-			GUILayoutUtility.Begin(false, null, options);
+			GUILayoutUtility.BeginClip(null, options);
 			return scrollPosition;
 		}
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options)
@@ -463,7 +480,7 @@ namespace UnityEngine
 		}
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, GUIStyle background, params GUILayoutOption[] options)
 		{
-			GUILayoutUtility.Begin(false, background, options);
+			GUILayoutUtility.BeginClip(background, options);
 			return scrollPosition;
 		}
 		public static void EndScrollView() { GUILayoutUtility.End(false); }
