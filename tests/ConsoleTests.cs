@@ -113,6 +113,14 @@ public class ConsoleTests : GameTest
 		Assert.Equal("getobj Tintero", Imgui.Field<string>(dev, "command"));
 		s.Key(KeyCode.UpArrow);
 		Assert.Equal("getobj Tinaja", Imgui.Field<string>(dev, "command"));
+
+		// A log longer than the panel stays in its scroll view, out of the line's way: a click on the line types there.
+		for (int i = 0; i < 3; i++) { s.Key(KeyCode.Return); s.Type("help"); }
+		s.Key(KeyCode.Return);
+		Press(s, "field \"\"");
+		s.Type("getobj Tintero");
+		s.Key(KeyCode.Return);
+		Assert.Equal(2, Regex.Matches(Log, "> getobj Tintero<").Count);
 	}
 
 	[Fact]

@@ -6,6 +6,8 @@
 // parent spans the parent's width or height. The input is Event.current, set by the host: a MouseUp over a
 // button or toggle clicks it, a MouseDown or MouseDrag over a slider moves it, and a KeyDown types into the
 // focused text field (named or not: each has its own control id), which uses the key events it edits with.
+// A scroll view stretching down (ExpandHeight) keeps to the room its area or bounded scroll view has left; its
+// content past that is out of view and out of reach of clicks (nothing is scrolled).
 // The controls of the last event pass are listed for the host's screen text.
 using System;
 using System.Collections.Generic;
@@ -169,7 +171,7 @@ namespace UnityEngine
 		internal static bool Clicked(Rect r)
 		{
 			Event e = Event.current;
-			if (!enabled || e.button != 0 || !r.Contains(e.mousePosition)) return false;
+			if (!enabled || e.button != 0 || !r.Contains(e.mousePosition) || !GUILayoutUtility.InView(e.mousePosition)) return false;
 			if (e.type == EventType.MouseDown) e.Use();
 			if (e.type != EventType.MouseUp) return false;
 			e.Use();
@@ -185,7 +187,7 @@ namespace UnityEngine
 			text = text ?? "";
 			int id = TextControlId(name);
 			if (!enabled) return text;
-			if (e.type == EventType.MouseDown && e.button == 0 && r.Contains(e.mousePosition))
+			if (e.type == EventType.MouseDown && e.button == 0 && r.Contains(e.mousePosition) && GUILayoutUtility.InView(e.mousePosition))
 			{
 				FocusControl(name);
 				GUIUtility.keyboardControl = id;
@@ -230,6 +232,8 @@ namespace UnityEngine
 			public float share;                                   // the length each flexible part takes this pass
 			public float fixedLength;                             // content along its axis, flexible parts aside
 			public int flexible;                                  // flexible spaces and stretching groups in it
+			public float over;                                    // content along its room past that room
+			public Rect view;                                     // a scroll view stretching down: what of it shows
 		}
 
 		private static readonly List<Group> stack = new List<Group>();
@@ -369,6 +373,25 @@ namespace UnityEngine
 			last = r;
 		}
 
+		/// A scroll view stretching down (ExpandHeight) shows no more than the room its area or bounded scroll view had
+		/// left for it in the pass before; the rest of its content is out of view (nothing is scrolled).
+		private static float Held(Group g, float w, float h)
+		{
+			Group before, bound = stack.FindLast(p => !p.horizontal && (p.area || p.clip) && !float.IsNaN(p.room)), boundBefore;
+			if (bound != null && measured.TryGetValue(g.id, out before) && measured.TryGetValue(bound.id, out boundBefore))
+				h = Math.Min(h, Math.Max(0f, before.view.height - boundBefore.over));
+			g.view = new Rect(g.x0, g.y0, w, h);
+			return h;
+		}
+
+		/// Whether a point shows through the scroll views being laid out (as they were held in the pass before).
+		internal static bool InView(Vector2 point)
+		{
+			Group before;
+			foreach (Group g in stack) if (g.clip && measured.TryGetValue(g.id, out before) && before.view.width > 0 && !before.view.Contains(point)) return false;
+			return true;
+		}
+
 		/// Closes the innermost group (area or not, as asked) and places it in its parent; a group holding flexible
 		/// parts along its parent's axis (without a length of its own) is a flexible part of the parent.
 		internal static void End(bool area)
@@ -377,9 +400,11 @@ namespace UnityEngine
 			if (stack.Count < 2 || g.area != area) throw new ArgumentException("EndLayoutGroup: BeginLayoutGroup must be called first.");
 			stack.RemoveAt(stack.Count - 1);
 			measuring[g.id] = g;
+			if (!g.horizontal) g.over = g.cy - g.y0 - g.pad.top - g.room;
 			if (area) return;
 			float w = (g.horizontal ? g.cx - g.x0 - g.pad.left : g.maxW) + g.pad.horizontal;
 			float h = (g.horizontal ? g.maxH : g.cy - g.y0 - g.pad.top) + g.pad.vertical;
+			if (g.clip && Option(g.options, GUILayoutOption.Kind.ExpandHeight) == 1) h = Held(g, w, h);
 			Place(new Vector2(w, h), g.options);
 			Group p = Top;
 			if (g.flexible > 0 && g.horizontal == p.horizontal && float.IsNaN(Option(g.options, g.horizontal ? GUILayoutOption.Kind.Width : GUILayoutOption.Kind.Height)))
