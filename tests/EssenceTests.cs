@@ -44,6 +44,19 @@ public class EssenceTests : StoryTest
 		Assert.Equal(3, Settings.essences["Luz"]);
 		Assert.Equal(0, Settings.essenceObjects["Farola"].amount);
 
+		// The heard formula's slot names the object and where it was heard; a click selects it.
+		AddText("FORJA_FORMULA_ESCUCHADA", "{0} - {1}");
+		OpenInventory(true);
+		FormulaEscuchadaSlot heard = inventory.formulasEscuchadas[0];
+		PointAt(session, heard.transform.position);
+		Assert.Equal("E_D_MAR - ESCENARIO_LLANURA", Globals.textoDescripcionInv.GetComponent<TextMesh>().text);
+		ClickOn(heard.gameObject);
+		Assert.True(heard.selected);
+		Assert.Equal(1, inventory.selectedIndex);
+
+		// Escape closes the inventory, then the meditation.
+		session.Key(KeyCode.Escape);
+		Until(session, () => !InterfacesCaminanteScript.essencesInv && !InterfacesCaminanteScript.interactionLock, 8f);
 		session.Key(KeyCode.Escape);
 		Until(session, Free, 5f);
 		Assert.False(InterfacesCaminanteScript.meditation);
@@ -147,9 +160,9 @@ public class EssenceTests : StoryTest
 
 	// --- the scene's parts ------------------------------------------------------------------------------
 
-	private void OpenInventory()
+	private void OpenInventory(bool meditating = false)
 	{
-		session.Key(KeyCode.M);
+		if (!meditating) session.Key(KeyCode.M);
 		Until(session, () => InterfacesCaminanteScript.meditation && !InterfacesCaminanteScript.interactionLock, 8f);
 		// The meditating walker, pointed at and clicked, opens the essences.
 		ClickAt(session, Globals.caminante.transform.position);
