@@ -5,7 +5,8 @@ using Xunit;
 /// <summary>
 /// Travel (job 19): the transport platforms (PlataformaSendaScript, InterfazTransportesScript, BotonTransporte,
 /// CaminanteScript.TeleportTo), the tunnels (InterfazTunelesScript, BotonTunel) and the mirrors
-/// (SendaEspejoScript, InterfazEspejosScript, BotonEspejo), with the demo build's limits.
+/// (SendaEspejoScript, InterfazEspejosScript, BotonEspejo), with the demo build's limits, and the transistor's quantum tunnel
+/// (CaminanteObjetosScript.UsarTransistorOptimizado, TunelCuanticoGnodromoScript).
 /// </summary>
 public class TravelTests : GameTest
 {
@@ -370,5 +371,60 @@ public class TravelTests : GameTest
 		Assert.False(Globals.teletransporteEscenario);
 		s.Frame();
 		Assert.Equal(FaroInterior, Settings.GetCurrentProfile().autosaved.scenery);
+	}
+
+	// --- the quantum tunnel ---------------------------------------------------------------------------------
+
+	private const string Gnodromo = "Gnodromo/Exterior";
+
+	[Fact]
+	public void TheTransistorTakesTheWalkerToGnodromoAndBackToWhereHeLeft()
+	{
+		Transform llegada = null;
+		HostSession s = NewGame(g =>
+		{
+			// Gnodromo's quantum tunnel (its field fading in and out as the walker comes) and where he arrives.
+			ConfiguracionEscenario gnodromo = Scenery(g, Gnodromo, "ESCENARIO_GNODROMO", "Gnodromo/Exterior", "Gnodromo/Musica");
+			ObjetoScript tunel = SceneryObject(g, "TunelCuantico", 0.8f, 0.2f, scenery: gnodromo);
+			TunelCuanticoGnodromoScript t = GameScene.Add<TunelCuanticoGnodromoScript>(tunel.gameObject);
+			t.tunel = tunel;
+			t.tunelScript = tunel.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
+			t.campo = g.Fading("Campo", tunel.gameObject, false);
+			GameObject posicion = g.Obj("PosicionGnodromo", gnodromo.gameObject);
+			GameScene.At(posicion, 0.4f, -0.5f);
+			llegada = posicion.transform;
+			CaminanteObjetosScript co = g.caminante.GetComponent<CaminanteObjetosScript>();
+			co.tunelGnodromo = t;
+			co.posicionGnodromo = llegada;
+		});
+		Settings.inventoryObjects.Add("TransistorOptimizado");
+		WalkTo(s, 1f, -0.4f);
+		Vector3 salida = Globals.caminante.transform.position;
+
+		UseTheTransistor(s);
+		Assert.Equal(Gnodromo, Settings.scenery);
+		Assert.Equal((Vector2)llegada.position, (Vector2)Globals.caminante.transform.position);
+		Assert.Equal("INICIADO", Settings.sceneryObjects["DialogoSonadorGnodromo"].Status);
+
+		UseTheTransistor(s);
+		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
+		Assert.Equal((Vector2)salida, (Vector2)Globals.caminante.transform.position);
+		Assert.Equal(new[] { "TransistorOptimizado" }, Settings.inventoryObjects);
+	}
+
+	/// <summary>The transistor used on the walker from the top bar's inventory (its first slot), until he can walk again.</summary>
+	private static void UseTheTransistor(HostSession s)
+	{
+		s.Mouse(960f, 1075f);
+		Until(s, () => BarraSuperiorScript.opened, 3f);
+		GameObject[] targets = { Globals.inventarioObjetos.GetComponent<InventarioObjetosScript>().slots[0], Globals.barraOpciones.GetComponent<BarraSuperiorScript>().buttons[(int)BarraSuperiorScript.BUTTONS.USAR_EN_MI] };
+		foreach (GameObject target in targets)
+		{
+			PointAt(s, target.transform.position);
+			s.Frame();
+			s.Click();
+		}
+		Assert.False(NavegacionScript.navigation);
+		Until(s, Free, 60f, true);
 	}
 }
