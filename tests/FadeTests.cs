@@ -82,7 +82,7 @@ public class FadeTests : GameTest
 	[Fact]
 	public void DayNightColourFollowsTheDayAlpha()
 	{
-		TimeRulesTests.StartClock();
+		new HostSession(System.IO.TextWriter.Null);
 		GameObject go = new GameObject("statue");
 		go.SetActive(false);
 		SpriteRenderer sprite = go.AddComponent<SpriteRenderer>();

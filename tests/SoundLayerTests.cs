@@ -3,22 +3,15 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Ambient sound and music follow the scenery and the time of day: EnvironmentSoundManager over SoundManager,
-/// read back from the FMOD stand-in's playback states.
+/// Ambient sound and music follow the scenery, the time of day and the menus: the scene's EnvironmentSoundManager
+/// over SoundManager, read back from the FMOD stand-in's playback states.
 /// </summary>
 public class SoundLayerTests : GameTest
 {
-	private const float Frame = 1f / 30f;
-	private readonly EnvironmentSoundManager sound;
-
-	public SoundLayerTests()
-	{
-		SoundManager.ambientEvents.Clear();
-		SoundManager.SetAmbientVolume(1f);
-		SoundManager.SetMusicVolume(1f);
-		TimeRulesTests.StartClock();
-		sound = new GameObject("sound").AddComponent<EnvironmentSoundManager>();
-	}
+	private const string Ambient = "event:/Ambientes/AmbienteLlanura";
+	private const string Birds = "event:/Ambientes/AmbienteLlanuraPajaros";
+	private const string Music = "event:/Musica/Llanura";
+	private const string MenuMusic = "event:/Musica/Principal";
 
 	// The registered event of that path, as the dev panel finds it.
 	private static SoundManager.SoundEvent Registered(string path)
@@ -33,68 +26,77 @@ public class SoundLayerTests : GameTest
 		return state;
 	}
 
-	[Fact]
-	public void GlobalLayersStartOnEntryAndDayAndNightLayersSwapWithTheDay()
+	private static float Volume(SoundManager.SoundEvent e)
 	{
-		TimeScript.hour = 12f;
-		sound.SetAmbientEvents("Antano/Jardines");
-		SoundManager.SoundEvent global = Registered("event:/Ambientes/AmbienteArroyos");
+		float volume;
+		e.fmodEvent.getVolume(out volume);
+		return volume;
+	}
+
+	[Fact]
+	public void ANewGamePlaysItsScenerysLayersAndTheDayLayerStopsAtEightPm()
+	{
+		HostSession s = NewGame();
+		SoundManager.SoundEvent global = Registered(Ambient), day = Registered(Birds), music = Registered(Music);
 		Assert.Equal(PLAYBACK_STATE.PLAYING, State(global));
-		Assert.Null(Registered("event:/Ambientes/AmbienteDiaAgua"));
-
-		Engine.RunFrame(Frame);
-		SoundManager.SoundEvent day = Registered("event:/Ambientes/AmbienteDiaAgua");
 		Assert.Equal(PLAYBACK_STATE.PLAYING, State(day));
-		Assert.Null(Registered("event:/Ambientes/AmbienteNoche30S"));
+		Assert.Equal(PLAYBACK_STATE.PLAYING, State(music));
+		Assert.Null(Registered(MenuMusic));
 
-		TimeScript.hour = 22f;
-		Engine.RunFrame(Frame);
-		SoundManager.SoundEvent night = Registered("event:/Ambientes/AmbienteNoche30S");
-		Assert.Equal(PLAYBACK_STATE.PLAYING, State(night));
+		// The clock runs past 20:00 (the midday spirit has given the memento): the day layer stops, the scenery's other
+		// layers go on.
+		Settings.memento = true;
+		Settings.seconds = TimeScript.HourToGameSeconds(20f) - 1f;
+		s.Frame();
+		Assert.Equal(PLAYBACK_STATE.PLAYING, State(day));
+		s.RunSeconds(2f);
 		Assert.Equal(PLAYBACK_STATE.STOPPED, State(day));
 		Assert.Equal(PLAYBACK_STATE.PLAYING, State(global));
+		Assert.Equal(PLAYBACK_STATE.PLAYING, State(music));
 
-		TimeScript.hour = 8f;
-		Engine.RunFrame(Frame);
+		// Back at midday the day layer starts again.
+		Settings.seconds = TimeScript.HourToGameSeconds(12f);
+		s.Frame();
 		Assert.Equal(PLAYBACK_STATE.PLAYING, State(day));
-		Assert.Equal(PLAYBACK_STATE.STOPPED, State(night));
-		Assert.Equal(PLAYBACK_STATE.PLAYING, State(global));
-	}
 
-	[Fact]
-	public void AnotherSceneryStopsEveryLayerOfTheOldSet()
-	{
-		TimeScript.hour = 23f;
-		sound.SetAmbientEvents("Antano/Jardines");
-		Engine.RunFrame(Frame);
-		SoundManager.SoundEvent global = Registered("event:/Ambientes/AmbienteArroyos");
-		SoundManager.SoundEvent night = Registered("event:/Ambientes/AmbienteNoche30S");
-
-		sound.SetAmbientEvents("Forestal/Fronda");
-		Engine.RunFrame(Frame);
-
+		// The last seconds of the day: every layer of the scenery stops, the music gives way to the day's end.
+		Settings.seconds = TimeScript.HourToGameSeconds(TimeScript.finJuego) + TimeScript.periodoGracia - 3f;
+		s.Frame();
 		Assert.Equal(PLAYBACK_STATE.STOPPED, State(global));
-		Assert.Equal(PLAYBACK_STATE.STOPPED, State(night));
-		Assert.Equal(PLAYBACK_STATE.PLAYING, State(Registered("event:/Ambientes/AmbienteFronda")));
-		Assert.Equal("Forestal/Fronda", sound.currentAmbient);
+		Assert.Equal(PLAYBACK_STATE.STOPPED, State(day));
+		Assert.Equal(PLAYBACK_STATE.STOPPED, State(music));
+		Assert.Equal(PLAYBACK_STATE.PLAYING, State(Registered("event:/Musica/EndDay")));
 	}
 
 	[Fact]
-	public void AmbientVolumeTurnsAmbientLayersAndNotMusic()
+	public void ThePauseMenuSwapsTheMusicAndItsSliderTurnsAmbientAndNotMusic()
 	{
-		TimeScript.hour = 12f;
-		sound.SetAmbientEvents("Antano/Jardines");
-		sound.SetMusicEvents("Antano/Jardines/Musica");
+		HostSession s = NewGame();
+		SoundManager.SoundEvent global = Registered(Ambient), music = Registered(Music);
 
-		SoundManager.SetAmbientVolume(0.25f);
-		Engine.RunFrame(Frame);
+		Pause(s);
+		SoundManager.SoundEvent menuMusic = Registered(MenuMusic);
+		Assert.Equal(PLAYBACK_STATE.PLAYING, State(menuMusic));
+		Assert.Equal(PLAYBACK_STATE.STOPPED, State(music));
+		Assert.Equal(PLAYBACK_STATE.PLAYING, State(global));
 
-		float ambient, music, day;
-		Registered("event:/Ambientes/AmbienteArroyos").fmodEvent.getVolume(out ambient);
-		Registered("event:/Musica/Jardines").fmodEvent.getVolume(out music);
-		Registered("event:/Ambientes/AmbienteDiaAgua").fmodEvent.getVolume(out day);
-		Assert.Equal(0.25f, ambient);
-		Assert.Equal(1f, music);
-		Assert.Equal(0.25f, day);
+		// The options' effects slider a step down, which sets the ambient volume too.
+		Click(s, Get<MenuEvents>(s, 1, "Opciones"));
+		WaitMenu(s, 2);
+		for (int i = 0; i < 5; i++) s.Key(KeyCode.UpArrow);
+		s.Key(KeyCode.LeftArrow);
+		Assert.Equal(0.9f, Volume(global), 4);
+		Assert.Equal(0.9f, Volume(Registered(Birds)), 4);
+		Assert.Equal(1f, Volume(menuMusic));
+		Click(s, Get<MenuEvents>(s, 2, "Volver"));
+		WaitMenu(s, 1);
+
+		// Resumed: the scenery's music again, at the music volume.
+		Click(s, Get<ContinueButton>(s, 1, "Continuar"));
+		Until(s, () => NavegacionScript.navigation && !Globals.menu.activeSelf);
+		Assert.Equal(PLAYBACK_STATE.STOPPED, State(menuMusic));
+		Assert.Equal(PLAYBACK_STATE.PLAYING, State(music));
+		Assert.Equal(1f, Volume(music));
+		Assert.Equal(0.9f, Volume(global), 4);
 	}
 }

@@ -1,4 +1,4 @@
-using UnityEngine;
+using System.IO;
 using Xunit;
 
 /// <summary>
@@ -6,29 +6,11 @@ using Xunit;
 /// </summary>
 public class TimeRulesTests : GameTest
 {
-	public TimeRulesTests()
-	{
-		TimeScript.inicioJuego = 8f;
-		TimeScript.finJuego = 2f;
-		StartClock();
-	}
-
-	/// <summary>TimeScript's Awake builds the periods; the clock is then held, the hour set by hand as the dev panel does.</summary>
-	internal static TimeScript StartClock()
-	{
-		GameObject go = new GameObject("time");
-		go.SetActive(false);
-		TimeScript time = go.AddComponent<TimeScript>();
-		time.fondoFinal = new GameObject("fondoFinal");
-		time.nieblaFinal = new GameObject("nieblaFinal");
-		go.SetActive(true);
-		time.enabled = false;
-		return time;
-	}
-
 	[Fact]
 	public void PeriodsRiseHoldFallStepAndRunPastMidnight()
 	{
+		// The scene's clock (its Awake builds the periods) at the menu, where it is held: the hour is set by hand.
+		new HostSession(TextWriter.Null);
 		// Day: 6 → 10 rising, 10 → 18 full, 18 → 22 falling; read at the clock's hour as the day/night scripts do.
 		TimeScript.hour = 8f;
 		Assert.Equal(0.5f, TimeScript.GetAlpha("Day"), 4);
