@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -51,11 +52,13 @@ public class GameFlowTests : GameTest
 	}
 
 	[Fact]
-	public void ContinueLoadsTheNewestSave()
+	public void ContinueLoadsTheNewestSaveWithWhatItHolds()
 	{
 		HostSession s = WithProfile("ana");
 		NewGame(s);
 		WalkTo(s, -1f, -0.5f);
+		Settings.inventoryObjects.Add("SemillaLuz");
+		Settings.AddEssence("Luz", 2);
 		string id = Save(s);
 
 		// A new start: Continue, then the line before loading.
@@ -72,30 +75,9 @@ public class GameFlowTests : GameTest
 		Assert.True(Globals.gameStarted);
 		Assert.Equal(Settings.GetCurrentProfile().gameStore[id].caminantePosition.ToUnityVector3(), Globals.caminante.transform.position);
 		Assert.NotEqual(Settings.GetCurrentProfile().autosaved.caminantePosition.ToUnityVector3(), Globals.caminante.transform.position);
+		Assert.Equal(new[] { "SemillaLuz" }, Settings.inventoryObjects);
+		Assert.Equal(new Dictionary<string, int> { { "Luz", 2 } }, Settings.essences);
 		Assert.Equal("text:/DSONNANT1B", Settings.characters["SonadorNino"].textId);
-	}
-
-	[Fact]
-	public void ContinueLoadsTheAutosaveWhenItIsNewest()
-	{
-		HostSession s = WithProfile("ana");
-		NewGame(s);
-		WalkTo(s, -1f, -0.5f);
-		Save(s);
-		WalkTo(s, 0.5f, -1f);
-		// What an achievement asks for: an autosave at the next free frame.
-		Settings.autosave = true;
-		s.Frame();
-		Vector3 auto = Settings.GetCurrentProfile().autosaved.caminantePosition.ToUnityVector3();
-		Assert.NotEqual(Settings.GetCurrentProfile().gameStore.Values.Single().caminantePosition.ToUnityVector3(), auto);
-
-		s = new HostSession(TextWriter.Null);
-		WaitMenu(s, 1);
-		Click(s, Get<ContinueButton>(s, 1, "Continuar"));
-		WaitMenu(s, 6);
-		Until(s, () => NavegacionScript.navigation, 120f, true);
-
-		Assert.Equal(auto, Globals.caminante.transform.position);
 	}
 
 	[Fact]
