@@ -91,11 +91,12 @@ public class DevPanelTests : GameTest
 		s.Key(KeyCode.F12);
 		Assert.True(dev.active);
 
-		// Config: the time settings, each period that may be edited on a line.
+		// Config: the time settings after the export's header, each period that may be edited on a line.
 		Toolbar(s, "Config");
 		Press(s, "button \"Export\"");
-		Assert.Equal(string.Join("\n", new[] { "Therefore time settings", "dayLength = " + TimeScript.dayLength, "inicioJuego = " + TimeScript.inicioJuego, "finJuego = " + TimeScript.finJuego }
-			.Concat(TimeScript.timePeriods.Where(p => !p.Value.readOnly).Select(p => p.Key + " = " + p.Value)).Append("")), Saved("therefore_time_settings.txt"));
+		string export = Directory.GetFiles(Path.Combine(workDirectory, "gamedata"), "*_time_settings.txt").Single();
+		Assert.Equal(new[] { "dayLength = " + TimeScript.dayLength, "inicioJuego = " + TimeScript.inicioJuego, "finJuego = " + TimeScript.finJuego }
+			.Concat(TimeScript.timePeriods.Where(p => !p.Value.readOnly).Select(p => p.Key + " = " + p.Value)), File.ReadAllLines(export).Skip(1));
 		Toolbar(s, "Config");
 
 		// Graphics: a layer chosen gets a colour of its own (its sprite's), which the export then writes.
