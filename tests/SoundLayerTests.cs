@@ -14,12 +14,12 @@ public class SoundLayerTests : GameTest
 	private const string MenuMusic = "event:/Musica/Principal";
 
 	// The registered event of that path, as the dev panel finds it.
-	private static SoundManager.SoundEvent Registered(string path)
+	internal static SoundManager.SoundEvent Registered(string path)
 	{
 		return SoundManager.ambientEvents.Find(e => e.path == path);
 	}
 
-	private static PLAYBACK_STATE State(SoundManager.SoundEvent e)
+	internal static PLAYBACK_STATE State(SoundManager.SoundEvent e)
 	{
 		PLAYBACK_STATE state;
 		e.fmodEvent.getPlaybackState(out state);

@@ -134,6 +134,11 @@ public class TravelTests : GameTest
 		Assert.Contains("LOGRO_TRANSPORTE", Settings.achievements);
 		s.Frame();
 		Assert.Equal(Palacio, Settings.GetCurrentProfile().autosaved.scenery);
+		// The plain's sound gives way to the palace's (a stopped layer leaves the registered ones).
+		Assert.Null(SoundLayerTests.Registered("event:/Ambientes/AmbienteLlanura"));
+		Assert.Null(SoundLayerTests.Registered("event:/Musica/Llanura"));
+		Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, SoundLayerTests.State(SoundLayerTests.Registered("event:/Ambientes/AmbienteCastillo")));
+		Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, SoundLayerTests.State(SoundLayerTests.Registered("event:/Musica/Palacio")));
 	}
 
 	[Fact]
