@@ -120,7 +120,6 @@ public class HostSession
 			if (shift) Input.SetKey(KeyCode.LeftShift, true);
 			Input.SetKey(key, true);
 			Input.SetKey(key, false);
-			Input.SetInputString(ch.ToString());
 			Frame(new Event { type = EventType.KeyDown, keyCode = key, character = ch });
 			if (shift) Input.SetKey(KeyCode.LeftShift, false);
 		}

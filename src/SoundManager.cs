@@ -46,11 +46,6 @@ public static class SoundManager
 
     private static float fxVolume = 1f, musicVolume = 1f, ambientVolume = 1f;
 
-    public static bool menuMode { get; private set; }
-    public static bool ghostMode { get; private set; }
-    public static bool meditationMode { get; private set; }
-    public static bool reverbMode { get; private set; }
-
     public static void PlayOneShot(string path, bool log = false)
     {
         if (string.IsNullOrEmpty(path))
@@ -177,7 +172,6 @@ public static class SoundManager
     /// </summary>
     public static void ModeMenu(bool on = true)
     {
-        menuMode = on;
         SetMode("Menu", on);
     }
 
@@ -186,13 +180,11 @@ public static class SoundManager
     /// </summary>
     public static void ModeGhost(bool on)
     {
-        ghostMode = on;
         SetMode("Ghost", on);
     }
 
     public static void ModeMeditation(bool on)
     {
-        meditationMode = on;
         SetMode("Meditation", on);
     }
 
@@ -201,7 +193,6 @@ public static class SoundManager
     /// </summary>
     public static void ModeReverb(bool on)
     {
-        reverbMode = on;
         SetMode("Reverb", on);
     }
 

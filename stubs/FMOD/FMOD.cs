@@ -5,7 +5,6 @@ namespace FMOD
 	public enum RESULT
 	{
 		OK,
-		ERR_EVENT_NOTFOUND,
 		ERR_INVALID_HANDLE,
 	}
 
@@ -25,8 +24,6 @@ namespace FMOD
 			Data3 = System.BitConverter.ToInt32(b, 8);
 			Data4 = System.BitConverter.ToInt32(b, 12);
 		}
-
-		public bool IsNull { get { return Data1 == 0 && Data2 == 0 && Data3 == 0 && Data4 == 0; } }
 
 		public System.Guid ToSystemGuid()
 		{
@@ -54,7 +51,6 @@ namespace FMOD
 	public struct ATTRIBUTES_3D
 	{
 		public VECTOR position;
-		public VECTOR velocity;
 		public VECTOR forward;
 		public VECTOR up;
 	}

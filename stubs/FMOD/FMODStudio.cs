@@ -1,5 +1,5 @@
 // Stand-in for the FMOD Studio API (see README): FMOD.Studio.EventInstance, EventDescription, Bank,
-// Bus, System, PLAYBACK_STATE and STOP_MODE. No sound is played: an instance keeps its playback state
+// System, PLAYBACK_STATE and STOP_MODE. No sound is played: an instance keeps its playback state
 // (STOPPED until started, PLAYING after start, STOPPED after stop), pause flag, volume, 3D attributes
 // and parameters; the system keeps global parameters and the events it has been asked for.
 using System.Collections.Generic;
@@ -185,12 +185,6 @@ namespace FMOD.Studio
 			return RESULT.OK;
 		}
 
-		public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-		{
-			attributes = isValid() ? state.attributes : new ATTRIBUTES_3D();
-			return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-		}
-
 		public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
 		{
 			if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
@@ -204,12 +198,6 @@ namespace FMOD.Studio
 			if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
 			state.parameters.TryGetValue(name, out value);
 			return RESULT.OK;
-		}
-
-		public RESULT getDescription(out EventDescription description)
-		{
-			description = new EventDescription(isValid() ? state.info : null);
-			return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
 		}
 	}
 
@@ -245,28 +233,13 @@ namespace FMOD.Studio
 		}
 	}
 
-	/// <summary>A mixer bus: volume and pause flag kept as data.</summary>
-	public class Bus
-	{
-		internal string path;
-		private float volume = 1f;
-		private bool paused;
-
-		public bool isValid() { return path != null; }
-		public RESULT setVolume(float value) { volume = value; return RESULT.OK; }
-		public RESULT getVolume(out float value) { value = volume; return RESULT.OK; }
-		public RESULT setPaused(bool value) { paused = value; return RESULT.OK; }
-		public RESULT getPaused(out bool value) { value = paused; return RESULT.OK; }
-	}
-
-	/// <summary>The Studio system: global parameters, buses, and the registry of known events.</summary>
+	/// <summary>The Studio system: global parameters and the registry of known events.</summary>
 	public class System
 	{
 		internal const string MasterBankPath = "bank:/Master";
 
 		internal readonly Dictionary<string, EventInfo> events = new Dictionary<string, EventInfo>();
 		private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
-		private readonly Dictionary<string, Bus> buses = new Dictionary<string, Bus>();
 
 		/// <summary>The event at that path; with no banks any "event:/…" path names an event.</summary>
 		internal EventInfo FindEvent(string path)
@@ -290,12 +263,6 @@ namespace FMOD.Studio
 			return null;
 		}
 
-		public RESULT getEvent(string path, out EventDescription description)
-		{
-			description = new EventDescription(FindEvent(path));
-			return description.isValid() ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
-		}
-
 		public RESULT getBankList(out Bank[] array)
 		{
 			array = new[] { new Bank { path = MasterBankPath, owner = this } };
@@ -311,13 +278,6 @@ namespace FMOD.Studio
 		public RESULT getParameterByName(string name, out float value)
 		{
 			parameters.TryGetValue(name, out value);
-			return RESULT.OK;
-		}
-
-		public RESULT getBus(string path, out Bus bus)
-		{
-			if (!buses.TryGetValue(path, out bus))
-				buses[path] = bus = new Bus { path = path };
 			return RESULT.OK;
 		}
 	}

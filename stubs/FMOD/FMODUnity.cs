@@ -65,20 +65,6 @@ namespace FMODUnity
 			instance.start();
 			instance.release();
 		}
-
-		public static FMOD.GUID PathToGUID(string path)
-		{
-			EventInfo info = studioSystem.FindEvent(path);
-			if (info == null)
-				throw new EventNotFoundException(path);
-			return info.id;
-		}
-
-		public static Bus GetBus(string path)
-		{
-			studioSystem.getBus(path, out Bus bus);
-			return bus;
-		}
 	}
 
 	public static class RuntimeUtils

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Input and KeyCode (see README): the host or a test sets keys, mouse position,
-// buttons, scroll and typed text (SetKey, SetMousePosition, SetMouseButton, SetScrollDelta, SetInputString);
-// the game reads them back from the next frame on. Down/Up edges, scroll and typed text last that one frame.
+// buttons, and scroll (SetKey, SetMousePosition, SetMouseButton, SetScrollDelta);
+// the game reads them back from the next frame on. Down/Up edges and scroll last that one frame.
 // KeyCode keeps Unity's numeric values (letters and digits are their lowercase ASCII codes).
 using System;
 using System.Collections.Generic;
@@ -12,18 +12,15 @@ namespace UnityEngine
 		private static readonly HashSet<int> s_Held = new HashSet<int>(), s_Down = new HashSet<int>(), s_Up = new HashSet<int>();
 		private static Vector3 s_MousePosition;
 		private static Vector2 s_Scroll;
-		private static string s_InputString = "";
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 		public static Vector2 mouseScrollDelta { get { return s_Scroll; } }
-		public static string inputString { get { return s_InputString; } }
 
 		public static bool GetKey(KeyCode key) { return s_Held.Contains((int)key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains((int)key); }
 		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains((int)key); }
 		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
@@ -38,11 +35,9 @@ namespace UnityEngine
 		public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
 		public static void SetMousePosition(Vector3 p) { s_MousePosition = p; }
 		public static void SetScrollDelta(Vector2 d) { lock (s_Pending) s_PendingScroll = d; }
-		public static void SetInputString(string s) { lock (s_Pending) s_PendingString = s ?? ""; }
 
 		private static readonly List<KeyValuePair<int, bool>> s_Pending = new List<KeyValuePair<int, bool>>();
 		private static Vector2 s_PendingScroll;
-		private static string s_PendingString = "";
 
 		internal static void BeginFrame()
 		{
@@ -55,9 +50,7 @@ namespace UnityEngine
 				}
 				s_Pending.Clear();
 				s_Scroll = s_PendingScroll;
-				s_InputString = s_PendingString;
 				s_PendingScroll = new Vector2(0f, 0f);
-				s_PendingString = "";
 			}
 		}
 
@@ -66,13 +59,12 @@ namespace UnityEngine
 			s_Down.Clear();
 			s_Up.Clear();
 			s_Scroll = new Vector2(0f, 0f);
-			s_InputString = "";
 		}
 
 		internal static void Reset()
 		{
 			EndFrame();
-			lock (s_Pending) { s_Pending.Clear(); s_PendingScroll = new Vector2(0f, 0f); s_PendingString = ""; }
+			lock (s_Pending) { s_Pending.Clear(); s_PendingScroll = new Vector2(0f, 0f); }
 			s_Held.Clear();
 			s_MousePosition = new Vector3(0f, 0f, 0f);
 		}

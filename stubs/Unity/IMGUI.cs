@@ -29,7 +29,6 @@ namespace UnityEngine
 		public int button;
 
 		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
 		public void Use() { type = EventType.Used; }
 	}
 
@@ -119,7 +118,7 @@ namespace UnityEngine
 
 	public sealed class GUILayoutOption
 	{
-		internal enum Kind { Width, Height, MinWidth, MaxWidth, MinHeight, MaxHeight, ExpandWidth, ExpandHeight }
+		internal enum Kind { Width, Height, MinHeight, MaxHeight, ExpandWidth, ExpandHeight }
 		internal readonly Kind kind;
 		internal readonly float value;
 		internal GUILayoutOption(Kind kind, float value) { this.kind = kind; this.value = value; }
@@ -301,8 +300,6 @@ namespace UnityEngine
 				{
 					case GUILayoutOption.Kind.Width: w = o.value; break;
 					case GUILayoutOption.Kind.Height: h = o.value; break;
-					case GUILayoutOption.Kind.MinWidth: w = Math.Max(w, o.value); break;
-					case GUILayoutOption.Kind.MaxWidth: w = Math.Min(w, o.value); break;
 					case GUILayoutOption.Kind.MinHeight: h = Math.Max(h, o.value); break;
 					case GUILayoutOption.Kind.MaxHeight: h = Math.Min(h, o.value); break;
 				}
@@ -419,8 +416,6 @@ namespace UnityEngine
 	{
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.Kind.Width, width); }
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Kind.Height, height); }
-		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MinWidth, minWidth); }
-		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, maxWidth); }
 		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandWidth, expand ? 1 : 0); }
 		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandHeight, expand ? 1 : 0); }
 

@@ -17,8 +17,6 @@ namespace UnityEngine.Events
 
 		public int GetPersistentEventCount() { return persistent.Count; }
 
-		public void RemoveAllListeners() { runtime.Clear(); }
-
 		// Copied first, so a listener may add or remove listeners while the event runs.
 		protected List<T> Snapshot<T>() where T : Delegate
 		{
@@ -33,7 +31,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { runtime.Add(call); }
-		public void RemoveListener(UnityAction call) { runtime.Remove(call); }
 		public void AddPersistentListener(UnityAction call) { persistent.Add(call); }
 
 		public void Invoke()
@@ -46,7 +43,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { runtime.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { runtime.Remove(call); }
 		public void AddPersistentListener(UnityAction<T0> call) { persistent.Add(call); }
 
 		public void Invoke(T0 arg0)

@@ -1,6 +1,6 @@
 // Stand-in for 2D Toolkit's sprite animation (see README): tk2dSpriteAnimator, tk2dSpriteAnimation,
 // tk2dSpriteAnimationClip and tk2dSpriteAnimationFrame. Frames advance with Time.deltaTime in the
-// animator's Update at the clip's fps, following its wrap mode, and each shown frame sets the sprite on
+// animator's Update at the clip's fps, looping, and each shown frame sets the sprite on
 // the same GameObject. There is no art: a library the scene fills holds blank placeholder clips (8 frames at
 // 12 fps, looping) and lacks any other name; a library left empty makes a placeholder clip for each name asked,
 // so CurrentClip.name reads back what was played.
@@ -15,12 +15,9 @@ public class tk2dSpriteAnimationFrame
 
 public class tk2dSpriteAnimationClip
 {
-	public enum WrapMode { Loop, PingPong, Once, Single }
-
 	public string name = "";
 	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
 	public float fps = 30f;
-	public WrapMode wrapMode = WrapMode.Loop;
 
 	internal const int PlaceholderFrames = 8;
 	internal const float PlaceholderFps = 12f;
@@ -174,8 +171,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		paused = false;
 		clipTime = frame;
 		ShowFrame(FrameAt(frame));
-		if (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Single || (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && frame >= clip.frames.Length))
-			playing = false;
 	}
 
 	private void Update()
@@ -183,32 +178,16 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		if (!playing || paused || currentClip == null)
 			return;
 		clipTime += Time.deltaTime * ClipFps;
-		int n = currentClip.frames.Length;
-		if (currentClip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && clipTime >= n)
-			playing = false;
 		ShowFrame(FrameAt((int)(clipTime + 0.0001f)));  // the margin absorbs float drift in the sum
 	}
 
-	/// <summary>The frame index shown at a frame count, by the clip's wrap mode.</summary>
+	/// <summary>The frame index shown at a frame count: clips loop.</summary>
 	private int FrameAt(int t)
 	{
 		int n = currentClip.frames.Length;
 		if (n == 0 || t < 0)
 			return 0;
-		switch (currentClip.wrapMode)
-		{
-			case tk2dSpriteAnimationClip.WrapMode.Once:
-				return Mathf.Min(t, n - 1);
-			case tk2dSpriteAnimationClip.WrapMode.Single:
-				return 0;
-			case tk2dSpriteAnimationClip.WrapMode.PingPong:
-				if (n == 1)
-					return 0;
-				t %= 2 * n - 2;
-				return t < n ? t : 2 * n - 2 - t;
-			default:
-				return t % n;
-		}
+		return t % n;
 	}
 
 	private void ShowFrame(int frame)
