@@ -174,7 +174,7 @@ public class HostSession
 			case "click": Click(arg == "right"); break;
 			case "wheel":
 				Input.SetScrollDelta(new Vector2(0f, Num(arg)));
-				Frame();
+				Frame(new Event { type = EventType.ScrollWheel });
 				break;
 			case "wait": RunSeconds(Num(arg)); break;
 			case "show": Output.Write(Show()); break;
@@ -207,9 +207,10 @@ public class HostSession
 		return "none";
 	}
 
-	/// What the player sees, as text: the menu and scenery, then every active TextMesh, UI Text and tk2dTextMesh
-	/// with its object path (a menu button adds the screen point to click it), then the IMGUI controls of the
-	/// last GUI pass (kind, text and the screen point to click).
+	/// What the player sees, as text: the menu and scenery, then every TextMesh, UI Text and tk2dTextMesh active
+	/// in the hierarchy and not hidden by its renderer, with its object path (a menu button adds the screen point to
+	/// click it), each pointer trigger of the scene on screen (the top bar's buttons and slots) with its path and point, then
+	/// the IMGUI controls of the last GUI pass (kind, text and the screen point to click).
 	public string Show()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -237,6 +238,14 @@ public class HostSession
 			foreach (TextMesh t in root.GetComponentsInChildren<TextMesh>()) Line(sb, t, t.text);
 			foreach (tk2dTextMesh t in root.GetComponentsInChildren<tk2dTextMesh>()) Line(sb, t, t.text);
 			foreach (Text t in root.GetComponentsInChildren<Text>()) Line(sb, t, t.text);
+			foreach (HostMouseEvents e in root.GetComponentsInChildren<HostMouseEvents>())
+			{
+				Collider2D col = e.GetComponent<Collider2D>();
+				if (!e.gameObject.activeInHierarchy || col == null || !col.enabled || Camera.main == null) continue;
+				Vector3 p = Camera.main.WorldToScreenPoint(col.bounds.center);
+				if (p.x < 0f || p.y < 0f || p.x > Screen.width || p.y > Screen.height) continue;
+				sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  {0} @{1:0} {2:0}", Globals.GetGameObjectPath(e.gameObject), p.x, p.y));
+			}
 		}
 		foreach (KeyValuePair<string, Rect> c in GUILayoutUtility.LastPassControls)
 			sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  gui {0} @{1:0} {2:0}", c.Key.Replace("\n", " / "), c.Value.x + c.Value.width / 2f, Screen.height - c.Value.y - c.Value.height / 2f));
@@ -245,7 +254,8 @@ public class HostSession
 
 	private static void Line(StringBuilder sb, Component c, string text)
 	{
-		if (string.IsNullOrEmpty(text)) return;
+		Renderer shown = c.GetComponent<Renderer>();
+		if (string.IsNullOrEmpty(text) || !c.gameObject.activeInHierarchy || (shown != null && !shown.enabled)) return;
 		string where = "";
 		IMenuEvents ev = c.GetComponent<IMenuEvents>();
 		if (ev != null && Globals.cam != null)

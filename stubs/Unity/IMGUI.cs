@@ -6,11 +6,14 @@
 // parent spans the parent's width or height. The input is Event.current, set by the host: a MouseUp over a
 // button or toggle clicks it, a MouseDown or MouseDrag over a slider moves it, and a KeyDown types into the
 // focused text field (named or not: each has its own control id), which uses the key events it edits with.
-// A scroll view stretching down (ExpandHeight) keeps to the room its area or bounded scroll view has left; its
-// content past that is out of view and out of reach of clicks (nothing is scrolled).
+// A layout scroll view without a Height keeps to the room its group has left (in a horizontal group, the room that
+// group has), measured in the pass before; its content is moved by the scroll position, which the mouse wheel over
+// the innermost view that can scroll changes, and what lies past the view is out of view and out of reach of clicks.
+// A button with empty text stretches across its vertical group, as Unity's styles stretch by default.
 // The controls of the last event pass are listed for the host's screen text.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -223,6 +226,7 @@ namespace UnityEngine
 		private class Group
 		{
 			public bool horizontal, area, clip;               // clip: a scroll view, a space of its own for GUI's rects
+			public bool bounded;                                  // its room is its own: an area, a Height, a held view
 			public float x0, y0, cx, cy, maxW, maxH;
 			public RectOffset pad;
 			public GUILayoutOption[] options;
@@ -231,8 +235,9 @@ namespace UnityEngine
 			public float share;                                   // the length each flexible part takes this pass
 			public float fixedLength;                             // content along its axis, flexible parts aside
 			public int flexible;                                  // flexible spaces and stretching groups in it
-			public float over;                                    // content along its room past that room
-			public Rect view;                                     // a scroll view stretching down: what of it shows
+			public float contribution;                            // what it added to its parent's fixedLength
+			public Vector2 scroll, content;                       // a scroll view: its scroll position, content size
+			public Rect view;                                     // a scroll view: what of it may show (laid out: shows)
 		}
 
 		private static readonly List<Group> stack = new List<Group>();
@@ -249,15 +254,44 @@ namespace UnityEngine
 		internal static Vector2 Origin()
 		{
 			for (int i = stack.Count - 1; i >= 0; i--)
-				if (stack[i].area || stack[i].clip) return new Vector2(stack[i].x0, stack[i].y0);
+				if (stack[i].area || stack[i].clip) return new Vector2(stack[i].x0, stack[i].y0) - stack[i].scroll;
 			return Vector2.zero;
 		}
 
-		internal static void BeginClip(GUIStyle style, GUILayoutOption[] options)
+		/// Pixels a step of the mouse wheel scrolls.
+		private const float WheelStep = 60f;
+
+		/// A scroll view: held to the room its group has left (unless it has a Height), its scroll position moved by
+		/// the wheel over it and kept within its content (as measured in the pass before); its content placed that far
+		/// up and left.
+		internal static Vector2 BeginClip(Vector2 scroll, GUIStyle style, GUILayoutOption[] options)
 		{
 			Begin(false, style, options);
-			Top.clip = true;
+			Group g = Top, before;
+			g.clip = true;
+			float room = float.IsNaN(Option(options, GUILayoutOption.Kind.Height)) ? Room(stack.Count - 2, g) : float.NaN;
+			if (!float.IsNaN(room)) { g.room = Math.Max(0f, room - g.pad.vertical); g.bounded = true; }
+			float width = Option(options, GUILayoutOption.Kind.Width);
+			g.view = new Rect(g.x0, g.y0, float.IsNaN(width) ? float.PositiveInfinity : width, g.bounded ? g.room + g.pad.vertical : float.PositiveInfinity);
+			if (measured.TryGetValue(g.id, out before))
+			{
+				Share(g, before);
+				Event e = Event.current;
+				if (e.type == EventType.ScrollWheel && Scrolls(before, e.mousePosition) && !measured.Values.Any(m => m.id > g.id && Scrolls(m, e.mousePosition)))
+				{
+					scroll.y -= Input.mouseScrollDelta.y * WheelStep;
+					e.Use();
+				}
+				scroll = new Vector2(Mathf.Clamp(scroll.x, 0f, Math.Max(0f, before.content.x - before.view.width)), Mathf.Clamp(scroll.y, 0f, Math.Max(0f, before.content.y - before.view.height)));
+			}
+			else scroll = Vector2.zero;
+			g.scroll = scroll;
+			g.cx -= scroll.x;
+			g.cy -= scroll.y;
+			return scroll;
 		}
+
+		private static bool Scrolls(Group m, Vector2 point) { return m.clip && m.view.Contains(point) && m.content.y > m.view.height; }
 
 		/// Engine starts each OnGUI sweep here with its event (a Layout pass, then the frame's event): the layout
 		/// starts again from a root group the size of the screen, with the groups measured in the pass before.
@@ -277,7 +311,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (stack.Count == 0) stack.Add(new Group { pad = new RectOffset(), room = Screen.height, across = Screen.width });
+				if (stack.Count == 0) stack.Add(new Group { pad = new RectOffset(), room = Screen.height, across = Screen.width, bounded = true });
 				return stack[stack.Count - 1];
 			}
 		}
@@ -313,9 +347,20 @@ namespace UnityEngine
 			return last = r;
 		}
 
+		/// The width a vertical group has across (0: unknown, or a horizontal group).
+		internal static float Across() { return !Top.horizontal && !float.IsNaN(Top.across) ? Top.across : 0f; }
+
+		/// A control shown (listed with what of it the scroll views being laid out show), unless they hide it all.
 		internal static void List(string kind, string text, Rect r)
 		{
-			if (Event.current.type != EventType.Layout) LastPassControls.Add(new KeyValuePair<string, Rect>(kind + " \"" + text + "\"", r));
+			if (Event.current.type == EventType.Layout) return;
+			foreach (Group g in stack)
+				if (g.clip)
+				{
+					float x = Math.Max(r.xMin, g.view.xMin), y = Math.Max(r.yMin, g.view.yMin);
+					r = new Rect(x, y, Math.Min(r.xMax, g.view.xMax) - x, Math.Min(r.yMax, g.view.yMax) - y);
+				}
+			if (r.width >= 0f && r.height >= 0f) LastPassControls.Add(new KeyValuePair<string, Rect>(kind + " \"" + text + "\"", r));
 		}
 
 		internal static void Space(float pixels)
@@ -344,7 +389,7 @@ namespace UnityEngine
 			float over = Option(options, horizontal ? GUILayoutOption.Kind.Height : GUILayoutOption.Kind.Width);
 			Group before;
 			measured.TryGetValue(g.id, out before);
-			if (!float.IsNaN(along)) g.room = along;
+			if (!float.IsNaN(along)) { g.room = along; g.bounded = !horizontal; }
 			else if (horizontal != p.horizontal) g.room = p.across;
 			else if (before != null && before.flexible > 0) g.room = before.fixedLength + (horizontal ? pad.horizontal : pad.vertical) + p.share;
 			g.room -= horizontal ? pad.horizontal : pad.vertical;
@@ -362,7 +407,7 @@ namespace UnityEngine
 		{
 			_ = Top;
 			RectOffset pad = style != null ? style.padding : new RectOffset();
-			Group g = new Group { area = true, x0 = r.x, y0 = r.y, cx = r.x + pad.left, cy = r.y + pad.top, pad = pad, id = ++groups, room = r.height - pad.vertical, across = r.width - pad.horizontal };
+			Group g = new Group { area = true, x0 = r.x, y0 = r.y, cx = r.x + pad.left, cy = r.y + pad.top, pad = pad, id = ++groups, room = r.height - pad.vertical, across = r.width - pad.horizontal, bounded = true };
 			Group before;
 			measured.TryGetValue(g.id, out before);
 			Share(g, before);
@@ -370,22 +415,22 @@ namespace UnityEngine
 			last = r;
 		}
 
-		/// A scroll view stretching down (ExpandHeight) shows no more than the room its area or bounded scroll view had
-		/// left for it in the pass before; the rest of its content is out of view (nothing is scrolled).
-		private static float Held(Group g, float w, float h)
+		/// The height the group at that depth of the stack has left for a child: the room of the nearest group with a
+		/// room of its own, less what else its vertical groups on the way held in the pass before (flexible parts
+		/// aside); a horizontal group gives each child its whole height. NaN: unknown.
+		private static float Room(int i, Group child)
 		{
-			Group before, bound = stack.FindLast(p => !p.horizontal && (p.area || p.clip) && !float.IsNaN(p.room)), boundBefore;
-			if (bound != null && measured.TryGetValue(g.id, out before) && measured.TryGetValue(bound.id, out boundBefore))
-				h = Math.Min(h, Math.Max(0f, before.view.height - boundBefore.over));
-			g.view = new Rect(g.x0, g.y0, w, h);
-			return h;
+			if (i < 0) return float.NaN;
+			Group p = stack[i], before, childBefore;
+			float room = p.bounded ? p.room : Room(i - 1, p) - p.pad.vertical;
+			if (p.horizontal) return room;
+			return measured.TryGetValue(p.id, out before) && measured.TryGetValue(child.id, out childBefore) ? room - (before.fixedLength - childBefore.contribution) : room;
 		}
 
-		/// Whether a point shows through the scroll views being laid out (as they were held in the pass before).
+		/// Whether a point shows through the scroll views being laid out.
 		internal static bool InView(Vector2 point)
 		{
-			Group before;
-			foreach (Group g in stack) if (g.clip && measured.TryGetValue(g.id, out before) && before.view.width > 0 && !before.view.Contains(point)) return false;
+			foreach (Group g in stack) if (g.clip && !g.view.Contains(point)) return false;
 			return true;
 		}
 
@@ -397,18 +442,21 @@ namespace UnityEngine
 			if (stack.Count < 2 || g.area != area) throw new ArgumentException("EndLayoutGroup: BeginLayoutGroup must be called first.");
 			stack.RemoveAt(stack.Count - 1);
 			measuring[g.id] = g;
-			if (!g.horizontal) g.over = g.cy - g.y0 - g.pad.top - g.room;
 			if (area) return;
 			float w = (g.horizontal ? g.cx - g.x0 - g.pad.left : g.maxW) + g.pad.horizontal;
-			float h = (g.horizontal ? g.maxH : g.cy - g.y0 - g.pad.top) + g.pad.vertical;
-			if (g.clip && Option(g.options, GUILayoutOption.Kind.ExpandHeight) == 1) h = Held(g, w, h);
-			Place(new Vector2(w, h), g.options);
+			float h = (g.horizontal ? g.maxH : g.cy + g.scroll.y - g.y0 - g.pad.top) + g.pad.vertical;
+			g.content = new Vector2(w, h);
+			if (g.clip && g.bounded) h = Math.Min(h, g.room + g.pad.vertical);
 			Group p = Top;
+			float fixedBefore = p.fixedLength;
+			Rect r = Place(new Vector2(w, h), g.options);
+			if (g.clip) g.view = r;
 			if (g.flexible > 0 && g.horizontal == p.horizontal && float.IsNaN(Option(g.options, g.horizontal ? GUILayoutOption.Kind.Width : GUILayoutOption.Kind.Height)))
 			{
 				p.flexible++;
 				p.fixedLength -= g.flexible * g.share;
 			}
+			g.contribution = p.fixedLength - fixedBefore;
 		}
 	}
 
@@ -428,7 +476,9 @@ namespace UnityEngine
 		public static bool Button(string text, params GUILayoutOption[] options) { return Button(text, GUI.skin.button, options); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return GUI.Clicked(GUILayoutUtility.Place(style.Size(text), options, "button", text));
+			Vector2 size = style.Size(text);
+			if (string.IsNullOrEmpty(text)) size.x = Math.Max(size.x, GUILayoutUtility.Across());
+			return GUI.Clicked(GUILayoutUtility.Place(size, options, "button", text));
 		}
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return Toggle(value, text, GUI.skin.toggle, options); }
@@ -488,11 +538,9 @@ namespace UnityEngine
 		public static void BeginArea(Rect screenRect, GUIStyle style) { GUILayoutUtility.BeginArea(screenRect, style); }
 		public static void EndArea() { GUILayoutUtility.End(true); }
 
-		/// The scroll position is handed back as given: nothing is scrolled.
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
 		{
-			GUILayoutUtility.BeginClip(null, options);
-			return scrollPosition;
+			return GUILayoutUtility.BeginClip(scrollPosition, null, options);
 		}
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options)
 		{
@@ -500,8 +548,7 @@ namespace UnityEngine
 		}
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, GUIStyle background, params GUILayoutOption[] options)
 		{
-			GUILayoutUtility.BeginClip(background, options);
-			return scrollPosition;
+			return GUILayoutUtility.BeginClip(scrollPosition, background, options);
 		}
 		public static void EndScrollView() { GUILayoutUtility.End(false); }
 	}
