@@ -296,6 +296,32 @@ public class DevPanelTests : GameTest
 		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
 	}
 
+	[Fact]
+	public void ALongPanelKeepsToTheScreenAndScrollsWithTheWheelAndAColourSwatchOpensItsPicker()
+	{
+		HostSession s = NewGame();
+		s.Key(KeyCode.F12);
+
+		// Config with its advanced options runs past the screen: the panel keeps above the toolbar, and its last
+		// buttons come into view with the wheel over it.
+		Toolbar(s, "Config");
+		Press(s, "button \"Show/Hide Advanced Options\"");
+		Assert.DoesNotContain("gui button \"Ending\"", s.Show());
+		Assert.Contains("gui button \"Config\" @147 16", s.Show());
+		s.Run("mouse 100 500");
+		s.Run("wheel -3");
+		Press(s, "button \"Ending\"");
+		Assert.Equal(TimeScript.HourToGameSeconds(TimeScript.timePeriods["GameNight"].outEnd), Settings.seconds, 0);
+		Toolbar(s, "Config");
+
+		// Graphics: a chosen layer's colour swatch (a button with no text) opens the colour picker.
+		Toolbar(s, "Graphics");
+		Press(s, "button \"Show/Hide layers\"");
+		Press(s, "button \"Llanura / Base\"");
+		Press(s, "button \"\"");
+		Assert.Contains("gui label \"RGB: \"", s.Show());
+	}
+
 	/// <summary>The sceneries tree as shown: its nodes' boxes, and its leaves' buttons.</summary>
 	private static string Tree(HostSession s)
 	{
