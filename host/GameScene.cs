@@ -492,25 +492,22 @@ public class GameScene
 
 		GameObject filtroNegro = Fading("FiltroNegro", interfaces, false);
 
-		// Sceneries: the first one, with a blank walkable mask 6.4 x 3.6 units around the origin.
+		// Sceneries: the first one, and ZonaQue, which holds the jade flask whose dynamic object registers the
+		// statuses every drop reads (InventarioObjetosScript.DropObjectSub); nothing else of it was kept.
 		escenarios = Obj("Escenarios");
 		Add<EscenariosScript>(escenarios);
-		GameObject llanura = Obj("Llanura", escenarios);
-		firstScenery = Add<ConfiguracionEscenario>(llanura);
-		firstScenery.escenario = FirstScenery;
-		firstScenery.sonidosAmbiente = FirstScenery;
-		firstScenery.musica = "Antano/Llanura/Musica";
+		firstScenery = Scenery("Llanura", FirstScenery, "Antano/Llanura/Musica", out firstNavigation);
 		firstScenery.textId = "ESCENARIO_LLANURA";
-		firstScenery.basesVisibles = new[] { Obj("Base", llanura) };
-		Add<tk2dSprite>(firstScenery.basesVisibles[0]);
-		firstScenery.navegacionActiva = Obj("Navegacion", llanura, false);
-		firstNavigation = Add<NavegacionScript>(firstScenery.navegacionActiva);
-		firstNavigation.identificador = "Llanura";
-		firstNavigation.escenario = FirstScenery;
-		firstNavigation.caminos = Mask(Obj("Caminos", firstScenery.navegacionActiva), 640, 360);
-		firstNavigation.objetos = Mask(Obj("Objetos", firstScenery.navegacionActiva), 640, 360);
-		firstScenery.caminoActivo = Obj("Camino", llanura, false);
-		firstScenery.baseObjetosActiva = Obj("Objetos", llanura, false);
+		GameObject llanura = firstScenery.gameObject;
+		ConfiguracionEscenario zonaQue = Scenery("ZonaQue", "Nevada/ZonaQue/Exterior", "Nevada/ZonaQue/Musica", out _);
+		zonaQue.textId = "ESCENARIO_ZONA_QUE";
+		GameObject flaskRoot = Obj("CantimploraJadeZonaQue", zonaQue.baseObjetosActiva);
+		ObjetoScript flask = Add<ObjetoScript>(flaskRoot);
+		flask.objectName = flaskRoot.name;
+		flask.escenario = zonaQue.escenario;
+		flask.escenarioTextoId = "ICANTIMPLORAJADE";
+		flask.objetoEscenario = SceneryForm(flaskRoot, true);
+		Add<CantimploraJadeScript>(flaskRoot).cantimplora = flask;
 		GameObject posicionInicial = Obj("PosicionInicial", llanura);
 		At(posicionInicial, 0f, -0.5f);
 		cs.posicionInicial = posicionInicial.transform;
@@ -633,6 +630,41 @@ public class GameScene
 		gi.objetos = objetos;
 		gi.menu = menu;
 		gi.pointPrefab = pointPrefab;
+	}
+
+	// A scenery under Escenarios: its configuration (ambient sound named as the scenery), a blank base, its navigation
+	// with a blank walkable mask 6.4 x 3.6 units around the origin, its path and its objects' base.
+	private ConfiguracionEscenario Scenery(string name, string escenario, string musica, out NavegacionScript navigation)
+	{
+		ConfiguracionEscenario c = Add<ConfiguracionEscenario>(Obj(name, escenarios));
+		c.escenario = c.sonidosAmbiente = escenario;
+		c.musica = musica;
+		c.basesVisibles = new[] { Obj("Base", c.gameObject) };
+		Add<tk2dSprite>(c.basesVisibles[0]);
+		c.navegacionActiva = Obj("Navegacion", c.gameObject, false);
+		navigation = Add<NavegacionScript>(c.navegacionActiva);
+		navigation.identificador = name;
+		navigation.escenario = escenario;
+		navigation.caminos = Mask(Obj("Caminos", c.navegacionActiva), 640, 360);
+		navigation.objetos = Mask(Obj("Objetos", c.navegacionActiva), 640, 360);
+		c.caminoActivo = Obj("Camino", c.gameObject, false);
+		c.baseObjetosActiva = Obj("Objetos", c.gameObject, false);
+		return c;
+	}
+
+	// An object's scenery form: a blank sprite with its fades, a 0.2-unit collider, ObjetoEscenarioScript with its
+	// navigation point, effects and aura, and the observe script.
+	private GameObject SceneryForm(GameObject root, bool active)
+	{
+		GameObject esc = Fading("Escenario", root, active);
+		Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);
+		ObjetoEscenarioScript oe = Add<ObjetoEscenarioScript>(esc);
+		oe.navigationPoint = Obj("PuntoNavegacion", esc);
+		oe.efectos = Fading("Efectos", esc, false);
+		Add<tk2dSpriteAnimator>(oe.efectos);
+		oe.aura = Fading("Aura", esc, false);
+		Add<ObjetoObservarScript>(esc);
+		return esc;
 	}
 
 	// The chest's interface: background (a blank 4.4 x 3 units sprite, whose bounds close it on a click beside it),
@@ -795,16 +827,10 @@ public class GameScene
 		// The objects InventarioObjetosScript.UseObject uses on the walker.
 		string[] selfUsable = { "BombaHumo", "CantimploraJade", "CapaEterea", "LamparaNocturna", "TransistorOptimizado" };
 		Add<ObjetoInventarioScript>(os.objetoInventario).selfUsable = Array.IndexOf(selfUsable, name) >= 0;
-		GameObject esc = os.objetoEscenario = Fading("Escenario", root, false);
-		Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);
-		ObjetoEscenarioScript oe = Add<ObjetoEscenarioScript>(esc);
+		GameObject esc = os.objetoEscenario = SceneryForm(root, false);
+		ObjetoEscenarioScript oe = esc.GetComponent<ObjetoEscenarioScript>();
 		oe.allowedActions = new[] { "coger" };
 		oe.maxDistance = 0.3f;
-		oe.navigationPoint = Obj("PuntoNavegacion", esc);
-		oe.efectos = Fading("Efectos", esc, false);
-		Add<tk2dSpriteAnimator>(oe.efectos);
-		oe.aura = Fading("Aura", esc, false);
-		Add<ObjetoObservarScript>(esc);
 		Off(Add<ObjetoLevitacionScript>(esc));
 		oe.accionCoger.AddPersistentListener(Add<ObjetoCogerScript>(esc).Execute);
 		GameObject med = os.objetoMeditacion = Fading("Meditacion", root, false);

@@ -9,18 +9,11 @@ using Xunit;
 /// </summary>
 public class AchievementTests : GameTest
 {
-	/// <summary>A game under way (the scene's AchievementsManager lists the achievements with their parts).</summary>
+	/// <summary>A game under way (the scene's AchievementsManager lists the achievements with their parts; its second
+	/// scenery, not yet visited, keeps the sceneries' achievements from completing at the start).</summary>
 	private static HostSession NewGame(bool demo = false)
 	{
-		return GameTest.NewGame(g =>
-		{
-			g.main.GetComponent<AppInit>().buildDemo = demo;
-			// A second scenery, not yet visited, so the sceneries' achievements are not complete at the start.
-			ConfiguracionEscenario faro = GameScene.Add<ConfiguracionEscenario>(g.Obj("Faro", g.escenarios));
-			faro.escenario = "Rocosa/Faro/Exterior";
-			faro.textId = "ESCENARIO_FARO";
-			faro.baseObjetosActiva = g.Obj("Objetos", faro.gameObject, false);
-		});
+		return GameTest.NewGame(g => g.main.GetComponent<AppInit>().buildDemo = demo);
 	}
 
 	private static NotificacionLogroScript Notification()

@@ -279,21 +279,21 @@ public class DevPanelTests : GameTest
 		s.Key(KeyCode.F12);
 		Toolbar(s, "Sceneries");
 
-		// The sceneries tree, one node per part of each scenery's path: / > Antano > Llanura > Exterior.
-		Assert.Equal("/ Antano", Tree(s));
+		// The sceneries tree, one node per part of each scenery's path: / > Antano > Llanura > Exterior, / > Nevada > ZonaQue > Exterior.
+		Assert.Equal("/ Antano Nevada", Tree(s));
 		Input.SetKey(KeyCode.LeftControl, true);
 		Press(s, "button \"-\"");
 		Assert.Equal("/", Tree(s));
 		Press(s, "button \"+\"");
-		Assert.Equal("/ Antano Llanura button:Exterior", Tree(s));
+		Assert.Equal("/ Antano Llanura button:Exterior Nevada ZonaQue button:Exterior", Tree(s));
 		Input.SetKey(KeyCode.LeftControl, false);
 		Press(s, "button \"-\"");
 		Assert.Equal("/", Tree(s));
 		Press(s, "button \"+\"");
-		Assert.Equal("/ Antano Llanura button:Exterior", Tree(s));
-		// Its leaf takes the walker to that scenery.
-		Press(s, "button \"Exterior\"");
-		Assert.Equal(GameScene.FirstScenery, Settings.scenery);
+		Assert.Equal("/ Antano Llanura button:Exterior Nevada ZonaQue button:Exterior", Tree(s));
+		// A leaf takes the walker to its scenery.
+		Press(s, "button \"Exterior\"", 1);
+		Assert.Equal("Nevada/ZonaQue/Exterior", Settings.scenery);
 	}
 
 	/// <summary>The sceneries tree as shown: its nodes' boxes, and its leaves' buttons.</summary>

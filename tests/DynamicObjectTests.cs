@@ -75,7 +75,8 @@ public class DynamicObjectTests : GameTest
 	public void ANewGameRegistersAndResetsEveryDynamicObject()
 	{
 		NewGame();
-		Assert.Equal(3, EscenariosScript.objetosDinamicos.Count);
+		// Theirs and the scene's jade flask in ZonaQue.
+		Assert.Equal(4, EscenariosScript.objetosDinamicos.Count);
 		AssertClosed();
 		Assert.Equal("BulboCerrado", bulboScript.anim.CurrentClip.name);
 		Assert.Equal("DIALOGO1", Status("AdeptoPandillero"));

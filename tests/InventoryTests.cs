@@ -15,9 +15,9 @@ public class InventoryTests : GameTest
 	private InterfazArconScript chest;
 
 	/// <summary>
-	/// A game under way whose scenery holds a key to take (next to where the walker wakes up), a chest, and the jade
-	/// flask (whose dynamic object registers the spots a dropped object is checked against); the key, a rope and the
-	/// night lamp are inventory objects.
+	/// A game under way whose scenery holds a key to take (next to where the walker wakes up) and a chest (the scene's
+	/// jade flask in ZonaQue registers the spots a dropped object is checked against); the key, a rope and the night
+	/// lamp are inventory objects.
 	/// </summary>
 	private HostSession NewGame()
 	{
@@ -36,9 +36,6 @@ public class InventoryTests : GameTest
 
 			llave = SceneryObject(g, "Llave", 1.6f, -0.2f, "O_LLAVE", new string[0]);
 			Takeable(g, llave);
-
-			ObjetoScript flask = SceneryObject(g, "CantimploraJadeZonaQue", -2.5f, -1.5f, "O_LLAVE", new[] { "coger" });
-			GameScene.Add<CantimploraJadeScript>(flask.gameObject).cantimplora = flask;
 
 			arcon = SceneryObject(g, "ArconLongevo", 0.6f, 0.6f, "O_CUERDA", new[] { "usar" });
 			ArconLongevo al = GameScene.Add<ArconLongevo>(arcon.objetoEscenario);
