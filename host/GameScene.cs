@@ -845,7 +845,32 @@ public class GameScene
 		m.esenciaObj = Fading("Esencia", med, false);
 		Add<tk2dSpriteAnimator>(m.esenciaObj);
 		Off(Add<MovingScript>(m.esenciaObj));
+		if (name == "CantimploraJade") JadeFlaskMenu(os);
 		return os;
+	}
+
+	// The jade flask's melody menu, which its use on the walker opens (CantimploraJadeScript): a blank 2.4 x 3.2 units
+	// background (a click beside it closes the menu), its frame, and the four melodies' buttons.
+	private void JadeFlaskMenu(ObjetoScript os)
+	{
+		CantimploraJadeScript c = Add<CantimploraJadeScript>(os.gameObject);
+		c.cantimplora = os;
+		c.interfaz = Obj("Interfaz", os.gameObject, false);
+		c.fondo = Mask(Obj("Fondo", c.interfaz), 240, 320);
+		c.fondoAlpha = 0.8f;
+		c.marco = Add<tk2dSlicedSprite>(Obj("Marco", c.interfaz));
+		c.botones = Obj("Botones", c.interfaz, false);
+		GameObject[] melodies = Array.ConvertAll(new[] { "Remanso", "Fronda", "Incuria", "Refugio" }, n => TextObj(n, c.botones).gameObject);
+		for (int i = 0; i < melodies.Length; i++)
+		{
+			At(melodies[i], 0.3f, 0.6f - i * 0.4f);
+			Add<Image>(Obj("Fondo", melodies[i]));
+			Add<ButtonEvents>(melodies[i]);
+		}
+		c.botonRemanso = melodies[0];
+		c.botonFronda = melodies[1];
+		c.botonIncuria = melodies[2];
+		c.botonRefugio = melodies[3];
 	}
 
 	// The essence monolith's panel: the player's nine essences above (with their amounts), the monolith's nine

@@ -144,17 +144,18 @@ public class InterfazTextosLogrosScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The obtained achievements first, then the others greyed with their parts done; lineasPorPagina lines a
-	/// page. Profile achievements (AchievementsManager.profileAchievements) are read from the profile.
+	/// Every obtained achievement first (the game's, then the profile's), then the table's others greyed with their
+	/// parts done; lineasPorPagina lines a page. Profile achievements (AchievementsManager.profileAchievements) are
+	/// read from the profile.
 	/// </summary>
 	List<string> ListarLogros () {
-		List<string> obtenidos = new List<string>(), pendientes = new List<string>();
+		List<string> ganados = new List<string>(Settings.achievements);
+		ganados.AddRange(Array.FindAll(AchievementsManager.profileAchievements, id => Settings.GetCurrentProfile().achievements.Contains(id) && !ganados.Contains(id)));
+		List<string> obtenidos = ganados.ConvertAll(id => Globals.GetTexts(id)[0, 0]), pendientes = new List<string>();
 		foreach (KeyValuePair<string, string[]> logro in AchievementsManager._achievements) {
 			bool perfil = Array.IndexOf(AchievementsManager.profileAchievements, logro.Key) >= 0;
 			Dictionary<string, List<string>> progreso = perfil ? Settings.GetCurrentProfile().achievementProgress : Settings.achievementProgress;
-			if ((perfil ? Settings.GetCurrentProfile().achievements : Settings.achievements).Contains(logro.Key)) {
-				obtenidos.Add(Globals.GetTexts(logro.Key)[0, 0]);
-			} else {
+			if (!ganados.Contains(logro.Key)) {
 				pendientes.Add(String.Format("<color=#808080ff>{0} {1}/{2}</color>", Globals.GetTexts(logro.Key)[0, 0], progreso.ContainsKey(logro.Key) ? progreso[logro.Key].Count : 0, logro.Value.Length));
 			}
 		}
