@@ -654,7 +654,7 @@ public class GameScene
 
 	// An object's scenery form: a blank sprite with its fades, a 0.2-unit collider, ObjetoEscenarioScript with its
 	// navigation point, effects and aura, and the observe script.
-	private GameObject SceneryForm(GameObject root, bool active)
+	public GameObject SceneryForm(GameObject root, bool active)
 	{
 		GameObject esc = Fading("Escenario", root, active);
 		Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);

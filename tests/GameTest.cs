@@ -187,8 +187,7 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>
 	/// A scenery object among the scenery's objects (the first scenery's unless given): its ObjetoScript and its scenery
-	/// form at (x, y): blank sprite with fades, a 0.2-unit collider, ObjetoEscenarioScript with the actions it allows,
-	/// its navigation point, effects and aura, and the observe script.
+	/// form (the scene's, GameScene.SceneryForm) at (x, y), with the actions it allows.
 	/// </summary>
 	protected static ObjetoScript SceneryObject(GameScene g, string name, float x, float y, string textId = "ESCENARIO_LLANURA", string[] actions = null, ConfiguracionEscenario scenery = null)
 	{
@@ -198,62 +197,19 @@ public abstract class GameTest : IDisposable
 		os.objectName = name;
 		os.escenario = scenery.escenario;
 		os.escenarioTextoId = textId;
-		os.objetoEscenario = g.Fading(name + "Escenario", root);
+		os.objetoEscenario = g.SceneryForm(root, true);
 		GameScene.At(os.objetoEscenario, x, y);
-		GameScene.Add<BoxCollider2D>(os.objetoEscenario).size = new Vector2(0.2f, 0.2f);
-		ObjetoEscenarioScript oe = GameScene.Add<ObjetoEscenarioScript>(os.objetoEscenario);
-		oe.allowedActions = actions ?? new string[0];
-		oe.navigationPoint = g.Obj("PuntoNavegacion", os.objetoEscenario);
-		oe.efectos = g.Fading("Efectos", os.objetoEscenario, false);
-		GameScene.Add<tk2dSpriteAnimator>(oe.efectos);
-		oe.aura = g.Fading("Aura", os.objetoEscenario, false);
-		GameScene.Add<ObjetoObservarScript>(os.objetoEscenario);
+		os.objetoEscenario.GetComponent<ObjetoEscenarioScript>().allowedActions = actions ?? new string[0];
 		return os;
 	}
 
-	/// <summary>The holder of prefabs: inactive, so the prefabs (active themselves) only live as clones.</summary>
-	protected static GameObject Prefabs()
+	/// <summary>What taking a scenery object (SceneryObject) needs: the take action, within reach, and the take script.</summary>
+	protected static ObjetoCogerScript Takeable(ObjetoScript os)
 	{
-		GameObject prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
-		return prefabs;
-	}
-
-	/// <summary>
-	/// An inventory object's prefab (ObjetosScript.inventoryObjects): its inventory form, and its scenery form to
-	/// pick it up again (aura and effects, the take script on "coger").
-	/// </summary>
-	protected static ObjetoScript Item(GameScene g, GameObject prefabs, string name, string textId, bool selfUsable = false)
-	{
-		GameObject root = new GameObject(name);
-		root.transform.SetParent(prefabs.transform, false);
-		ObjetoScript os = GameScene.Add<ObjetoScript>(root);
-		os.objectName = name;
-		os.prefab = root.transform;
-		os.spriteInventario = "I" + name;
-		os.inventarioTextoId = textId;
-		os.escenarioTextoId = textId;
-		os.objetoInventario = g.Obj("Inventario", root, false);
-		GameScene.Add<ObjetoInventarioScript>(os.objetoInventario).selfUsable = selfUsable;
-		os.objetoEscenario = g.Fading("Escenario", root, false);
-		Takeable(g, os);
-		return os;
-	}
-
-	/// <summary>What taking an object needs on its scenery form: the collider, aura, effects and the take script.</summary>
-	protected static ObjetoCogerScript Takeable(GameScene g, ObjetoScript os)
-	{
-		GameObject esc = os.objetoEscenario;
-		if (esc.GetComponent<BoxCollider2D>() == null) GameScene.Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);
-		ObjetoEscenarioScript oe = esc.GetComponent<ObjetoEscenarioScript>() ?? GameScene.Add<ObjetoEscenarioScript>(esc);
-		if (oe.navigationPoint == null) oe.navigationPoint = g.Obj("PuntoNavegacion", esc);
-		if (esc.GetComponent<ObjetoObservarScript>() == null) GameScene.Add<ObjetoObservarScript>(esc);
+		ObjetoEscenarioScript oe = os.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
 		oe.allowedActions = new[] { "coger" };
 		oe.maxDistance = 0.3f;
-		oe.efectos = g.Fading("Efectos", esc, false);
-		GameScene.Add<tk2dSpriteAnimator>(oe.efectos);
-		oe.aura = g.Fading("Aura", esc, false);
-		ObjetoCogerScript take = GameScene.Add<ObjetoCogerScript>(esc);
+		ObjetoCogerScript take = GameScene.Add<ObjetoCogerScript>(os.objetoEscenario);
 		oe.accionCoger.AddPersistentListener(take.Execute);
 		return take;
 	}

@@ -25,7 +25,7 @@ public class InventoryTests : GameTest
 		return GameTest.NewGame(g =>
 		{
 			llave = SceneryObject(g, "LlavePlata", 1.6f, -0.2f, "ILLAVEPLATA", new string[0]);
-			Takeable(g, llave);
+			Takeable(llave);
 
 			arcon = SceneryObject(g, "ArconLongevo", 0.6f, 0.6f, "ESCENARIO_LLANURA", new[] { "usar" });
 			ArconLongevo al = GameScene.Add<ArconLongevo>(arcon.objetoEscenario);

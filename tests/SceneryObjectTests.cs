@@ -20,9 +20,6 @@ public class SceneryObjectTests : GameTest
 		return GameTest.NewGame(g =>
 		{
 			AddText("O_PIEDRA", "PIEDRA_1", "PIEDRA_2", "PIEDRA_3|status:ROTA");
-			AddText("O_LLAVE", "LLAVE_1");
-			GameObject prefabs = Prefabs();
-			g.objetos.GetComponent<ObjetosScript>().inventoryObjects = new[] { Item(g, prefabs, "Llave", "O_LLAVE") };
 			piedra = SceneryObject(g, "Piedra", x, y, "O_PIEDRA", actions);
 			ObjetoEscenarioScript oe = piedra.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
 			oe.accionObservar.AddPersistentListener(oe.GetComponent<ObjetoObservarScript>().Execute);
@@ -130,21 +127,21 @@ public class SceneryObjectTests : GameTest
 	public void AHeldItemTheObjectTakesAddsACombineEntryThatHandsItOn()
 	{
 		HostSession s = NewGame(1.4f, 0.3f, "observar");
-		piedra.objetoEscenarioScript.usableWithObject = "Cuerda+Llave";
-		Settings.inventoryObjects.Add("Llave");
+		piedra.objetoEscenarioScript.usableWithObject = "Cuerda+LlavePlata";
+		Settings.inventoryObjects.Add("LlavePlata");
 		// With an item to combine, the one action is no longer run at once: the menu opens.
 		OpenMenu(s);
-		ObjetoAccionScript entry = Globals.acciones["Llave"];
+		ObjetoAccionScript entry = Globals.acciones["LlavePlata"];
 		Assert.True(entry.gameObject.activeSelf);
-		Assert.Equal("ILlave", entry.icon.GetComponent<tk2dSprite>().CurrentSprite.name);
+		Assert.Equal("ILlavePlata", entry.icon.GetComponent<tk2dSprite>().CurrentSprite.name);
 		Assert.False(Globals.acciones.ContainsKey("Cuerda"));
 
 		PointAt(s, entry.transform.position);
-		Assert.Equal("ACCION_USAR LLAVE_1 ACCION_COMBINAR PIEDRA_1", Shown());
+		Assert.Equal("ACCION_USAR ILLAVEPLATA ACCION_COMBINAR PIEDRA_1", Shown());
 		s.Click();
 		Until(s, () => combined.Count > 0, 3f);
-		Assert.Equal(new[] { "Llave" }, combined);
-		Assert.False(Globals.acciones.ContainsKey("Llave"));
+		Assert.Equal(new[] { "LlavePlata" }, combined);
+		Assert.False(Globals.acciones.ContainsKey("LlavePlata"));
 		Assert.True(entry == null);
 		Assert.Equal(5, Globals.acciones.Count);
 	}

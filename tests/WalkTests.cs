@@ -290,18 +290,10 @@ public class WalkTests : GameTest
 	[Fact]
 	public void DroppedObjectsFollowTheSceneryTheZoomRisesToItsMinimumAndNoDoorwayOpensInATeleport()
 	{
-		GameObject prefabs = null;
-		ObjetoScript item = null;
-		HostSession s = NewGame(g =>
-		{
-			Cupula(g);
-			prefabs = Prefabs();
-			item = Item(g, prefabs, "Llave", "ESCENARIO_LLANURA");
-			g.objetos.GetComponent<ObjetosScript>().inventoryObjects = new[] { item };
-		});
+		HostSession s = NewGame(Cupula);
 		ObjetoScript Dropped(string scenery, float x)
 		{
-			ObjetoScript o = UnityEngine.Object.Instantiate(item.prefab, new Vector3(x, -1.2f, 0f), Quaternion.identity).GetComponent<ObjetoScript>();
+			ObjetoScript o = UnityEngine.Object.Instantiate(ObjetosScript.dictionary["LlavePlata"].prefab, new Vector3(x, -1.2f, 0f), Quaternion.identity).GetComponent<ObjetoScript>();
 			o.transform.SetParent(Globals.objetos.transform);
 			o.escenario = scenery;
 			o.SetReadyOnSceneryImmediate(scenery == Settings.scenery);
