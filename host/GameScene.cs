@@ -500,7 +500,7 @@ public class GameScene
 		firstScenery.textId = "ESCENARIO_LLANURA";
 		GameObject llanura = firstScenery.gameObject;
 		ConfiguracionEscenario zonaQue = Scenery("ZonaQue", "Nevada/ZonaQue/Exterior", "Nevada/ZonaQue/Musica", out _);
-		zonaQue.textId = "ESCENARIO_ZONA_QUE";
+		zonaQue.textId = "ESCENARIO_ZONAQUE";
 		GameObject flaskRoot = Obj("CantimploraJadeZonaQue", zonaQue.baseObjetosActiva);
 		ObjetoScript flask = Add<ObjetoScript>(flaskRoot);
 		flask.objectName = flaskRoot.name;
