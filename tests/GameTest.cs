@@ -214,6 +214,24 @@ public abstract class GameTest : IDisposable
 		return take;
 	}
 
+	/// <summary>The pointer up to the top edge until the bar with the inventory is down.</summary>
+	protected static InventarioObjetosScript OpenBar(HostSession s)
+	{
+		s.Mouse(960f, 1075f);
+		Until(s, () => BarraSuperiorScript.opened, 3f);
+		return Globals.inventarioObjetos.GetComponent<InventarioObjetosScript>();
+	}
+
+	/// <summary>The pointer over a slot or button of the bar (a frame for the bar to answer), then maybe a click.</summary>
+	protected static void Press(HostSession s, GameObject go, bool click = true)
+	{
+		PointAt(s, go.transform.position);
+		s.Frame();
+		if (click) s.Click();
+	}
+
+	protected static GameObject Button(BarraSuperiorScript.BUTTONS b) { return Globals.barraOpciones.GetComponent<BarraSuperiorScript>().buttons[(int)b]; }
+
 	// --- the developer tools' IMGUI ----------------------------------------------------------------------------
 
 	/// <summary>

@@ -420,15 +420,8 @@ public class TravelTests : GameTest
 	/// <summary>The transistor used on the walker from the top bar's inventory (its first slot), until he can walk again.</summary>
 	private static void UseTheTransistor(HostSession s)
 	{
-		s.Mouse(960f, 1075f);
-		Until(s, () => BarraSuperiorScript.opened, 3f);
-		GameObject[] targets = { Globals.inventarioObjetos.GetComponent<InventarioObjetosScript>().slots[0], Globals.barraOpciones.GetComponent<BarraSuperiorScript>().buttons[(int)BarraSuperiorScript.BUTTONS.USAR_EN_MI] };
-		foreach (GameObject target in targets)
-		{
-			PointAt(s, target.transform.position);
-			s.Frame();
-			s.Click();
-		}
+		Press(s, OpenBar(s).slots[0]);
+		Press(s, Button(BarraSuperiorScript.BUTTONS.USAR_EN_MI));
 		Assert.False(NavegacionScript.navigation);
 		Until(s, Free, 60f, true);
 	}
