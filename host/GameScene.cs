@@ -295,6 +295,7 @@ public class GameScene
 		BarraSuperiorScript bs = Add<BarraSuperiorScript>(barra);
 		bs.waitForOpen = 0.5f; bs.waitForClose = 1.5f;
 		bs.canvasObject = Obj("Canvas", barra);
+		At(bs.canvasObject, 0f, 157f); // closed: the bar slides it down to 113 and back
 		Off(Add<MovingScript>(bs.canvasObject)).duration = 0.4f;
 		bs.interfazReloj = Fading("InterfazReloj", bs.canvasObject);
 		bs.reloj = Add<tk2dClippedSprite>(Obj("Reloj", bs.canvasObject));
@@ -492,8 +493,10 @@ public class GameScene
 
 		GameObject filtroNegro = Fading("FiltroNegro", interfaces, false);
 
-		// Sceneries: the first one, and ZonaQue, which holds the jade flask whose dynamic object registers the
-		// statuses every drop reads (InventarioObjetosScript.DropObjectSub); nothing else of it was kept.
+		// Sceneries: the first one; ZonaQue, which holds the jade flask whose dynamic object registers the
+		// statuses every drop reads (InventarioObjetosScript.DropObjectSub); Gnodromo, which holds the quantum
+		// tunnel (its field fading in and out as the walker comes) that registers the transistor's return point,
+		// and where the walker arrives. Nothing else of them was kept.
 		escenarios = Obj("Escenarios");
 		Add<EscenariosScript>(escenarios);
 		firstScenery = Scenery("Llanura", FirstScenery, "Antano/Llanura/Musica", out firstNavigation);
@@ -501,13 +504,20 @@ public class GameScene
 		GameObject llanura = firstScenery.gameObject;
 		ConfiguracionEscenario zonaQue = Scenery("ZonaQue", "Nevada/ZonaQue/Exterior", "Nevada/ZonaQue/Musica", out _);
 		zonaQue.textId = "ESCENARIO_ZONAQUE";
-		GameObject flaskRoot = Obj("CantimploraJadeZonaQue", zonaQue.baseObjetosActiva);
-		ObjetoScript flask = Add<ObjetoScript>(flaskRoot);
-		flask.objectName = flaskRoot.name;
-		flask.escenario = zonaQue.escenario;
-		flask.escenarioTextoId = "ICANTIMPLORAJADE";
-		flask.objetoEscenario = SceneryForm(flaskRoot, true);
-		Add<CantimploraJadeScript>(flaskRoot).cantimplora = flask;
+		ObjetoScript flask = SceneryObject(zonaQue, "CantimploraJadeZonaQue", "ICANTIMPLORAJADE");
+		Add<CantimploraJadeScript>(flask.gameObject).cantimplora = flask;
+		ConfiguracionEscenario gnodromo = Scenery("Gnodromo", "Gnodromo/Exterior", "Gnodromo/Musica", out _);
+		gnodromo.textId = "ESCENARIO_GNODROMO";
+		ObjetoScript tunel = SceneryObject(gnodromo, "TunelCuantico", "");
+		At(tunel.objetoEscenario, 0.8f, 0.2f);
+		TunelCuanticoGnodromoScript t = Add<TunelCuanticoGnodromoScript>(tunel.gameObject);
+		t.tunel = tunel;
+		t.tunelScript = tunel.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
+		t.campo = Fading("Campo", tunel.gameObject, false);
+		GameObject posicionGnodromo = Obj("PosicionGnodromo", gnodromo.gameObject);
+		At(posicionGnodromo, 0.4f, -0.5f);
+		co.tunelGnodromo = t;
+		co.posicionGnodromo = posicionGnodromo.transform;
 		GameObject posicionInicial = Obj("PosicionInicial", llanura);
 		At(posicionInicial, 0f, -0.5f);
 		cs.posicionInicial = posicionInicial.transform;
@@ -652,9 +662,20 @@ public class GameScene
 		return c;
 	}
 
+	/// An object in a scenery's objects' base: its ObjetoScript with a scenery form.
+	public ObjetoScript SceneryObject(ConfiguracionEscenario scenery, string name, string textId)
+	{
+		ObjetoScript o = Add<ObjetoScript>(Obj(name, scenery.baseObjetosActiva));
+		o.objectName = name;
+		o.escenario = scenery.escenario;
+		o.escenarioTextoId = textId;
+		o.objetoEscenario = SceneryForm(o.gameObject, true);
+		return o;
+	}
+
 	// An object's scenery form: a blank sprite with its fades, a 0.2-unit collider, ObjetoEscenarioScript with its
 	// navigation point, effects and aura, and the observe script.
-	public GameObject SceneryForm(GameObject root, bool active)
+	private GameObject SceneryForm(GameObject root, bool active)
 	{
 		GameObject esc = Fading("Escenario", root, active);
 		Add<BoxCollider2D>(esc).size = new Vector2(0.2f, 0.2f);

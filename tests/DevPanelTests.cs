@@ -280,20 +280,21 @@ public class DevPanelTests : GameTest
 		s.Key(KeyCode.F12);
 		Toolbar(s, "Sceneries");
 
-		// The sceneries tree, one node per part of each scenery's path: / > Antano > Llanura > Exterior, / > Nevada > ZonaQue > Exterior.
-		Assert.Equal("/ Antano Nevada", Tree(s));
+		// The sceneries tree, one node per part of each scenery's path: / > Antano > Llanura > Exterior,
+		// / > Gnodromo > Exterior, / > Nevada > ZonaQue > Exterior.
+		Assert.Equal("/ Antano Gnodromo Nevada", Tree(s));
 		Input.SetKey(KeyCode.LeftControl, true);
 		Press(s, "button \"-\"");
 		Assert.Equal("/", Tree(s));
 		Press(s, "button \"+\"");
-		Assert.Equal("/ Antano Llanura button:Exterior Nevada ZonaQue button:Exterior", Tree(s));
+		Assert.Equal("/ Antano Llanura button:Exterior Gnodromo button:Exterior Nevada ZonaQue button:Exterior", Tree(s));
 		Input.SetKey(KeyCode.LeftControl, false);
 		Press(s, "button \"-\"");
 		Assert.Equal("/", Tree(s));
 		Press(s, "button \"+\"");
-		Assert.Equal("/ Antano Llanura button:Exterior Nevada ZonaQue button:Exterior", Tree(s));
+		Assert.Equal("/ Antano Llanura button:Exterior Gnodromo button:Exterior Nevada ZonaQue button:Exterior", Tree(s));
 		// A leaf takes the walker to its scenery.
-		Press(s, "button \"Exterior\"", 1);
+		Press(s, "button \"Exterior\"", 2);
 		Assert.Equal("Nevada/ZonaQue/Exterior", Settings.scenery);
 	}
 

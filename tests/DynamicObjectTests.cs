@@ -75,8 +75,8 @@ public class DynamicObjectTests : GameTest
 	public void ANewGameRegistersAndResetsEveryDynamicObject()
 	{
 		NewGame();
-		// Theirs and the scene's jade flask in ZonaQue.
-		Assert.Equal(4, EscenariosScript.objetosDinamicos.Count);
+		// Theirs, the scene's jade flask in ZonaQue and its quantum tunnel in Gnodromo.
+		Assert.Equal(5, EscenariosScript.objetosDinamicos.Count);
 		AssertClosed();
 		Assert.Equal("BulboCerrado", bulboScript.anim.CurrentClip.name);
 		Assert.Equal("DIALOGO1", Status("AdeptoPandillero"));

@@ -78,6 +78,10 @@ public class GameFlowTests : GameTest
 		Assert.Equal(new[] { "SemillaLuz" }, Settings.inventoryObjects);
 		Assert.Equal(new Dictionary<string, int> { { "Luz", 2 } }, Settings.essences);
 		Assert.Equal("text:/DSONNANT1B", Settings.characters["SonadorNino"].textId);
+		// The bar is closed, above the screen, until the pointer brings it down.
+		Assert.DoesNotContain("BarraOpciones", s.Show());
+		OpenBar(s);
+		Assert.Contains("InventarioObjetos/Slot0 @610 1036", s.Show());
 	}
 
 	[Fact]

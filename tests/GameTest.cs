@@ -187,17 +187,11 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>
 	/// A scenery object among the scenery's objects (the first scenery's unless given): its ObjetoScript and its scenery
-	/// form (the scene's, GameScene.SceneryForm) at (x, y), with the actions it allows.
+	/// form (the scene's, GameScene.SceneryObject) at (x, y), with the actions it allows.
 	/// </summary>
 	protected static ObjetoScript SceneryObject(GameScene g, string name, float x, float y, string textId = "ESCENARIO_LLANURA", string[] actions = null, ConfiguracionEscenario scenery = null)
 	{
-		scenery = scenery ?? g.firstScenery;
-		GameObject root = g.Obj(name, scenery.baseObjetosActiva);
-		ObjetoScript os = GameScene.Add<ObjetoScript>(root);
-		os.objectName = name;
-		os.escenario = scenery.escenario;
-		os.escenarioTextoId = textId;
-		os.objetoEscenario = g.SceneryForm(root, true);
+		ObjetoScript os = g.SceneryObject(scenery ?? g.firstScenery, name, textId);
 		GameScene.At(os.objetoEscenario, x, y);
 		os.objetoEscenario.GetComponent<ObjetoEscenarioScript>().allowedActions = actions ?? new string[0];
 		return os;

@@ -385,23 +385,8 @@ public class TravelTests : GameTest
 	[Fact]
 	public void TheTransistorTakesTheWalkerToGnodromoAndBackToWhereHeLeft()
 	{
-		Transform llegada = null;
-		HostSession s = NewGame(g =>
-		{
-			// Gnodromo's quantum tunnel (its field fading in and out as the walker comes) and where he arrives.
-			ConfiguracionEscenario gnodromo = Scenery(g, Gnodromo, "ESCENARIO_GNODROMO", "Gnodromo/Exterior", "Gnodromo/Musica");
-			ObjetoScript tunel = SceneryObject(g, "TunelCuantico", 0.8f, 0.2f, scenery: gnodromo);
-			TunelCuanticoGnodromoScript t = GameScene.Add<TunelCuanticoGnodromoScript>(tunel.gameObject);
-			t.tunel = tunel;
-			t.tunelScript = tunel.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
-			t.campo = g.Fading("Campo", tunel.gameObject, false);
-			GameObject posicion = g.Obj("PosicionGnodromo", gnodromo.gameObject);
-			GameScene.At(posicion, 0.4f, -0.5f);
-			llegada = posicion.transform;
-			CaminanteObjetosScript co = g.caminante.GetComponent<CaminanteObjetosScript>();
-			co.tunelGnodromo = t;
-			co.posicionGnodromo = llegada;
-		});
+		HostSession s = NewGame();
+		Transform llegada = Globals.caminante.GetComponent<CaminanteObjetosScript>().posicionGnodromo;
 		Settings.inventoryObjects.Add("TransistorOptimizado");
 		WalkTo(s, 1f, -0.4f);
 		Vector3 salida = Globals.caminante.transform.position;
