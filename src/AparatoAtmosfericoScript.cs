@@ -87,12 +87,12 @@ public class AparatoAtmosfericoScript : SoundEvent3D, IObjetoDinamico
             StartCoroutine(RainOff());
         }
 
-        if(raining)
+        if(raining || rainbow)
         {
             // The rainbow shows only while it is raining, in daytime, in a listed scenery, and
             // while it has not yet been used. The rainbow flag keeps each fade from restarting
             // every frame.
-            if(TimeScript.GetCurrentGamePeriod().Equals("GameDay") && escenarios.Contains(Settings.scenery) && !Settings.sceneryObjects[arcoirisScript.objectName].Status.Equals("COMBINADO_CON_IARCOIRIS"))
+            if(raining && TimeScript.GetCurrentGamePeriod().Equals("GameDay") && escenarios.Contains(Settings.scenery) && !Settings.sceneryObjects[arcoirisScript.objectName].Status.Equals("COMBINADO_CON_IARCOIRIS"))
             {
                 if(!rainbow)
                 {
