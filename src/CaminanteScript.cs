@@ -22,6 +22,7 @@ public class CaminanteScript : MonoBehaviour {
     public SoundManager.SoundEvent levitacion;
 
     private bool skipTeleport;
+    private int lastSoundFrame = -1;
 
     void Awake ()	{
         Globals.cam = this.cam;
@@ -100,11 +101,14 @@ public class CaminanteScript : MonoBehaviour {
         // sonidos random segun escenario
         if (Settings.scenery != null && Globals.IsIdle()) {
             // Frame 32 plays a wind cloth sound in windy scenery; otherwise frame 35 of the inside
-            // idle clip plays the waiting sound. Since Update runs every frame, a sound plays on
-            // each frame that matches.
-            if (EscenariosScript.dictionary[Settings.scenery].wind && Globals.caminanteAnimator.CurrentFrame == 32) {
+            // idle clip plays the waiting sound. Since Update runs every rendered frame, a sound
+            // plays only when the animation frame first becomes a matching one.
+            int currentFrame = Globals.caminanteAnimator.CurrentFrame;
+            bool newFrame = currentFrame != this.lastSoundFrame;
+            this.lastSoundFrame = currentFrame;
+            if (newFrame && EscenariosScript.dictionary[Settings.scenery].wind && currentFrame == 32) {
                 SoundManager.PlayOneShot("event:/FX/Personajes/Caminante/CapaViento", false);
-            } else if (Globals.caminanteAnimator.CurrentClip.name.Equals("Idle/Down/Inside") && Globals.caminanteAnimator.CurrentFrame == 35) {
+            } else if (newFrame && Globals.caminanteAnimator.CurrentClip.name.Equals("Idle/Down/Inside") && currentFrame == 35) {
                 SoundManager.PlayOneShot("event:/FX/Personajes/Caminante/Espera", false);
             }
         }
