@@ -350,7 +350,7 @@ public partial class DevController : MonoBehaviour {
         callsTree = new Tree<FMODEvents.FMODEvent.EventCall>();
         callsTree.id = "Event calls";
         foreach (var call in currentEvent.calls) {
-            if (!filterScenery || call.scenery.Equals(Settings.scenery)) {
+            if (!filterScenery || string.Equals(call.scenery, Settings.scenery)) {
                 if (call.script.Equals("EnvironmentSoundManager"))
                     callsTree.CreateNodes(callsTree, call.scenery, call);
                 else
@@ -620,7 +620,16 @@ public partial class DevController : MonoBehaviour {
             xml = new XmlDocument();
             // The metadata folder sits next to the path in SourceProjectPath: the text after its
             // last '/' is cut off and "Metadata/Event/<guid>.xml" is appended.
-            xml.Load(FMODUnity.Settings.Instance.SourceProjectPath.Substring(0, FMODUnity.Settings.Instance.SourceProjectPath.LastIndexOf("/")) + "/Metadata/Event/" + id.ToString() + ".xml");
+            try { xml.Load(FMODUnity.Settings.Instance.SourceProjectPath.Substring(0, FMODUnity.Settings.Instance.SourceProjectPath.LastIndexOf("/")) + "/Metadata/Event/" + id.ToString() + ".xml"); }
+            catch (Exception e) {
+                Debug.Log(e);
+                xml = null;
+            }
+        }
+
+        if (xml == null) {
+            currentCallText += "\n";
+            return;
         }
 
         XmlNode node = xml.SelectSingleNode("//objects/object/property[@name='maxVoices']/value");
