@@ -222,9 +222,8 @@ public class FMODEvents : MonoBehaviour
                     this.errors.Add("1#Event is unused (0 calls)");
             }
 
-            // Expects calls to be non-null here; the unused check above allows null, but this loop
-            // would then throw.
-            for (var i = 0; i < this.calls.Length; i++)
+            // Skipped when calls is null, which the unused check above allows.
+            for (var i = 0; this.calls != null && i < this.calls.Length; i++)
             {
                 if (string.IsNullOrEmpty(this.calls[i].objectPath))
                     this.errors.Add("1#Call " + i + ": Object path is undefined");
@@ -314,7 +313,7 @@ public class FMODEvents : MonoBehaviour
             sw.WriteLine("Max. instances: " + (this.maxInstances < 65 ? this.maxInstances : (object)"Infinite"));
             sw.WriteLine("Stealing: " + this.stealing);
 
-            foreach (var call in calls)
+            foreach (var call in calls ?? new EventCall[0])
             {
                 sw.WriteLine();
                 if (!string.IsNullOrEmpty(call.objectPath))
@@ -506,11 +505,11 @@ public class FMODEvents : MonoBehaviour
             {
                 foreach (var line in File.ReadAllLines(filePath))
                 {
-                    if (line.Contains("event:/"))
+                    if (line.Contains("event:/") && line.IndexOf('\"', line.IndexOf("event:/")) >= 0)
                     {
                         // Takes the text between "event:/" and the next double quote, so only the
                         // first quoted event on a line is captured; a line with "event:/" but no
-                        // closing quote after it makes IndexOf return -1 and Substring throw.
+                        // closing quote after it is skipped.
                         var soundEvent = line.Substring(line.IndexOf("event:/") + 7, line.IndexOf('\"', line.IndexOf("event:/")) - (line.IndexOf("event:/") + 7));
                         if (!this.soundScripts.ContainsKey(scriptName))
                             this.soundScripts.Add(scriptName, new List<string>());
@@ -615,7 +614,7 @@ public class FMODEvents : MonoBehaviour
     private void RemoveCalls(FMODEvent fmev)
     {
         // Excluded events lose all their calls; the loop below then has nothing to check.
-        if (excludedCalls.Contains(fmev.eventPath))
+        if (excludedCalls.Contains(fmev.eventPath) || fmev.calls == null)
         {
             fmev.calls = new FMODEvent.EventCall[0];
         }
@@ -656,7 +655,7 @@ public class FMODEvents : MonoBehaviour
                     {
                         // Expects call.scenery to be non-null for EnvironmentSoundManager calls,
                         // as CreateCalls always sets it from the config.
-                        if (call.scenery.Equals(ev.scenery) && fmev.eventPath.Equals(ev.eventPath.Replace("event:/", "")))
+                        if (call.scenery.Equals(ev.scenery) && ev.eventPath != null && fmev.eventPath.Equals(ev.eventPath.Replace("event:/", "")))
                         {
                             contained = true;
                             break;
