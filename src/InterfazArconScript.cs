@@ -120,7 +120,7 @@ public class InterfazArconScript : MonoBehaviour
                     Globals.punteroScript.SetPuntero("Puntero");
                 }
             }
-            if (mouseEntersEye)
+            if (opened && mouseEntersEye)
             {
                 // Stops any running coroutine, including Open or an Unclick sequence, so the eye
                 // animation does not fight the click animation.
