@@ -9,6 +9,7 @@ using UnityEngine.UI;
 public class InterfazCuadroTextoScript : MonoBehaviour
 {
     public CuadroTextoScript textoSuperior;
+    private Coroutine hideCoroutine;
 
     /// <summary>
     /// Anchors the box at (x, y) on the canvas before showing it, so the text appears already in
@@ -18,6 +19,7 @@ public class InterfazCuadroTextoScript : MonoBehaviour
     {
         Vector2 auxPosition = new Vector2(x, y);
         GetComponent<PosicionamientoInventarioScript>().canvasPosition.anchoredPosition = auxPosition;
+        if (hideCoroutine != null) StopCoroutine(hideCoroutine);
         textoSuperior.gameObject.SetActive(true);
         textoSuperior.Show(text, width, height, fontSize, color);
     }
@@ -26,13 +28,14 @@ public class InterfazCuadroTextoScript : MonoBehaviour
     {
         // Hiding waits 0.6 s for the fade before deactivating; use HideTextImmediate when the box
         // must vanish at once.
-        StartCoroutine(HideTextSub());
+        hideCoroutine = StartCoroutine(HideTextSub());
     }
 
     public void ShowTextImmediate(string text, int x, int y, int width, int height, int fontSize, Color color)
     {
         Vector2 auxPosition = new Vector2(x, y);
         GetComponent<PosicionamientoInventarioScript>().canvasPosition.anchoredPosition = auxPosition;
+        if (hideCoroutine != null) StopCoroutine(hideCoroutine);
         textoSuperior.gameObject.SetActive(true);
         textoSuperior.ShowImmediate(text, width, height, fontSize, color);
     }

@@ -71,6 +71,7 @@ namespace UnityEngine
 			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
 
+		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
 		// Calls the named method after time seconds of scaled time.

@@ -275,6 +275,12 @@ namespace UnityEngine
 			return c;
 		}
 
+		internal static void StopCoroutine(Coroutine c)
+		{
+			c.m_Done = true;
+			s_Coroutines.Remove(c);
+		}
+
 		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			s_Coroutines.RemoveAll(c => { if (c.m_Owner == owner) { c.m_Done = true; return true; } return false; });
