@@ -192,6 +192,7 @@ public class InterfazPuzzleReflejos : MonoBehaviour, IObjetoDinamico
 
     public IEnumerator Resolver()
     {
+        waitingInput = false;
         SoundManager.PlayOneShot("event:/FX/Interfaz/PuzzleResuelto", true);
         yield return new WaitForSeconds(2f);
         // Closing without restoring keeps the hero locked for the reward cutscene that follows.
