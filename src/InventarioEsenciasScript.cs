@@ -285,7 +285,7 @@ public class InventarioEsenciasScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Unlike OnEnable, every filled slot gets the "unknown" icon here, whatever the object is.
+	/// Picks each filled slot's icon the same way as OnEnable.
 	/// </summary>
 	public void RefreshFormulasEscuchadas()
 	{
@@ -299,7 +299,18 @@ public class InventarioEsenciasScript : MonoBehaviour
 				formulasEscuchadas[i].objectName = values[0];
 				formulasEscuchadas[i].textId = values[2];
 				formulasEscuchadas[i].sceneryId = values[3];
-				formulasEscuchadas[i].icon.SetSprite("unknown");
+				if (ObjetosScript.dictionary.ContainsKey(values[0]))
+				{
+					formulasEscuchadas[i].icon.SetSprite(ObjetosScript.dictionary[values[0]].spriteInventario);
+				}
+				else if (ObjetosScript.dictionary.ContainsKey(values[1]))
+				{
+					formulasEscuchadas[i].icon.SetSprite(ObjetosScript.dictionary[values[1]].spriteInventario);
+				}
+				else
+				{
+					formulasEscuchadas[i].icon.SetSprite("F_" + values[1]);
+				}
 			}
 			else
 			{
