@@ -289,9 +289,9 @@ public class InventarioObjetosScript : MonoBehaviour
         // DESACTIVAR EFECTO
         objScript.objetoEscenarioScript.efectos.SetActive(false);
         objScript.objetoEscenarioScript.aura.SetActive(false);
-        // Dropping in a scene whose music matches an unfilled spot runs the flask animation once
+        // Dropping the flask in a scene whose music matches an unfilled spot runs the flask animation once
         // and marks that spot "true"; the else-if chain means at most one spot per drop.
-        if ("false".Equals(Settings.sceneryObjects["CantimploraJadeRemanso"].Status) && EscenariosScript.dictionary[Settings.scenery].musica.Equals("Forestal/Remanso/Musica"))
+        if ("CantimploraJade".Equals(id) && "false".Equals(Settings.sceneryObjects["CantimploraJadeRemanso"].Status) && EscenariosScript.dictionary[Settings.scenery].musica.Equals("Forestal/Remanso/Musica"))
         {
             SoundManager.PlayOneShot("event:/FX/Objetos/CantimploraJadeUsar");
             objScript.objetoEscenario.GetComponent<tk2dSpriteAnimator>().Play("icantimplora_usar_remanso");
@@ -301,7 +301,7 @@ public class InventarioObjetosScript : MonoBehaviour
             objScript.objetoEscenario.GetComponent<tk2dSpriteAnimator>().Play("icantimplora_suelo");
             Settings.sceneryObjects["CantimploraJadeRemanso"].SetStatus("true");
         }
-        else if ("false".Equals(Settings.sceneryObjects["CantimploraJadeFronda"].Status) && EscenariosScript.dictionary[Settings.scenery].musica.Equals("Forestal/Fronda/Musica"))
+        else if ("CantimploraJade".Equals(id) && "false".Equals(Settings.sceneryObjects["CantimploraJadeFronda"].Status) && EscenariosScript.dictionary[Settings.scenery].musica.Equals("Forestal/Fronda/Musica"))
         {
             SoundManager.PlayOneShot("event:/FX/Objetos/CantimploraJadeUsar");
             objScript.objetoEscenario.GetComponent<tk2dSpriteAnimator>().Play("icantimplora_usar_fronda");
@@ -311,7 +311,7 @@ public class InventarioObjetosScript : MonoBehaviour
             objScript.objetoEscenario.GetComponent<tk2dSpriteAnimator>().Play("icantimplora_suelo");
             Settings.sceneryObjects["CantimploraJadeFronda"].SetStatus("true");
         }
-        else if ("false".Equals(Settings.sceneryObjects["CantimploraJadeIncuria"].Status) && EscenariosScript.dictionary[Settings.scenery].musica.Equals("Rocosa/Incuria/Musica"))
+        else if ("CantimploraJade".Equals(id) && "false".Equals(Settings.sceneryObjects["CantimploraJadeIncuria"].Status) && EscenariosScript.dictionary[Settings.scenery].musica.Equals("Rocosa/Incuria/Musica"))
         {
             SoundManager.PlayOneShot("event:/FX/Objetos/CantimploraJadeUsar");
             objScript.objetoEscenario.GetComponent<tk2dSpriteAnimator>().Play("icantimplora_usar_incuria");
@@ -321,7 +321,7 @@ public class InventarioObjetosScript : MonoBehaviour
             objScript.objetoEscenario.GetComponent<tk2dSpriteAnimator>().Play("icantimplora_suelo");
             Settings.sceneryObjects["CantimploraJadeIncuria"].SetStatus("true");
         }
-        else if ("false".Equals(Settings.sceneryObjects["CantimploraJadeRefugio"].Status) && EscenariosScript.dictionary[Settings.scenery].musica.Equals("Marana/Musica"))
+        else if ("CantimploraJade".Equals(id) && "false".Equals(Settings.sceneryObjects["CantimploraJadeRefugio"].Status) && EscenariosScript.dictionary[Settings.scenery].musica.Equals("Marana/Musica"))
         {
             SoundManager.PlayOneShot("event:/FX/Objetos/CantimploraJadeUsar");
             objScript.objetoEscenario.GetComponent<tk2dSpriteAnimator>().Play("icantimplora_usar_refugio");
