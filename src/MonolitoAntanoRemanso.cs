@@ -239,6 +239,7 @@ public class MonolitoAntanoRemanso : MonoBehaviour, IObjetoDinamico
         yield return new WaitForSeconds(2.2f);
         puertaDimensional.SetInteractiveAndVisibleOnScenery(false);
         
+        Settings.sceneryObjects[puertaDimensional.objectName].SetStatus("", true, true);
         Globals.teletransporteEscenario = false;
         InterfacesCaminanteScript.interactionLock = false;
         NavegacionScript.navigation = true;
