@@ -1047,11 +1047,11 @@ public class NavegacionScript : MonoBehaviour
 
         if (GetDiagonalStep(pos).axis == DiagonalStep.AXIS_X)
         {
-            for (int x = posX; diagTexture.GetPixel(x, posY) != Color.white; x--)
+            for (int x = posX; x >= 0 && diagTexture.GetPixel(x, posY) != Color.white; x--)
             {
                 ini = x;
             }
-            for (int x = posX; diagTexture.GetPixel(x, posY) != Color.white; x++)
+            for (int x = posX; x < diagTexture.width && diagTexture.GetPixel(x, posY) != Color.white; x++)
             {
                 end = x;
             }
@@ -1060,11 +1060,11 @@ public class NavegacionScript : MonoBehaviour
         }
         else
         {
-            for (int y = posY; diagTexture.GetPixel(posX, y) != Color.white; y--)
+            for (int y = posY; y >= 0 && diagTexture.GetPixel(posX, y) != Color.white; y--)
             {
                 ini = y;
             }
-            for (int y = posY; diagTexture.GetPixel(posX, y) != Color.white; y++)
+            for (int y = posY; y < diagTexture.height && diagTexture.GetPixel(posX, y) != Color.white; y++)
             {
                 end = y;
             }
