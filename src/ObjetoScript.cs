@@ -122,6 +122,8 @@ public class ObjetoScript : MonoBehaviour, ITexto {
 	public void SetReadyOnSceneryImmediate(bool ready) {
 		// Immediate version with no fades. Alpha is set directly, and hiding deactivates this
 		// object at once.
+		StopAllCoroutines ();
+		objetoEscenarioScript.CancelInvoke ();
 		SetSpriteReady (objetoEscenario, ready);
 		foreach (GameObject o in extraSprites) {
 			SetSpriteReady (o, ready);
@@ -136,6 +138,8 @@ public class ObjetoScript : MonoBehaviour, ITexto {
 
 	private void SetSpriteReady(GameObject obj, bool ready) {
 		float alpha;
+		obj.GetComponent<FadeInScript>().enabled = false;
+		obj.GetComponent<FadeOutScript>().enabled = false;
 		if (ready) {
 			// Visible means the FadeInScript maxAlpha, not 1, so the result matches what a normal
 			// fade-in reaches.
