@@ -266,7 +266,8 @@ public class OvilloJardinesScript : MonoBehaviour, IObjetoDinamico
             if (!movimientoJardines.enabled &&
                 !ovilloCueva.IsInteractiveAndVisibleOnScenery() &&
                 !"SELLO".Equals(Settings.sceneryObjects["OvilloDoradoJardines"].Status) &&
-                !"EN_TRANSITO".Equals(Settings.sceneryObjects["OvilloDoradoJardines"].Status))
+                !"EN_TRANSITO".Equals(Settings.sceneryObjects["OvilloDoradoJardines"].Status) &&
+                !"RECOGIDO".Equals(Settings.sceneryObjects["OvilloDoradoJardines"].Status))
             {
                 ovilloCueva.SetInteractiveAndVisibleOnScenery(true);
             }
