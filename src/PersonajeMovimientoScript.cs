@@ -176,7 +176,7 @@ public class PersonajeMovimientoScript : SoundEvent3D, IEventoSonido
                             previous_pos = personaje.transform.position;
                         } while (previous_pos.Equals(points[point].position));
                     }
-                    else if (point < points.Length)
+                    else if (point < points.Length - 1)
                     {
                         point++;
                     }
@@ -184,7 +184,10 @@ public class PersonajeMovimientoScript : SoundEvent3D, IEventoSonido
                     {
                         point = 0;
                     }
-                    personaje.transform.position = points[point].position;
+                    if (point < points.Length)
+                    {
+                        personaje.transform.position = points[point].position;
+                    }
                     currentAnim[0] = currentAnim[0].Replace("_NEXT", "");
                 }
 
