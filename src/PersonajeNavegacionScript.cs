@@ -221,7 +221,7 @@ public class PersonajeNavegacionScript : SoundEvent3D, IEventoSonido
         {
             Vector3 current = GetBestNode(openset, f_score);
             // The goal counts as reached only on an exact 2D match, which holds because the goal
-            // was snapped to a grid node. If no route exists the lock is never released.
+            // was snapped to a grid node. If no route exists the path stays empty and the lock is released.
             if (Vector2.Distance(current, goal) == 0f)
             {
                 ReconstructPath(goal, came_from, position);
@@ -247,6 +247,7 @@ public class PersonajeNavegacionScript : SoundEvent3D, IEventoSonido
                 }
             }
         }
+        aStarLock = false;
     }
 
     private Vector3 GetBestNode(List<Vector3> list, Hashtable f)
@@ -283,6 +284,7 @@ public class PersonajeNavegacionScript : SoundEvent3D, IEventoSonido
 
     private void ReconstructPath(Vector3 goal, Hashtable cameFrom, Vector3 position)
     {
+        List<Vector3> path = new List<Vector3>();
         Vector3 current = goal;
         path.Add(current);
         while (cameFrom.Contains(current))
@@ -300,6 +302,7 @@ public class PersonajeNavegacionScript : SoundEvent3D, IEventoSonido
                 path.RemoveAt(0);
             }
         }
+        this.path = path;
     }
     //AStar-end
 
