@@ -128,6 +128,8 @@ public class PiramideReflejaScript : MonoBehaviour, IEventoSonido
         spriteRefleja.GetComponent<MeshRenderer>().enabled = false;
         puertaRefleja.GetComponent<MeshRenderer>().enabled = false;
         puertaAlzada.GetComponent<MeshRenderer>().enabled = true;
+        spriteAlzada.GetComponent<FadeInScript>().enabled = true;
+        puertaAlzada.GetComponent<FadeInScript>().enabled = true;
 
         piramideRefleja.objetoEscenarioScript.doing = false;
         piramideRefleja.objetoEscenarioScript.ready = true;
