@@ -50,16 +50,17 @@ public class SerializableSettings {
         public Vector3 color;
         
         /// <summary>
-        /// Casts without a type check and compares fields with Equals, so comparing against a
-        /// different type or a Text with a null field throws.
+        /// Returns false for null or a different type and compares fields with string.Equals,
+        /// so a null field matches only another null field.
         /// </summary>
         public override bool Equals(object obj) {
-            Text dialog = (Text) obj;
+            Text dialog = obj as Text;
+            if (dialog == null) return false;
             return 
-                objectName.Equals(dialog.objectName) &&
-                descId.Equals(dialog.descId) &&
-                scenery.Equals(dialog.scenery) &&
-                textId.Equals(dialog.textId);
+                string.Equals(objectName, dialog.objectName) &&
+                string.Equals(descId, dialog.descId) &&
+                string.Equals(scenery, dialog.scenery) &&
+                string.Equals(textId, dialog.textId);
         }
 
         /// <summary>
