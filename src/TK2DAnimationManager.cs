@@ -90,9 +90,9 @@ public class TK2DAnimationManager : MonoBehaviour
             spriteScale = "1";
             fontSize = "70";
             spriteX = spriteY = "0";
-            boxX = "-0.75"; boxY = "0.75";
+            boxX = (-0.75f).ToString(); boxY = 0.75f.ToString();
             frameX = frameY = "0";
-            textX = "0"; textY = "-0.7";
+            textX = "0"; textY = (-0.7f).ToString();
             text = "";
             frameStyle = -1;
             initialized = true;
@@ -970,9 +970,9 @@ public class TK2DAnimationManager : MonoBehaviour
                             GUILayout.Label("", GUILayout.Width(10 * level + 10));
                             if (Button(clip.tk2dClip.name, GUILayout.Width(300 - 10 * level - 55)))
                             {
-                                // Clips are compared by name, so choosing another clip with the
-                                // same name keeps the current one.
-                                if (currentClip == null || clip.tk2dClip.name != currentClip.tk2dClip.name)
+                                // Clips are compared by reference, so choosing the clip that is
+                                // already loaded keeps the current one.
+                                if (currentClip == null || clip != currentClip.parentClip)
                                 {
                                     SetCurrentClip(clip);
                                 }
@@ -1453,20 +1453,31 @@ public class TK2DAnimationManager : MonoBehaviour
                     Arguments = "-r " + fps + " -i " + Quote(inputPath) + " -c:v libx264 -vf \"fps=24,format=yuv420p\" -y " + Quote(mp4Path)
                 }
             };
-            p.Start();
-            // Each FFmpeg run is awaited because the GIF step needs the palette file produced by
-            // the previous step.
-            p.WaitForExit();
-            // First GIF pass builds a colour palette from all frames.
-            p.StartInfo.Arguments = "-r " + fps + " -i " + Quote(inputPath) + " -vf \"palettegen\" -y " + Quote(palettePath);
-            p.Start();
-            p.WaitForExit();
-            // Second GIF pass applies the palette; the GIF keeps the clip's own FPS rather than
-            // 24.
-            p.StartInfo.Arguments = "-thread_queue_size 512 -r " + fps + " -i " + 
-                    Quote(inputPath) + " -i " + Quote(palettePath) + " -lavfi \"fps=" + fps + " [x]; [x][1:v] paletteuse\" -y " + Quote(gifPath);
-            p.Start();
-            p.WaitForExit();
+            try
+            {
+                p.Start();
+                // Each FFmpeg run is awaited because the GIF step needs the palette file produced by
+                // the previous step.
+                p.WaitForExit();
+                // First GIF pass builds a colour palette from all frames.
+                p.StartInfo.Arguments = "-r " + fps + " -i " + Quote(inputPath) + " -vf \"palettegen\" -y " + Quote(palettePath);
+                p.Start();
+                p.WaitForExit();
+                // Second GIF pass applies the palette; the GIF keeps the clip's own FPS rather than
+                // 24.
+                p.StartInfo.Arguments = "-thread_queue_size 512 -r " + fps + " -i " + 
+                        Quote(inputPath) + " -i " + Quote(palettePath) + " -lavfi \"fps=" + fps + " [x]; [x][1:v] paletteuse\" -y " + Quote(gifPath);
+                p.Start();
+                p.WaitForExit();
+            }
+            catch (Exception e)
+            {
+                Debug.Log(e);
+                capture = false;
+                captureArea.gameObject.SetActive(true);
+                active = true;
+                yield break;
+            }
             // Frame PNGs are deleted only after all three encodes finish; the pattern also matches
             // the "_palette.png" file.
             string[] files = Directory.GetFiles(path, frameName + "_*.png");
