@@ -19,7 +19,7 @@ public class TeleportadorFaroScript : MonoBehaviour, IObjetoDinamico {
     public Transform posicionFinal;
 
     bool doing = false;
-    Vector2 pos;
+    Vector3 pos;
     float t = 0f;
     float duration;
 
