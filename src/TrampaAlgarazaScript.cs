@@ -976,7 +976,7 @@ public class TrampaAlgarazaScript : MonoBehaviour, IObjetoDinamico
         yield return new WaitForSeconds(0.3f);
         // The inventory space check is made before anything changes. If the inventory is full, the
         // net, status and Algaraza stay as they are, so the player can retry.
-        if (Settings.inventoryObjects.Count < Globals.inventoryMax)
+        if (Settings.inventoryObjects.Count + (Settings.sceneryObjects["AlgarazaSilbato"].Status.Equals("") ? 1 : 0) < Globals.inventoryMax)
         {
             // Animacion de coger:
             Globals.caminanteAnimator.Play("Taking");
@@ -1018,8 +1018,8 @@ public class TrampaAlgarazaScript : MonoBehaviour, IObjetoDinamico
                 // Recuperar el objeto actual y dejar el silbato como hijo de la trampa de Algaraza
                 Globals.caminanteScript.objetoInventario = aux;
                 this.silbato.transform.SetParent(this.transform);
-                // The net took a slot just before, so the whistle may not fit. In that case it is
-                // shown but not added, and the flag stays set.
+                // The net took a slot just before; a slot for the whistle was also required by the
+                // inventory check above, so it fits here.
                 if (Settings.inventoryObjects.Count < Globals.inventoryMax)
                 {
                     Settings.inventoryObjects.Add("SilbatoConclave");
