@@ -118,7 +118,7 @@ public class ZonasPrisionScript : MonoBehaviour, IObjetoDinamico
             puertaCentro.SetInteractiveAndVisibleOnScenery(IsClosed("Centro"));
             foreach (ObjetoScript s in sellos)
             {
-                s.SetInteractiveAndVisibleOnScenery(!"DESBLOQUEADO".Equals(Settings.sceneryObjects[s.objectName].Status));
+                s.SetInteractiveAndVisibleOnScenery(IsOpen("Centro") && !"DESBLOQUEADO".Equals(Settings.sceneryObjects[s.objectName].Status));
             }
         }
         else if (!zona.Equals("derecha") && zonaDerecha.OverlapPoint(Globals.caminante.transform.position))
