@@ -343,6 +343,7 @@ public class MonolitoAntanoScript : MonoBehaviour, IMonolitoAntano, IObjetoDinam
         yield return new WaitForSeconds(2.2f);
         puertaDimensional.SetInteractiveAndVisibleOnScenery(false);
 
+        Settings.sceneryObjects[puertaDimensional.objectName].SetStatus("", true, true);
         Globals.teletransporteEscenario = false;
         InterfacesCaminanteScript.interactionLock = false;
         NavegacionScript.navigation = true;
