@@ -289,12 +289,13 @@ public partial class DevController : MonoBehaviour
                         eventDesc.getID(out FMOD.GUID eventID);
                         XmlDocument xml = new XmlDocument();
                         xml.XmlResolver = null;
-                        if (path.StartsWith("event:/"))
+                        // The Studio metadata folder is taken as the sibling of the project
+                        // file, and each event's XML is named after its GUID. An event without
+                        // that file gets no instance or stealing lines.
+                        string metadataPath = FMODUnity.Settings.Instance.SourceProjectPath.Substring(0, FMODUnity.Settings.Instance.SourceProjectPath.LastIndexOf("/")) + "/Metadata/Event/" + eventID.ToString() + ".xml";
+                        if (path.StartsWith("event:/") && File.Exists(metadataPath))
                         {
-                            // The Studio metadata folder is taken as the sibling of the project
-                            // file, and each event's XML is named after its GUID. A missing file
-                            // makes Load throw and stops the whole run.
-                            xml.Load(FMODUnity.Settings.Instance.SourceProjectPath.Substring(0, FMODUnity.Settings.Instance.SourceProjectPath.LastIndexOf("/")) + "/Metadata/Event/" + eventID.ToString() + ".xml");
+                            xml.Load(metadataPath);
                             XmlNode xmlNode = xml.SelectSingleNode("//objects/object/property[@name='maxVoices']/value");
                             if (xmlNode != null)
                             {

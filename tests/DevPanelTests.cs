@@ -263,14 +263,15 @@ public class DevPanelTests : GameTest
 		Assert.Contains("gui label \" Lines of code: 4\"", shown);
 		Assert.DoesNotContain("gui label \" Unity objects in Hierarchy: 0\"", shown);
 
-		// Sound stats, from the Sound panel: the banks and their events (the studio's metadata of the first event
-		// is missing here, which ends the run).
+		// Sound stats, from the Sound panel: the banks and their events (the studio's metadata is missing here,
+		// so the events get no instance lines), then the errors, such as the script's event that no bank holds.
 		Toolbar(s, "Sound");
 		Press(s, "button \"Sound stats\"");
 		Toolbar(s, "Sound");
 		Press(s, "button \"Run\"", -1);
-		Assert.Matches("gui label \"    bank:/Master: [1-9][0-9]* events\"", s.Show());
-		Assert.Contains("Metadata/Event/", TakeLogged());
+		shown = s.Show();
+		Assert.Matches("gui label \"    bank:/Master: [1-9][0-9]* events\"", shown);
+		Assert.Matches("gui label \" Errors: [1-9][0-9]*\"", shown);
 	}
 
 	[Fact]
