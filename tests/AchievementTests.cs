@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Achievements (job 22): progress parts (AchievementsManager.AddProgress / AddProfileProgress), the achievement
+/// Achievements: progress parts (AchievementsManager.AddProgress / AddProfileProgress), the achievement
 /// saved to the game and the profile (Settings.SaveAchievement / SaveProfileAchievement), and the notification
 /// queue (InterfazNotificacionLogroScript).
 /// </summary>

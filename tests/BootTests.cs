@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// Job 1 (issue 10): the game starts through the host's scene and reaches its main menu with texts, settings
+// The game starts through the host's scene and reaches its main menu with texts, settings
 // and the scenery registry loaded.
 public class BootTests : IDisposable
 {

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8: the developer console (DevController.Execute and its commands) over a game under way.
+/// The developer console (DevController.Execute and its commands) over a game under way.
 /// </summary>
 public class ConsoleTests : GameTest
 {

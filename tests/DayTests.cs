@@ -4,14 +4,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The day (jobs 20 and 21): TimeScript's clock over a game under way, the end of the day, the weather, the
+/// The day: TimeScript's clock over a game under way, the end of the day, the weather, the
 /// day/night objects, memento mori and fast-forward.
 /// </summary>
 public class DayTests : GameTest
 {
 	private static float Seconds(float hour) { return TimeScript.HourToGameSeconds(hour); }
 
-	// --- job 20: the day --------------------------------------------------------------------------------------
+	// --- the day --------------------------------------------------------------------------------------------
 
 	[Fact]
 	public void ClockRunsWhileWalkingAndHoldsWhileThePauseMenuIsOpen()
@@ -183,7 +183,7 @@ public class DayTests : GameTest
 		Assert.True(Globals.barraOpciones.GetComponent<BarraSuperiorScript>().reloj.color.a > 0.9f);
 	}
 
-	// --- job 21: memento mori and fast-forward ---------------------------------------------------------------
+	// --- memento mori and fast-forward ----------------------------------------------------------------------
 
 	[Fact]
 	public void MementoMoriRewindsTheDayAndTheSceneryAndSendsTheWalkerHome()

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The scenery objects' own scripts (job 23), the IObjetoDinamico ones: RegisterStatus and Reset on a new game,
+/// The scenery objects' own scripts, the IObjetoDinamico ones: RegisterStatus and Reset on a new game,
 /// a load and memento mori (Settings.ResetDynamicObjects), and one action each of a door (PuertaMiradorScript),
 /// a character (AdeptoPandilleroScript) and an essence object (BulboSinapticoScript).
 /// </summary>

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 6 to 9 (issue 10): a new game, continuing and loading, saving, and the pause menu and quitting.
+// A new game, continuing and loading, saving, and the pause menu and quitting.
 public class GameFlowTests : GameTest
 {
 	private string Gameshot(string id) { return Path.Combine(workDirectory, "gamedata", "gameshots", id + ".png"); }

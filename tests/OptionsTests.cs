@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 4 and 5 (issue 10): the options (language, volumes, darkness) and the controls screen.
+// The options (language, volumes, darkness) and the controls screen.
 public class OptionsTests : GameTest
 {
 	// The chosen language's colour.

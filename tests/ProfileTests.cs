@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 2 and 3 (issue 10): creating a profile, and the profiles and saved games screen (GamesManager).
+// Creating a profile, and the profiles and saved games screen (GamesManager).
 public class ProfileTests : GameTest
 {
 	private static string Typed(HostSession s)
@@ -87,7 +87,7 @@ public class ProfileTests : GameTest
 		Assert.False(create.IsActive());
 		Assert.False(error.activeSelf);
 
-		// Spaces alone are no name (issue 16).
+		// Spaces alone are no name.
 		s.Type("   ");
 		Assert.False(create.IsActive());
 		for (int i = 0; i < 3; i++) s.Key(KeyCode.Backspace);
@@ -116,7 +116,7 @@ public class ProfileTests : GameTest
 
 		Games(s);
 		Assert.Equal("BOB", Settings.serializableSettings.currentProfile);
-		// BOB has no games: nothing to delete or load (issue 16).
+		// BOB has no games: nothing to delete or load.
 		Assert.False(Get<MenuEvents>(s, 7, "Borrar").IsActive());
 		Assert.False(Get<MenuEvents>(s, 7, "Cargar").IsActive());
 		Assert.Null(s.Scene.menuScript.menus[7].menu.GetComponentsInChildren<ListOptionEvents>().FirstOrDefault(e => e.GetComponent<Text>().text.EndsWith("AUTO")));
