@@ -145,4 +145,20 @@ public class SceneryObjectTests : GameTest
 		Assert.True(entry == null);
 		Assert.Equal(5, Globals.acciones.Count);
 	}
+
+	[Fact]
+	public void AnObjectHiddenAndThenShownAtOnceStaysInTheScenery()
+	{
+		HostSession s = NewGame(1.4f, 0.3f, "observar");
+		// Faded out, and put back without a fade before the fade-out ends.
+		piedra.SetReadyOnScenery(false);
+		s.RunSeconds(0.2f);
+		piedra.SetReadyOnSceneryImmediate(true);
+		s.RunSeconds(1f);
+		Assert.True(piedra.gameObject.activeSelf, "the stone was switched off");
+		Assert.True(piedra.objetoEscenarioScript.ready);
+		PointAt(s, piedra.objetoEscenario.transform.position);
+		Assert.Equal("ACCION_OBSERVAR PIEDRA_1", Shown());
+		Assert.Equal(1f, piedra.objetoEscenario.GetComponent<tk2dBaseSprite>().color.a);
+	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -187,6 +188,123 @@ public class WalkTests : GameTest
 			}
 			s.RunSeconds(0.5f);
 		}
+	}
+
+	/// <summary>
+	/// A stair strip on the diagonals mask along the right edge (x 3.0..3.2, the whole height; its colour: up to
+	/// the right, walked up and down, centred across x). The walk grid is worked out as the scene loads, each
+	/// point on the strip moved to its middle; the walker walks up to the strip's middle.
+	/// </summary>
+	[Fact]
+	public async Task AStairStripAtTheMaskEdgeIsWalkedToItsMiddle()
+	{
+		// The scene loads on a task of its own, so that a load that never ends fails the test.
+		Task<HostSession> load = Task.Run(() => NewGame(g =>
+		{
+			SpriteRenderer diagonales = g.firstNavigation.diagonales = GameScene.Mask(g.Obj("Diagonales", g.firstNavigation.gameObject), 640, 360);
+			Texture2D mask = diagonales.sprite.texture;
+			for (int x = 0; x < 640; x++)
+				for (int y = 0; y < 360; y++)
+					mask.SetPixel(x, y, x < 620 ? Color.white : new Color(1f, 0.5f, 216f / 255f));
+		}));
+		Assert.True(await Task.WhenAny(load, Task.Delay(TimeSpan.FromSeconds(30))) == load, "the scenery did not load");
+		HostSession s = await load;
+		Assert.Contains(Globals.navegacionEscenarioActivo.navigationPoints, p => Math.Abs(p.x - 3.095f) < 0.001f);
+
+		WalkTo(s, 3.1f, -1f);
+		Until(s, () => Globals.IsIdle() && !NavegacionScript.IsAuto());
+		Assert.Equal(3.095f, Globals.caminante.transform.position.x, 3);
+	}
+
+	// --- characters that walk the grid ----------------------------------------------------------------------
+
+	/// <summary>
+	/// A character among the first scenery's objects, at (x, y), with its walk (PersonajeNavegacionScript, off
+	/// until its script sends it) and its script (PersonajeMovimientoScript, off until the game starts it) over
+	/// points at the given places.
+	/// </summary>
+	private static PersonajeMovimientoScript Character(GameScene g, string name, float x, float y, params Vector2[] places)
+	{
+		ObjetoScript o = SceneryObject(g, name, 0f, 0f);
+		GameScene.At(o.gameObject, x, y);
+		tk2dSpriteAnimator animator = GameScene.Add<tk2dSpriteAnimator>(o.objetoEscenario);
+		PersonajeNavegacionScript nav = GameScene.Off(GameScene.Add<PersonajeNavegacionScript>(o.gameObject));
+		nav.pathFinding = true;
+		nav.sprite = animator.GetComponent<tk2dSprite>();
+		nav.animator = animator;
+		nav.up = "Walk/Up"; nav.down = "Walk/Down"; nav.left = "Walk/Right_FLIPPED"; nav.right = "Walk/Right";
+		nav.idle = "Idle";
+		nav.speed = 0.5f;
+		nav.scenery = GameScene.FirstScenery;
+		PersonajeMovimientoScript mov = GameScene.Off(GameScene.Add<PersonajeMovimientoScript>(o.gameObject));
+		mov.personaje = o.transform;
+		mov.sprite = nav.sprite;
+		mov.animator = animator;
+		mov.navegacion = g.firstNavigation;
+		mov.scenery = GameScene.FirstScenery;
+		mov.points = new Transform[places.Length];
+		for (int i = 0; i < places.Length; i++)
+		{
+			GameObject point = g.Obj("Punto" + i, o.gameObject.transform.parent.gameObject);
+			GameScene.At(point, places[i].x, places[i].y);
+			mov.points[i] = point.transform;
+		}
+		return mov;
+	}
+
+	/// <summary>
+	/// A character whose one chain teleports it on (_NEXT) three times over its three looping points: from the
+	/// first through the others and back to the first.
+	/// </summary>
+	[Fact]
+	public void ACharacterTeleportedOnThroughItsPointsStartsOverAtTheFirst()
+	{
+		PersonajeMovimientoScript mov = null;
+		HostSession s = NewGame(g =>
+		{
+			mov = Character(g, "Fantasma", -2f, -1f, new Vector2(-2f, -1f), new Vector2(-1.5f, -0.5f), new Vector2(-1f, -1f));
+			mov.auto = false;
+			mov.loop = true;
+			mov.animations = new[] { "Aparecer_NEXT:0.5+Aparecer_NEXT:0.5+Aparecer_NEXT:0.5" };
+		});
+		mov.enabled = true;
+		List<Vector3> seen = new List<Vector3> { mov.transform.position };
+		for (int i = 0; i < 30 * 3; i++)
+		{
+			s.Frame();
+			if (mov.transform.position != seen[seen.Count - 1]) seen.Add(mov.transform.position);
+		}
+		Assert.Equal(new[] { mov.points[0].position, mov.points[1].position, mov.points[2].position, mov.points[0].position }, seen);
+	}
+
+	/// <summary>
+	/// A wall across the whole mask (x 1.8..1.9) cuts the grid's right side off: a character sent there first
+	/// finds no route, stays, and its script sends it on to its next point.
+	/// </summary>
+	[Fact]
+	public void ACharacterWithNoRouteToItsPointGoesOnToTheNext()
+	{
+		PersonajeMovimientoScript mov = null;
+		HostSession s = NewGame(g =>
+		{
+			Texture2D mask = g.firstNavigation.caminos.sprite.texture;
+			for (int x = 500; x < 510; x++)
+				for (int y = 0; y < 360; y++)
+					mask.SetPixel(x, y, Color.white);
+			mov = Character(g, "Algaraza", 1.2f, -1f, new Vector2(2.5f, -1f), new Vector2(0.6f, -1f));
+			mov.animations = new[] { "Idle:0.5" };
+		});
+		NavegacionScript nav = Globals.navegacionEscenarioActivo;
+		Vector3 goal = nav.Nearest(mov.points[1].position, nav.navigationPoints);
+		mov.enabled = true;
+		// The route searches run on their own thread: frames go on in step with the clock.
+		for (int i = 0; i < 3000 && mov.enabled; i++)
+		{
+			s.Frame();
+			System.Threading.Thread.Sleep(2);
+		}
+		Assert.False(mov.enabled, "the character's script did not end");
+		Assert.True(Vector2.Distance(goal, mov.transform.position) < 0.01f, "the character is at " + mov.transform.position);
 	}
 
 	// --- job 11: into another scenery -------------------------------------------------------------------------
