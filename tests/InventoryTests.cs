@@ -18,9 +18,9 @@ public class InventoryTests : GameTest
 	/// <summary>
 	/// A game under way whose scenery holds a silver key to take (next to where the walker wakes up) and a chest; the
 	/// inventory objects are the scene's (the forgeable ones), and its jade flask in ZonaQue registers the spots a
-	/// dropped object is checked against.
+	/// dropped object is checked against; more adds to the scene what a test needs besides.
 	/// </summary>
-	private HostSession NewGame()
+	private HostSession NewGame(Action<GameScene> more = null)
 	{
 		return GameTest.NewGame(g =>
 		{
@@ -33,6 +33,7 @@ public class InventoryTests : GameTest
 			al.arcon = arcon.objetoEscenario.GetComponent<ObjetoEscenarioScript>();
 			al.arcon.accionUsar.AddPersistentListener(al.OpenVault);
 			chest = g.gameInit.interfazArcon.GetComponent<InterfazArconScript>();
+			if (more != null) more(g);
 		});
 	}
 
@@ -73,6 +74,25 @@ public class InventoryTests : GameTest
 		s.RunSeconds(1f);
 		Assert.True(dropped.objetoEscenarioScript.ready);
 		Assert.False(dropped.objetoEscenarioScript.aura.activeSelf);
+	}
+
+	[Fact]
+	public void AnObjectOtherThanTheFlaskDroppedWhereAFlaskMelodyPlaysLeavesItsSpotUnfilled()
+	{
+		// The first scenery plays the Remanso's music, and the key's scenery form has an animator, as the flask's has.
+		HostSession s = NewGame(g =>
+		{
+			g.firstScenery.musica = "Forestal/Remanso/Musica";
+			ObjetoScript key = Array.Find(g.objetos.GetComponent<ObjetosScript>().inventoryObjects, o => o.objectName == "LlavePlata");
+			GameScene.Add<tk2dSpriteAnimator>(key.objetoEscenario);
+		});
+		Settings.inventoryObjects.Add("LlavePlata");
+		InventarioObjetosScript inventory = OpenBar(s);
+		Press(s, inventory.slots[0]);
+		Press(s, Button(BarraSuperiorScript.BUTTONS.SOLTAR));
+		Until(s, () => Free() && Dropped().Count == 1, 12f);
+		Assert.Equal("false", Settings.sceneryObjects["CantimploraJadeRemanso"].Status);
+		Assert.Null(Dropped()[0].objetoEscenario.GetComponent<tk2dSpriteAnimator>().CurrentClip);
 	}
 
 	[Fact]

@@ -102,6 +102,54 @@ public class PuzzleTests : StoryTest
 		Until(session, Free, 5f);
 	}
 
+	/// The forest pool's monolith: its door, and the ball that rolls under it and back (from its resting spot to the
+	/// door), taken as the scene takes it.
+	private MonolitoAntanoRemanso PoolMonolith()
+	{
+		ObjetoScript monolito = SceneryObject("MonolitoRemanso", new Vector2(2f, -1f), "usar");
+		ObjetoScript puerta = SceneryObject("PuertaDimensional", new Vector2(2.4f, -0.6f), "usar");
+		GameScene.Add<tk2dSpriteAnimator>(puerta.objetoEscenario);
+		ObjetoScript ovillo = SceneryObject("OvilloDorado", new Vector2(2.8f, -1f));
+		GameScene.Add<tk2dSpriteAnimator>(ovillo.objetoEscenario);
+		MovingScript rodar = GameScene.Off(GameScene.Add<MovingScript>(ovillo.objetoEscenario));
+		rodar.from = new Vector2(2.8f, -1f);
+		rodar.to = new Vector2(2.4f, -0.6f);
+		MonolitoAntanoRemanso m = GameScene.Add<MonolitoAntanoRemanso>(monolito.gameObject);
+		m.monolito = monolito;
+		m.puertaDimensional = puerta;
+		m.ovillo = ovillo;
+		monolito.objetoEscenario.GetComponent<ObjetoEscenarioScript>().accionCombinar.AddPersistentListener(m.UsarOvillo);
+		Takeable(ovillo);
+		ovillo.objetoEscenario.GetComponent<ObjetoEscenarioScript>().accionCoger.AddPersistentListener(m.CogerOvillo);
+		return m;
+	}
+
+	[Fact]
+	public void AfterTheReturnAndTheBallTakenALoadShowsThePoolsDoorClosedAndTheMonolithWantingTheBall()
+	{
+		MonolitoAntanoRemanso monolith = PoolMonolith();
+		StartGame();
+		Settings.inventoryObjects.Add("OvilloDorado");
+		monolith.monolito.objetoEscenarioScript.DoAction("combinar", "OvilloDorado");
+		Until(session, Free, 15f);
+		Assert.Equal("ABIERTO", Settings.sceneryObjects["PuertaDimensional"].Status);
+
+		// Back from the other side, as the seal hands the walker over: the door opens, the ball rolls out and
+		// the door closes behind the walker.
+		InterfacesCaminanteScript.interactionLock = true;
+		NavegacionScript.navigation = false;
+		monolith.Regresar();
+		Until(session, Free, 15f);
+		Assert.False(monolith.puertaDimensional.IsVisibleOnScenery());
+		ClickOn(monolith.ovillo.objetoEscenario);
+		Until(session, () => Settings.inventoryObjects.Contains("OvilloDorado") && Free(), 10f);
+
+		Settings.LoadGame(Settings.SaveGame());
+		EscenariosScript.dictionary[Settings.scenery].Init();
+		Assert.False(monolith.puertaDimensional.IsVisibleOnScenery());
+		Assert.Equal("OvilloDorado", monolith.monolito.objetoEscenarioScript.usableWithObject);
+	}
+
 	// --- the oasis monolith's figures -------------------------------------------------------------------
 
 	private PuzzleMonolitoOasisScript Oasis()
