@@ -349,7 +349,10 @@ public class PuzzleTests : StoryTest
 		Assert.Equal("ABCDEFGHIJKL", Settings.sceneryObjects["PuzzleLaberinto"].Status);
 		Assert.Equal("A", r.reflejos[0].CurrentSprite.name);
 
-		Until(session, () => Globals.interfazDialogos.activeSelf, 10f);
+		// Escape while the solved puzzle still shows closes nothing: the walker stays held for the reward.
+		session.Key(KeyCode.Escape);
+		Until(session, () => Globals.interfazDialogos.activeSelf || Free(), 10f);
+		Assert.False(Free());
 		Assert.True(Settings.sceneryObjects["PrismaLaberinto"].listened);
 		Assert.Equal("abierta", r.prisma.objetoMeditacionScript.tipoEsencia);
 		while (Globals.interfazDialogos.activeSelf && Time.time < 60f) session.Key(KeyCode.Space);
