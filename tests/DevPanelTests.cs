@@ -246,6 +246,37 @@ public class DevPanelTests : GameTest
 	}
 
 	[Fact]
+	public void WithTheSceneryFilterOnAnEventShowsTheCallsOfThisSceneryAndItsDescription()
+	{
+		HostSession s = NewGame(g =>
+		{
+			// The plain's birds are also called from the walker, a call the scan found in no scenery.
+			FMODEvents.FMODEvent pajaros = g.main.GetComponentInChildren<FMODEvents>(true).pending.Single(e => e.eventPath == "Ambientes/AmbienteLlanuraPajaros");
+			pajaros.calls = pajaros.calls.Append(new FMODEvents.FMODEvent.EventCall { objectPath = g.caminante.name, script = typeof(CaminanteScript).Name, gameObject = g.caminante }).ToArray();
+		});
+		s.Key(KeyCode.F12);
+		Toolbar(s, "Sound");
+		Press(s, "toggle off \" Current scenery\"");
+		Press(s, "button \"Refresh\"");
+		Press(s, "button \"+\"");
+		Press(s, "button \"+\"");
+		Press(s, "button \"+\"");
+		Press(s, "button \"AmbienteLlanuraPajaros\"");
+
+		// Its calls unfolded: the scenery's only. Its description, with no instance limit (the studio's metadata of
+		// the event is missing here).
+		Input.SetKey(KeyCode.LeftControl, true);
+		Press(s, "button \"+\"");
+		Input.SetKey(KeyCode.LeftControl, false);
+		string shown = s.Show();
+		Assert.Contains("gui box \"Event calls\"", shown);
+		string calls = shown.Split("gui box \"Event calls\"")[1].Split("gui label \"Current event call\"")[0];
+		Assert.Equal(new[] { "Antano", "Llanura", "Exterior" }, Regex.Matches(calls, "gui (?:box|button) \"(\\w+)\"").Select(m => m.Groups[1].Value));
+		Assert.Contains("<color=#cc88ff>Length: 0</color>\"", shown);
+		Assert.DoesNotContain("Max. instances", shown);
+	}
+
+	[Fact]
 	public void TheStatsPanelsCountTheScriptsTheSceneAndTheBanks()
 	{
 		Directory.CreateDirectory("Scripts");

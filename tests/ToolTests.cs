@@ -9,8 +9,8 @@ using Xunit;
 
 /// <summary>
 /// Issue 10, jobs 24 and 25: the animation tool (TK2DAnimationManager, started by the host instead of the game
-/// with --animations) (the sound-events report of job 25 is in DevPanelTests); the screen recorder and
-/// the HUD.
+/// with --animations) (the sound-events report of job 25 is in DevPanelTests); the sound-event table's checks;
+/// the screen recorder and the HUD.
 /// </summary>
 public class ToolTests : GameTest
 {
@@ -100,6 +100,27 @@ public class ToolTests : GameTest
 		Assert.Empty(Directory.GetFiles(folder, "*.png"));
 		Assert.True(tool.captureArea.gameObject.activeSelf);
 		Assert.True(Imgui.ControlAt(s, 15f, export.x + 4f));
+	}
+
+	/// <summary>
+	/// The developer tools' sound-event table (FMODEvents): an event added with no calls yet is checked and found
+	/// unused, and the cleanup's scan of the game scripts passes over a comment naming an event and leaves it
+	/// with no calls.
+	/// </summary>
+	[Fact]
+	public void TheSoundEventTableFindsAnEventWithNoCallsUnusedAndTheScriptScanPassesOverAComment()
+	{
+		Directory.CreateDirectory("Scripts");
+		File.WriteAllText("Scripts/Farola.cs", "class Farola\n{\n\t// Plays event:/FX/Objetos/Farola when listened to.\n\tstring s = \"event:/FX/Objetos/Farola\";\n}\n");
+		WithProfile();
+		// The street lamp's sound, added to the table before any scan gave it calls.
+		FMODEvents table = FMODEvents.instance;
+		FMODEvents.FMODEvent farola = new FMODEvents.FMODEvent { eventPath = "FX/Objetos/Farola", playMode = "ONESHOT", maxInstances = 65, stealing = "" };
+		table.events = table.events.Append(farola).ToArray();
+
+		Assert.Equal(new List<string> { "1#Event is unused (0 calls)" }, farola.GetErrors(true));
+		table.CleanCalls();
+		Assert.Empty(farola.calls);
 	}
 
 	/// <summary>The developer switches the scene has on: F3 records the screen, F9 shows the HUD's figures.</summary>
