@@ -72,7 +72,7 @@ internal static class Imgui
 }
 
 /// <summary>
-/// Issue 7: the developer tools (DevController) over a game under way: F12, and each panel opened from the toolbar
+/// The developer tools (DevController) over a game under way: F12, and each panel opened from the toolbar
 /// (or from the panel that lists it) by a click where `show` puts its button, checked by what it computes; the
 /// console is in ConsoleTests.
 /// </summary>

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 13 (issue 10): the object inventory. Taking a scenery object (ObjetoCogerScript, refused at
+/// The object inventory. Taking a scenery object (ObjetoCogerScript, refused at
 /// Globals.inventoryMax), dropping it and using it on oneself from the top bar's inventory (InventarioObjetosScript),
 /// and the chest (ArconLongevo, InterfazArconScript, ArconSlot, ArconBotonCoger, ArconBotonDejar).
 /// </summary>

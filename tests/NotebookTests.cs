@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 6: the notebook (InterfazTextosLogrosScript on Globals.interfazTextosLogros) over a game under way,
+/// The notebook (InterfazTextosLogrosScript on Globals.interfazTextosLogros) over a game under way,
 /// opened with the keys CaminanteScript reads: 1 the map, 2 the texts, 3 the achievements.
 /// </summary>
 public class NotebookTests : GameTest

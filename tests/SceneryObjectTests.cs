@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 12 (issue 10): acting on a scenery object. The pointer over it shows its description, a click runs its one
+/// Acting on a scenery object. The pointer over it shows its description, a click runs its one
 /// action or opens the action menu (ObjetoEscenarioScript, ObjetoAccionScript), observing steps its description
 /// (ObjetoObservarScript); other actions first walk the walker over and hand on to the scene's handlers.
 /// </summary>

@@ -8,8 +8,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 10, jobs 24 and 25: the animation tool (TK2DAnimationManager, started by the host instead of the game
-/// with --animations) (the sound-events report of job 25 is in DevPanelTests); the sound-event table's checks;
+/// The animation tool (TK2DAnimationManager, started by the host instead of the game
+/// with --animations) (the sound-events report is in DevPanelTests); the sound-event table's checks;
 /// the screen recorder and the HUD.
 /// </summary>
 public class ToolTests : GameTest

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Travel (job 19): the transport platforms (PlataformaSendaScript, InterfazTransportesScript, BotonTransporte,
+/// Travel: the transport platforms (PlataformaSendaScript, InterfazTransportesScript, BotonTransporte,
 /// CaminanteScript.TeleportTo), the tunnels (InterfazTunelesScript, BotonTunel) and the mirrors
 /// (SendaEspejoScript, InterfazEspejosScript, BotonEspejo), with the demo build's limits, and the transistor's quantum tunnel
 /// (CaminanteObjetosScript.UsarTransistorOptimizado, TunelCuanticoGnodromoScript).

@@ -5,10 +5,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 10 (issue 10): walking over the scenery's walk mask (a click plans NavegacionScript's A* path, the arrow
+/// Walking over the scenery's walk mask (a click plans NavegacionScript's A* path, the arrow
 /// keys step), and the camera zoom (ZoomScript on Z and the wheel). The first scenery's blank mask gets a wall:
 /// a white band x -0.6..-0.4 from the bottom edge up to y 0.6, with walkable ground over it.
-/// Job 11: walking into a doorway (TransicionEscenario) switches Settings.scenery, the walk mask and the objects.
+/// Walking into a doorway (TransicionEscenario) switches Settings.scenery, the walk mask and the objects.
 /// </summary>
 public class WalkTests : GameTest
 {
@@ -155,7 +155,7 @@ public class WalkTests : GameTest
 	}
 
 	/// <summary>
-	/// Issue 16: ground clicks whose path searches run while the walk is stopped and the route cleared again and
+	/// Ground clicks whose path searches run while the walk is stopped and the route cleared again and
 	/// again, as each frame does while the pointer is over the developer tools. Walls across the ground make the
 	/// routes wind. The route seen is only ever none or a whole one, to the clicked point; a search thread that
 	/// dies on a cleared route ends the process.
@@ -307,7 +307,7 @@ public class WalkTests : GameTest
 		Assert.True(Vector2.Distance(goal, mov.transform.position) < 0.01f, "the character is at " + mov.transform.position);
 	}
 
-	// --- job 11: into another scenery -------------------------------------------------------------------------
+	// --- into another scenery -------------------------------------------------------------------------------
 
 	private const string Inside = "Antano/Llanura/CupulaInterior";
 	private ConfiguracionEscenario cupula;
