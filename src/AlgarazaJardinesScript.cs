@@ -138,5 +138,9 @@ public class AlgarazaJardinesScript : MonoBehaviour {
 		yield return new WaitWhile(() => { return Globals.interfazDialogos.activeSelf; });
 		sprite.scale = Vector3.one;
 		movimiento.enabled = true;
+		NavegacionScript.navigation = true;
+		InterfacesCaminanteScript.interactionLock = false;
+		algaraza.objetoEscenarioScript.doing = false;
+		algaraza.objetoEscenarioScript.ready = true;
 	}
 }

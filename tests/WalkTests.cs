@@ -307,6 +307,45 @@ public class WalkTests : GameTest
 		Assert.True(Vector2.Distance(goal, mov.transform.position) < 0.01f, "the character is at " + mov.transform.position);
 	}
 
+	/// <summary>
+	/// Algaraza in the gardens (AlgarazaJardinesScript), out all day with none of her traps set: talking to her
+	/// holds her walk for the dialogue, and its end gives the walker and her back.
+	/// </summary>
+	[Fact]
+	public void AlgarazaInTheGardensTalksAndTheEndOfTheTalkFreesTheWalkerAndHer()
+	{
+		AlgarazaJardinesScript algaraza = null;
+		HostSession s = NewGame(g =>
+		{
+			PersonajeMovimientoScript mov = Character(g, "Algaraza", 1.2f, -1f, new Vector2(1.2f, -1f));
+			mov.animations = new[] { "Idle:0.5" };
+			mov.loop = true;
+			GameScene.Add<SoundEventEmitter>(mov.gameObject).eventPath = "event:/FX/Personajes/Algaraza_3D";
+			algaraza = GameScene.Off(GameScene.Add<AlgarazaJardinesScript>(mov.gameObject));
+			algaraza.algaraza = mov.GetComponent<ObjetoScript>();
+			algaraza.periodos = new[] { "Day" };
+			algaraza.movimiento = mov;
+			algaraza.sprite = (tk2dSprite)mov.sprite;
+			algaraza.anim = mov.animator;
+			algaraza.dialogo = GameScene.Add<PersonajeScript>(mov.gameObject);
+			algaraza.dialogo.characterName = "Algaraza";
+			algaraza.algaraza.objetoEscenario.GetComponent<ObjetoEscenarioScript>().accionUsar.AddPersistentListener(algaraza.Talk);
+		});
+		foreach (string trampa in new[] { "TrampaAlgarazaJardines", "TrampaAlgarazaCupula", "TrampaAlgarazaMirador" })
+			Settings.sceneryObjects[trampa] = new ObjetoEstado("DESACTIVADA", false);
+		algaraza.enabled = true;
+		ObjetoEscenarioScript oe = algaraza.algaraza.objetoEscenarioScript;
+
+		oe.DoAction("usar");
+		Until(s, () => Globals.interfazDialogos.activeSelf, 10f);
+		Assert.Equal("text:/DALGANY1A", Settings.characters["Algaraza"].textId);
+		Assert.False(algaraza.movimiento.enabled);
+		Until(s, () => !Globals.interfazDialogos.activeSelf, 30f, true);
+		s.RunSeconds(0.5f);
+		Assert.True(Free());
+		Assert.True(oe.ready && !oe.doing && algaraza.movimiento.enabled);
+	}
+
 	// --- into another scenery -------------------------------------------------------------------------------
 
 	private const string Inside = "Antano/Llanura/CupulaInterior";
