@@ -43,13 +43,13 @@ public class BuhoneroCarromatoScript : MonoBehaviour, IObjetoDinamico
 	{
 		if (!InterfacesCaminanteScript.interactionLock && NavegacionScript.navigation)
 		{
-			// Interactive is turned off at once at the start of TeleportOut, so this check is
-			// false on the next frame and the coroutine starts only once per change.
+			// Interactive is switched at once at the start of each teleport, so its check is false
+			// on the next frame and the coroutine starts only once per change.
 			if (buhonero.IsInteractiveAndVisibleOnScenery() && TimeScript.GetAlpha("GameDusk") == 1f)
 			{
 				StartCoroutine(TeleportOut());
 			}
-			else if (!buhonero.IsInteractiveAndVisibleOnScenery() && TimeScript.GetAlpha("GameDusk") != 1f)
+			else if (!buhonero.IsInteractiveOnScenery() && TimeScript.GetAlpha("GameDusk") != 1f)
 			{
 				StartCoroutine(TeleportIn());
 			}
@@ -58,7 +58,7 @@ public class BuhoneroCarromatoScript : MonoBehaviour, IObjetoDinamico
 		{
 			StartCoroutine(TeleportOut());
 		}
-		else if ((TimeScript.doingMemento || TimeScript.doingFastForward) && !buhonero.IsInteractiveAndVisibleOnScenery() && TimeScript.GetAlpha("GameDusk") != 1f)
+		else if ((TimeScript.doingMemento || TimeScript.doingFastForward) && !buhonero.IsInteractiveOnScenery() && TimeScript.GetAlpha("GameDusk") != 1f)
 		{
 			StartCoroutine(TeleportIn());
 		}

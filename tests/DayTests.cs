@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -163,6 +165,32 @@ public class DayTests : GameTest
 		s.Frame();
 		Assert.True(sombra.IsInteractiveAndVisibleOnScenery());
 		Assert.True(extra.activeSelf);
+	}
+
+	/// <summary>
+	/// The peddler at the wagon (BuhoneroCarromatoScript) goes in a flame at dusk and comes back in one after it:
+	/// one flame sound each way in the developer tools' sound log.
+	/// </summary>
+	[Fact]
+	public void ThePeddlerGoesAtDuskAndComesBackAfterItInOneFlameEach()
+	{
+		ObjetoScript buhonero = null;
+		HostSession s = NewGame(g =>
+		{
+			buhonero = SceneryObject(g, "BuhoneroCarromato", 0.5f, 0f);
+			GameScene.Add<tk2dSpriteAnimator>(buhonero.objetoEscenario);
+			GameScene.Add<BuhoneroCarromatoScript>(buhonero.gameObject).animLlama = GameScene.Add<tk2dSpriteAnimator>(g.Obj("Llama", buhonero.gameObject));
+		});
+		Settings.memento = true;
+		Settings.seconds = Seconds(19f);
+		s.RunSeconds(1f);
+		Assert.False(buhonero.IsVisibleOnScenery());
+
+		Settings.seconds = Seconds(22f);
+		s.RunSeconds(1f);
+		Assert.True(buhonero.IsInteractiveAndVisibleOnScenery());
+		string log = (string)typeof(DevController).GetField("soundLog", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Assert.Equal(2, Regex.Matches(log, "Carromato/LlamaMagica").Count);
 	}
 
 	[Fact]
