@@ -22,16 +22,16 @@ public class Formula
     // Receta de forja
     public string Cook(List<string> ingredients)
     {
-        // Only membership is checked, not count or order. An empty list returns result, and
-        // Contains on a string also matches substrings.
+        // Each ingredient takes one of the recipe's, in any order; all of them must be taken.
+        List<string> missing = new List<string>(recipe.Split('+'));
         foreach (string ingredient in ingredients)
         {
-            if (!recipe.Contains(ingredient))
+            if (!missing.Remove(ingredient))
             {
                 return null;
             }
         }
 
-        return result;
+        return missing.Count == 0 ? result : null;
     }
 }

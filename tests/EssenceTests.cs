@@ -87,6 +87,12 @@ public class EssenceTests : StoryTest
 		Assert.Equal(0f, Vector2.Distance(Globals.caminante.transform.position + new Vector3(0f, -0.07f, 0f), forged.transform.position), 4);
 		ClickOn(forged.objetoEscenario);
 		Until(session, () => Settings.inventoryObjects.Contains("SemillaLuz") && Free(), 10f);
+
+		// A recipe wants all its essences, each itself: none, a part or a fragment of one's name make nothing.
+		Formula recipe = Globals.formulas.Find(f => f.result == "SemillaLuz");
+		Assert.Null(recipe.Cook(new List<string>()));
+		Assert.Null(recipe.Cook(new List<string> { "Luz" }));
+		Assert.Null(recipe.Cook(new List<string> { "Fluido", "Inocencia", "Lu" }));
 	}
 
 	[Fact]
